@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Camera: keeps its settings and render target; renders nothing.
+namespace UnityEngine {
+    public class Camera : Behaviour {
+        public float orthographicSize = 5f;
+        public RenderTexture targetTexture;
+        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
+    }
+}

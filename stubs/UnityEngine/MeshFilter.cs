@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.MeshFilter: holds the mesh a MeshRenderer would draw.
+namespace UnityEngine {
+    public class MeshFilter : Component {
+        public Mesh mesh;
+        public Mesh sharedMesh { get => mesh; set => mesh = value; }
+    }
+}
