@@ -17,11 +17,15 @@ public static class Host {
     public static void RegisterScenes() {
         EngineLoop.RegisterScene("MainMenu", Scene_MainMenu.Build);
         EngineLoop.RegisterScene("LoadingScreen", Scene_LoadingScreen.Build);
+        EngineLoop.RegisterScene("GameScene", Scene_GameScene.Build);
+        EngineLoop.RegisterScene("Overmap", Scene_Overmap.Build);
+        EngineLoop.RegisterScene("MultiplayerMenu", Scene_MultiplayerMenu.Build);
     }
 
     /// <summary>Resets the engine and opens a scene, as the program's start does; tests start here too.</summary>
     public static void Start(string scene, int seed) {
         EngineLoop.Reset();
+        Steamworks.SteamNetworking.Clear();
         UnityEngine.Random.InitState(seed);
         RegisterScenes();
         EngineLoop.LoadSceneNow(scene);
@@ -65,6 +69,7 @@ public static class Host {
                 for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++) EngineLoop.Step(FrameTime);
                 break;
             case "show": Console.Write(EngineLoop.Screen()); break;
+            case "packet": Steamworks.SteamNetworking.ReceiveFromPeer(Convert.FromHexString(arg.Replace(" ", ""))); break;
             case "call":
                 object result = Call(arg);
                 if (result != null) Console.WriteLine("=> " + result);

@@ -32,6 +32,8 @@ public static class Scene_MainMenu {
         };
         animator.framesPerSecond = 10;
 
+        Scene_MainMenu_Windows.Build(canvas.transform);
+
         global::Build.Obj("Music_Player").AddComponent<Music_Player>();
         global::Build.Obj("Loader_Callback").AddComponent<Loader_Callback>();
         canvas.SetActive(true);

@@ -258,11 +258,11 @@ public class MultiplayerScene_Menu_Character : MonoBehaviour
                 case SkeletonType.BodyParts:
                     // Switching type replaces the shared skeleton with a new default one of that
                     // kind, so earlier part choices are lost.
-                    Multiplayer.multiplayerSkeleton = new GameState.Skeleton(lowHp: false, random: false);
+                    Multiplayer.multiplayerSkeleton = new GameState.Skeleton(false, false);
                     break;
 
                 case SkeletonType.FullKnight:
-                    Multiplayer.multiplayerSkeleton = new GameState.SkeletonFullKnight(lowHp: false, fullKnightSpriteName: GameSettings.GetDefaultFullKnight(), random: false);
+                    Multiplayer.multiplayerSkeleton = new GameState.SkeletonFullKnight(false, GameSettings.GetDefaultFullKnight(), false);
                     break;
             }
             

@@ -437,7 +437,7 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
                 float range = inspireStats[0], time = inspireStats[1];
                 // The circle's maxSize is a diameter, so it is twice the radius.
                 bmc.maxSize = range * 2f;
-                foreach (var target in Unit.GetUnitsInsideAoeArea(GetPosition(), range)) {
+                foreach (var target in Unit.GetUnitsInsideAoeArea(GetPosition(), range, false)) {
                     if (target is Friendly) {
                         Friendly friendly = (Friendly)target;
                         Transform fire = Instantiate(SpriteHolder.instance.t_pfEffect_BoostMinionsFire);

@@ -2059,7 +2059,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         if (unit != null) {
             // The death visual is deferred by 0.02 seconds instead of run immediately;
             // SuicideVisual returns early if the unit is already dead.
-            FunctionTimer.NewFunc(unit.SuicideVisual, 0.02f);
+            FunctionTimer.NewTimer(unit.SuicideVisual, 0.02f);
         }
     }
     public static void SetUnitTarget(Unit.Network_UnitTarget networkUnitTarget) {

@@ -190,7 +190,7 @@ public class Window_EditCharacterCreator : MonoBehaviour {
                 // Any unknown value falls through to BodyParts.
                 default:
                 case SkeletonType.BodyParts:
-                    this.skeleton = new GameState.Skeleton(false);
+                    this.skeleton = new GameState.Skeleton();
                     transform.Find("Helmet").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Helmet);
                     transform.Find("Body").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Body);
                     transform.Find("Weapon").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Weapon);

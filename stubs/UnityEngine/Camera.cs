@@ -3,6 +3,5 @@ namespace UnityEngine {
     public class Camera : Behaviour {
         public float orthographicSize = 5f;
         public RenderTexture targetTexture;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
     }
 }

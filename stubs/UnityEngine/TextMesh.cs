@@ -3,7 +3,5 @@ namespace UnityEngine {
     public class TextMesh : Component {
         public string text = "";
         public Color color = Color.white;
-        public int fontSize;
-        public Font font;
     }
 }

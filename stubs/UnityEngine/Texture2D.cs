@@ -73,7 +73,6 @@ namespace UnityEngine {
             return true;
         }
 
-        public bool Resize(int width, int height) => Reinitialize(width, height);
 
         /// Switches to a block-compressed format (sizes multiple of 4 only); the stand-in keeps the pixels exact.
         public void Compress(bool highQuality) {

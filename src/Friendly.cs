@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the friendly unit kinds: their chase states on Unit's numbers and relocation around the target.
+/// </summary>
+public class Friendly : Unit {
+
+    /// <summary>
+    /// Probes each distance in turn, and within it each angle, rotated from the target's bearing to
+    /// this unit; the first point the unit can stop at wins.
+    /// </summary>
+    protected bool TryRelocateAroundTarget(ITargetable target, float[] distances, int[] angles, out Vector3 pos) {
+        Vector3 fromDir = (GetPosition() - target.GetPosition()).normalized;
+        foreach (float distance in distances) {
+            foreach (int angle in angles) {
+                pos = target.GetPosition() + MyUtils.ApplyRotationToVector(fromDir, angle) * distance;
+                if (CanStopPosition(pos)) {
+                    return true;
+                }
+            }
+        }
+        pos = Vector3.zero;
+        return false;
+    }
+
+    /// <summary>
+    /// The kinds' state names, on the numbers Unit's own code sets: 4 chase, 5 relocate, 6 attack in progress.
+    /// </summary>
+    protected new class BaseState : Unit.BaseState {
+        public const int AttackPursue = Chasing;
+        public const int PauseMomentum = RelocatingAroundTarget;
+        public const int CancelAttack = Unit.BaseState.Attacking;
+    }
+
+}

@@ -1,0 +1,243 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The battle scene's handler. It sets up the battle's lists when the scene starts, spawns the two
+/// armies of mapArmiesFighting around their headquarters, gives the heroes their squads, sends the
+/// battle's ticks (First_Tick, then Time_Tick_10 every ten seconds), and holds the prefabs, layer
+/// masks, unique ids and footstep sound switches the battle's objects share.
+/// </summary>
+public class GameHandler : MonoBehaviour {
+
+    public const float TIME_TICK_10 = 10f;
+
+    public static Transform pfEnemy_Minion;
+    public static Transform pfEnemy_Arrow;
+    public static Transform pfEnemy_Shielder;
+    public static Transform pfEnemy_Stunner;
+    public static Transform pfEnemy_Trapper;
+    public static Transform pfEnemy_Cart;
+    public static Transform pfFriendly_Minion;
+    public static Transform pfFriendly_Arrow;
+    public static Transform pfFriendly_Shielder;
+    public static Transform pfFriendly_Stunner;
+    public static Transform pfFriendly_Trapper;
+    public static Transform pfEnemy_DeadBody;
+    public static Transform pfObject_Arrow;
+    public static Transform pfObject_StunRock;
+    public static Transform pfHero;
+    public static Transform pfRemotePlayer;
+
+    /// <summary>
+    /// The node the battle is fought for and the armies fighting it, set before the scene loads.
+    /// </summary>
+    public static OvermapNode overmapNode;
+    public static MapArmiesFighting mapArmiesFighting;
+
+    /// <summary>
+    /// Enemy units in the middle of an attack, which the player can counter.
+    /// </summary>
+    public static List<ICounterable> counterList;
+
+    public static int layerMaskObstacles = 1 << 8;
+    public static int layerMaskPathBlockers = (1 << 8) | (1 << 9);
+    public static int layerMaskExceptObjects = ~(1 << 10);
+
+    public static MyUtils.DelVoid footstepsSoundPauseFunc;
+    public static MyUtils.DelVoid footstepsSoundResumeFunc;
+    private static bool footstepsSoundPaused;
+
+    /// <summary>
+    /// Stand-in state of the camera shake and of the effects camera overlay: they count down, nothing is drawn.
+    /// </summary>
+    public static float cameraShakeIntensity;
+    public static float cameraShakeTimer;
+    public static float effectsCameraTimer;
+
+    private static ushort lastUniqueId;
+
+    private bool firstTickDone;
+    private float timeTick10Timer;
+
+    private void Awake() {
+        Unit.Init_Static();
+        Hero.Init_Static();
+        RemotePlayer.Init_Static();
+        Headquarters.Init_Static();
+        CapturePoint.Init_Static();
+        Building.Init_Static();
+        MapResults.Init();
+        counterList = new List<ICounterable>();
+        footstepsSoundPauseFunc = null;
+        footstepsSoundResumeFunc = null;
+        footstepsSoundPaused = false;
+        lastUniqueId = 0;
+        timeTick10Timer = TIME_TICK_10;
+    }
+
+    private void Start() {
+        GameState.GameScene_Loaded();
+        if (overmapNode.type == OvermapNode.Type.Tutorial) GameState_Tutorial.Begin();
+        Squad playerSquad = new Squad(Player.instance);
+        if (mapArmiesFighting != null) {
+            SpawnArmy(mapArmiesFighting.myArmy, false, playerSquad);
+            SpawnArmy(mapArmiesFighting.enemyArmy, true, playerSquad);
+        }
+        foreach (Hero hero in Hero.instanceList) {
+            if (!hero.IsEnemy()) hero.SetPlayerSquad(playerSquad);
+        }
+    }
+
+    /// <summary>
+    /// An Overmap_Hero's army comes with its hero. The soldiers first fill the heroes' squads of
+    /// their side, the rest follow the player (player's side) or roam the headquarters (enemy side).
+    /// Every fourth soldier is an archer, on the player's side every fourth a shielder, the others minions.
+    /// </summary>
+    private void SpawnArmy(ArmyCombined armyCombined, bool isEnemy, Squad playerSquad) {
+        Headquarters headquarters = Headquarters.GetHeadquarters(isEnemy) as Headquarters;
+        Vector3 basePosition = headquarters != null ? headquarters.GetPosition() : new Vector3(isEnemy ? 150f : -150f, 0f);
+        foreach (Army army in armyCombined.armyList) {
+            if (army.holder is Overmap_Hero overmapHero) {
+                Hero hero = Instantiate(pfHero, basePosition, Quaternion.identity).GetComponent<Hero>();
+                hero.SetOvermapHero(overmapHero);
+                hero.SetSpawnPosition(basePosition);
+            }
+        }
+        List<Squad> heroSquadList = new List<Squad>();
+        List<int> heroSquadMaxList = new List<int>();
+        foreach (Hero hero in Hero.instanceList) {
+            if (hero.IsEnemy() != isEnemy) continue;
+            Squad followerSquad = new Squad(hero);
+            hero.SetFollowerSquad(followerSquad);
+            heroSquadList.Add(followerSquad);
+            heroSquadMaxList.Add(hero.GetSquadUnitMaxAmount());
+        }
+        int soldierAmount = armyCombined.GetSoldierAmount();
+        for (int i = 0; i < soldierAmount; i++) {
+            Unit.Type type;
+            int level;
+            switch (i % 4) {
+                default:
+                    type = isEnemy ? Unit.Type.Minion : Unit.Type.FMinion;
+                    level = isEnemy ? 1 : GameState.overmapUpgrades.GetMinionLevel();
+                    break;
+                case 2:
+                    type = isEnemy ? Unit.Type.Minion : Unit.Type.FShielder;
+                    level = isEnemy ? 1 : GameState.overmapUpgrades.GetShielderLevel();
+                    break;
+                case 3:
+                    type = isEnemy ? Unit.Type.Arrow : Unit.Type.FArrow;
+                    level = isEnemy ? 1 : GameState.overmapUpgrades.GetArrowLevel();
+                    break;
+            }
+            Vector3 spawnPosition = basePosition + MyUtils.GetRandomDir() * Random.Range(10f, 40f);
+            Unit unit = SpawnUnit(type, spawnPosition, isEnemy ? Unit.BehaviourType.Roamer : Unit.BehaviourType.Squad, level);
+            Squad squad = isEnemy ? null : playerSquad;
+            for (int j = 0; j < heroSquadList.Count; j++) {
+                if (heroSquadMaxList[j] > 0) {
+                    heroSquadMaxList[j]--;
+                    squad = heroSquadList[j];
+                    break;
+                }
+            }
+            if (squad != null) squad.AddUnit(unit);
+            unit.TeleportToBehaviourPosition();
+        }
+    }
+
+    private void Update() {
+        if (!firstTickDone) {
+            firstTickDone = true;
+            Event_Speaker.Broadcast(Event_Trigger.First_Tick);
+        }
+        timeTick10Timer -= Time.deltaTime;
+        if (timeTick10Timer <= 0f) {
+            timeTick10Timer += TIME_TICK_10;
+            Event_Speaker.Broadcast(Event_Trigger.Time_Tick_10);
+        }
+        cameraShakeTimer = Mathf.Max(0f, cameraShakeTimer - Time.unscaledDeltaTime);
+        effectsCameraTimer = Mathf.Max(0f, effectsCameraTimer - Time.unscaledDeltaTime);
+    }
+
+    public static Unit SpawnUnit(Unit.Type type, Vector3 position, Unit.BehaviourType behaviourType, int level) {
+        Unit unit = Instantiate(Unit.GetPrefab(type), position, Quaternion.identity).GetComponent<Unit>();
+        unit.SetLevel(level);
+        unit.SetBehaviourType(behaviourType);
+        return unit;
+    }
+
+    /// <summary>
+    /// Units, heroes, players and buildings draw their ids from one counter, so that one id names
+    /// one of them; 0 stands for none.
+    /// </summary>
+    public static ushort GetNextUniqueId() {
+        lastUniqueId++;
+        if (lastUniqueId == 0) lastUniqueId++;
+        return lastUniqueId;
+    }
+
+    public static ushort GetNextUniqueId_Unit() {
+        return GetNextUniqueId();
+    }
+
+    public static ushort GetNextUniqueId_Hero() {
+        return GetNextUniqueId();
+    }
+
+    public static ITargetable GetITargetableWithUniqueId(ushort uniqueId) {
+        if (uniqueId == 0) return null;
+        Unit unit = Unit.GetUnitWithUniqueId(uniqueId);
+        if (unit != null) return unit;
+        Hero hero = Hero.GetInstanceWithUniqueId(uniqueId);
+        if (hero != null) return hero;
+        RemotePlayer remotePlayer = RemotePlayer.GetInstanceWithUniqueId(uniqueId);
+        if (remotePlayer != null) return remotePlayer;
+        if (Player.instance != null && Player.instance.GetUniqueId() == uniqueId) return Player.instance;
+        foreach (Building building in Building.instanceList) {
+            if (building.GetUniqueId() == uniqueId) return building;
+        }
+        return null;
+    }
+
+    public static void FootstepsSoundPause() {
+        footstepsSoundPaused = true;
+        footstepsSoundPauseFunc?.Invoke();
+    }
+
+    public static void FootstepsSoundResume() {
+        footstepsSoundPaused = false;
+        footstepsSoundResumeFunc?.Invoke();
+    }
+
+    public static bool CanPlayFootstepsSound() {
+        return !footstepsSoundPaused;
+    }
+
+    /// <summary>
+    /// Stand-in: keeps the strongest running shake and its time left.
+    /// </summary>
+    public static void ShakeCamera(float intensity, float duration) {
+        if (cameraShakeTimer <= 0f || intensity > cameraShakeIntensity) cameraShakeIntensity = intensity;
+        cameraShakeTimer = Mathf.Max(cameraShakeTimer, duration);
+    }
+
+    /// <summary>
+    /// Stand-in: the effects camera (layer 13) shows for duration, fading in over fadeTime.
+    /// </summary>
+    public static void EffectsCamera_Enable(float duration, float fadeTime) {
+        effectsCameraTimer = duration;
+    }
+
+    /// <summary>
+    /// The versions after the one of the save being loaded (SaveLoad.versions), whose fixes it still
+    /// needs; empty when no save is loading.
+    /// </summary>
+    public static List<string> GetPreviousSaveVersions() {
+        List<string> previousSaveVersions = new List<string>();
+        if (SaveLoad.loadingVersion == null) return previousSaveVersions;
+        int index = System.Array.IndexOf(SaveLoad.versions, SaveLoad.loadingVersion);
+        for (int i = index + 1; i < SaveLoad.versions.Length; i++) previousSaveVersions.Add(SaveLoad.versions[i]);
+        return previousSaveVersions;
+    }
+
+}

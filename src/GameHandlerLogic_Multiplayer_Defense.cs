@@ -1,0 +1,15 @@
+/// <summary>
+/// The multiplayer defense mode's count of the players' deaths.
+/// </summary>
+public static class GameHandlerLogic_Multiplayer_Defense {
+
+    public static int playerDeaths_Two;
+
+    /// <summary>
+    /// The second (remote) player died.
+    /// </summary>
+    public static void AddPlayerDeath_Two(RemotePlayer remotePlayer) {
+        playerDeaths_Two++;
+    }
+
+}

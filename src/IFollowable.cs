@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Something units and heroes can follow around.
+/// </summary>
+public interface IFollowable {
+
+    Vector3 GetPosition();
+    bool IsDead();
+
+}

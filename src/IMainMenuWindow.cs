@@ -1,0 +1,10 @@
+/// <summary>
+/// A window of the main menu that MainMenuHandler shows and hides.
+/// </summary>
+public interface IMainMenuWindow {
+
+    void Show();
+
+    void Hide();
+
+}

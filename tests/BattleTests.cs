@@ -1,0 +1,352 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Issues [E] and [F] on the host's "GameScene": the heroes' set-up, orders, fighting, death and
+/// respawn, team queries and prompts; the player's sword on units and heroes, counter, combos and
+/// death, driven by typed keys.
+/// </summary>
+public class BattleTests {
+
+    public BattleTests() {
+        EngineLoop.Reset();
+        PlayerPrefs.DeleteAll();
+        GameState.ResetInit();
+        GameState.Init(GameState.GameMode.Campaign);
+        GameState_Tutorial.active = false;
+        GameState_TutorialVillage.active = false;
+        GameHandler.overmapNode = null;
+        GameHandler.mapArmiesFighting = null;
+    }
+
+    private static void Run(params string[] lines) {
+        foreach (string line in lines) Host.Run(line);
+    }
+
+    /// <summary>Loads the battle and runs its first frame (Start, First_Tick).</summary>
+    private static void StartBattle() {
+        Host.Start("GameScene", 1);
+        Run("wait 1");
+    }
+
+    /// <summary>Takes every unit and hero but the kept ones far off the field, where they stay.</summary>
+    private static void Isolate(params object[] keep) {
+        int i = 0;
+        foreach (Unit unit in Unit.GetFullUnitList().ToArray()) {
+            if (keep.Contains(unit)) continue;
+            unit.SetStopFindTarget(true);
+            unit.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
+        }
+        foreach (Hero hero in Hero.instanceList) {
+            if (keep.Contains(hero)) continue;
+            hero.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
+            hero.Wait(999f);
+        }
+    }
+
+    private static Hero EnemyHero() {
+        return Hero.instanceList.First(hero => hero.IsEnemy());
+    }
+
+    private static Hero FriendlyHero() {
+        return Hero.instanceList.First(hero => !hero.IsEnemy());
+    }
+
+    private static Unit Spawn(Unit.Type type, Vector3 position, bool findTargets) {
+        Unit unit = GameHandler.SpawnUnit(type, position, Unit.BehaviourType.Lane, 1);
+        unit.SetStopFindTarget(!findTargets);
+        return unit;
+    }
+
+    private static string Press(Player.GamepadButton button) {
+        return button == Player.GamepadButton.X ? "press J" : "press K";
+    }
+
+    private static Player.GamepadButton Other(Player.GamepadButton button) {
+        return button == Player.GamepadButton.X ? Player.GamepadButton.Y : Player.GamepadButton.X;
+    }
+
+    /// <summary>The hero's health bar fill, health over max health.</summary>
+    private static float HealthBar(Hero hero) {
+        return hero.transform.Find("HPBar").Find("HPBarIn").localScale.x;
+    }
+
+    private static List<float> PromptAlphas(Hero hero) {
+        List<float> alphas = new List<float>();
+        foreach (Transform prompt in hero.transform.Find("HealthButtons")) {
+            alphas.Add(prompt.GetComponent<SpriteRenderer>().color.a);
+        }
+        return alphas;
+    }
+
+    /// <summary>The text shown at that path on the screen.</summary>
+    private static string Text(string path) {
+        string line = EngineLoop.Screen().Split('\n').First(l => l.StartsWith(path + "  "));
+        int start = line.IndexOf("text=\"") + 6;
+        return line.Substring(start, line.IndexOf('"', start) - start);
+    }
+
+    private static int FramesUntil(System.Func<bool> condition, int maxFrames) {
+        int frames = 0;
+        while (frames < maxFrames && !condition()) {
+            Run("wait 1");
+            frames++;
+        }
+        return frames;
+    }
+
+    private static bool RunUntil(System.Func<bool> condition, int maxFrames) {
+        for (int i = 0; i < maxFrames && !condition(); i++) Run("wait 1");
+        return condition();
+    }
+
+    // ---------------------------------------------------------------- [E] heroes
+
+    [Fact]
+    public void HeroSetUp_TakesItsStatsFromHeroInfo_AndTheFriendlyOneFollowsThePlayersSquad() {
+        StartBattle();
+        Hero hero = Object.Instantiate(GameHandler.pfHero, new Vector3(0, 200), Quaternion.identity).GetComponent<Hero>();
+        Hero_Info heroInfo = new Hero_Info(true, 5);
+        hero.SetHeroInfo(heroInfo);
+
+        Assert.Equal(heroInfo.health / 8f, hero.transform.Find("HPBar").localScale.x, 3);
+        Assert.Equal(heroInfo.GetName(), hero.transform.Find("HeroName").GetComponent<TextMesh>().text);
+        Assert.Equal(heroInfo.heroHealthSize, hero.GetHealthButtonList().Count);
+        Assert.Equal(heroInfo.squadMaxUnitAmount, hero.GetSquadUnitMaxAmount());
+        Assert.Same(hero, GameHandler.GetITargetableWithUniqueId(hero.GetUniqueId()));
+
+        Hero friendlyHero = FriendlyHero();
+        Isolate(friendlyHero, hero);
+        hero.Wait(999f);
+        Squad playerSquad = new Squad(Player.instance);
+        Assert.True(RunUntil(() => Vector3.Distance(friendlyHero.GetPosition(), playerSquad.GetHeroMoveTo(friendlyHero)) < 6f, 300));
+    }
+
+    [Fact]
+    public void HeroOrders_ADefenderWithoutPointsPatrols_ThenTheTickSendsItToThePointItRetook() {
+        Host.Start("GameScene", 1);
+        foreach (CapturePoint capturePoint in CapturePoint.instanceList) capturePoint.isEnemy = false;
+        Run("wait 1");
+        Hero hero = EnemyHero();
+        Isolate(hero);
+        Player.instance.TeleportTo(new Vector3(-3000, 0));
+        CapturePoint retaken = CapturePoint.instanceList.Where(capturePoint => capturePoint.name.StartsWith("CapturePoint_Enemy"))
+            .OrderBy(capturePoint => Vector3.Distance(hero.GetPosition(), capturePoint.GetPosition())).Last();
+        Assert.True(Vector3.Distance(hero.GetPosition(), retaken.GetPosition()) > 60f);
+
+        retaken.isEnemy = true;
+        Run("wait 1");
+        Event_Speaker.Broadcast(Event_Trigger.Time_Tick_10);
+
+        Assert.True(RunUntil(() => Vector3.Distance(hero.GetPosition(), retaken.GetPosition()) < 36f, 300));
+    }
+
+    [Fact]
+    public void HeroFighting_ChasesATarget_SlashesInItsConeAndKillsIt() {
+        StartBattle();
+        Hero hero = EnemyHero();
+        hero.TeleportTo(new Vector3(0, 200));
+        Unit target = Spawn(Unit.Type.FMinion, new Vector3(60, 200), false);
+        Isolate(hero, target);
+        Player.instance.TeleportTo(new Vector3(-3000, 0));
+        Transform attackAngle = hero.transform.Find("AttackAngle");
+
+        Assert.True(RunUntil(() => attackAngle.gameObject.activeSelf, 150));
+        Assert.True(Vector3.Distance(hero.GetPosition(), target.GetPosition()) < 31f);
+        Assert.True(RunUntil(() => target.IsDead(), 300));
+        Assert.True(RunUntil(() => !attackAngle.gameObject.activeSelf, 60));
+    }
+
+    [Fact]
+    public void HeroDeath_CountsAndReports_ThenRespawnsFull_EachTimeLater() {
+        StartBattle();
+        Hero hero = EnemyHero();
+        Vector3 spawn = new Vector3(0, 200);
+        hero.SetSpawnPosition(spawn);
+        Isolate(hero);
+        hero.Wait(999f);
+        List<object> died = new List<object>();
+        Event_Speaker.Add_Listener((trigger, obj) => { if (trigger == Event_Trigger.Hero_Died) died.Add(obj); }, "BattleTests");
+        Unit attacker = Spawn(Unit.Type.FMinion, new Vector3(0, 300), false);
+
+        hero.Damage(attacker, new Damage_Info(1, 30, 1, 1, 1, 1));
+        Assert.Equal(1f - 30f / hero.heroInfo.health, HealthBar(hero), 3);
+        hero.HealthHeal(10, false);
+        Assert.Equal(1f - 20f / hero.heroInfo.health, HealthBar(hero), 3);
+
+        hero.Damage(attacker, new Damage_Info(1, 1000, 1, 1, 1, 1));
+        Run("wait 2");
+        Assert.True(hero.IsDead());
+        Assert.Equal(new object[] { hero }, died);
+        Assert.Equal(1, PlayerPrefs.GetInt("Stats_KnightKilled"));
+        Assert.Equal(Vector3.zero, hero.transform.localScale);
+        Assert.Contains(hero.heroInfo.GetName(), Text("Canvas/Window_HeroInfoList/Text"));
+
+        int firstRespawnFrames = FramesUntil(() => !hero.IsDead(), 1000);
+        Assert.InRange(firstRespawnFrames, 590, 610);
+        Assert.Equal(spawn, hero.GetPosition());
+        Assert.Equal(1f, HealthBar(hero), 3);
+
+        hero.Suicide();
+        Run("wait 2");
+        Assert.InRange(FramesUntil(() => !hero.IsDead(), 1000), firstRespawnFrames + 170, firstRespawnFrames + 190);
+    }
+
+    [Fact]
+    public void HeroTeamQueries_FindTheLivingAndTheDeadOfOneSide() {
+        StartBattle();
+        Hero enemy = EnemyHero();
+        Hero friendly = FriendlyHero();
+        Isolate();
+        enemy.TeleportTo(new Vector3(10, 0));
+        friendly.TeleportTo(new Vector3(-10, 0));
+
+        Assert.Same(enemy, Hero.GetClosestTarget(Vector3.zero, 20f, true));
+        Assert.Null(Hero.GetClosestTarget(Vector3.zero, 5f, true));
+        Assert.Equal(new ITargetable[] { enemy }, Hero.GetHeroesInsideFovArea(Vector3.zero, new Vector3(1, 0), 90f, 20f, true));
+        Assert.Empty(Hero.GetHeroesInsideFovArea(Vector3.zero, new Vector3(-1, 0), 90f, 20f, true));
+        Assert.Same(friendly, Hero.GetInstanceWithUniqueId(friendly.GetUniqueId()));
+
+        enemy.Suicide();
+        Run("wait 1");
+        Assert.Equal(new ITargetable[] { enemy }, Hero.GetHeroesInsideAoeArea(enemy.GetPosition(), 20f, true));
+        Assert.Empty(Hero.GetHeroesInsideAoeArea_Alive(enemy.GetPosition(), 20f, true));
+        Assert.Null(Hero.GetClosestTarget(Vector3.zero, 5000f, true));
+        Assert.True(Hero.AreAllHeroesDead(true));
+        Assert.False(Hero.AreAllHeroesDead(false));
+    }
+
+    [Fact]
+    public void HeroPrompts_ShowTheSequenceOnEnemyHeroes_AndFollowTheInputDevice() {
+        StartBattle();
+        Hero hero = EnemyHero();
+        Isolate(hero);
+        hero.Wait(999f);
+        Transform prompts = hero.transform.Find("HealthButtons");
+        List<Player.GamepadButton> sequence = hero.GetHealthButtonList();
+
+        Assert.Equal(sequence.Count, prompts.childCount);
+        Assert.Equal(0, FriendlyHero().transform.Find("HealthButtons").childCount);
+        Assert.Equal(sequence[0] == Player.GamepadButton.X ? "J" : "K", prompts.GetChild(0).GetComponent<SpriteRenderer>().sprite.name);
+
+        Run("press Joystick1Button1");
+        Assert.Equal(sequence[0] == Player.GamepadButton.X ? "Joystick1Button2" : "Joystick1Button3", prompts.GetChild(0).GetComponent<SpriteRenderer>().sprite.name);
+
+        hero.Damage(sequence[0], Player.instance);
+        Run("wait 1");
+        Assert.Equal(.3f, PromptAlphas(hero)[0], 3);
+        Assert.Equal(1f, PromptAlphas(hero)[1], 3);
+    }
+
+    // ---------------------------------------------------------------- [F] the player
+
+    [Fact]
+    public void PlayerSword_OnAUnit_TakesTheRightButton_RefusesTheWrongOne_AndKillsWithTheLast() {
+        StartBattle();
+        Unit enemy = Spawn(Unit.Type.Minion, Player.instance.GetPosition() + new Vector3(20, 0), false);
+        Isolate(enemy);
+        Run("wait 1");
+        List<Player.GamepadButton> buttons = enemy.GetHealthButtonList();
+        int count = buttons.Count;
+
+        Run(Press(Other(buttons[0])), "wait 1");
+        Assert.Equal(count, buttons.Count);
+        Assert.True(enemy.transform.Find("HealthButtons").GetChild(0).GetComponent<SpriteRenderer>().color.g < 1f);
+
+        for (int i = 1; i <= count; i++) {
+            Run(Press(buttons[0]));
+            Assert.Equal(count - i, buttons.Count);
+        }
+        Assert.True(enemy.IsDead());
+        Run("wait 2");
+        Assert.DoesNotContain(enemy, Unit.enemyList);
+        Assert.Equal("1", Text("Canvas/Window_Info/DeadEnemies"));
+    }
+
+    [Fact]
+    public void PlayerSword_OnAnEnemyHero_IsBlockedInItsCone_FollowsTheSequence_AndACompletedOneRefills() {
+        StartBattle();
+        Hero hero = EnemyHero();
+        hero.TeleportTo(Player.instance.GetPosition() + new Vector3(20, 0));
+        Isolate(hero);
+        hero.Wait(999f);
+        List<Player.GamepadButton> sequence = hero.GetHealthButtonList();
+
+        hero.SetInvulnerableAngle(120, 180);
+        Run(Press(sequence[0]));
+        Assert.All(PromptAlphas(hero), alpha => Assert.Equal(1f, alpha, 3));
+        Assert.Equal(15f, Vector3.Distance(Player.instance.GetPosition(), hero.GetPosition()), 2);
+
+        hero.SetInvulnerableAngle(120, 0);
+        Run(Press(sequence[0]), "wait 1");
+        Assert.Equal(.3f, PromptAlphas(hero)[0], 3);
+        foreach (Player.GamepadButton button in sequence.Skip(1).ToList()) Run(Press(button));
+        Run("wait 1");
+
+        Assert.Equal(1f - (float)hero.heroInfo.healthAmountPerCombo / hero.heroInfo.health, HealthBar(hero), 3);
+        Assert.NotSame(sequence, hero.GetHealthButtonList());
+        Assert.All(PromptAlphas(hero), alpha => Assert.Equal(1f, alpha, 3));
+    }
+
+    [Fact]
+    public void Counter_StunsTheAttackerAboutToStrike_RatherThanACloserIdleEnemy() {
+        StartBattle();
+        Vector3 position = Player.instance.GetPosition();
+        Unit idle = Spawn(Unit.Type.Minion, position + new Vector3(8, 0), false);
+        Unit attacker = Spawn(Unit.Type.Minion, position + new Vector3(0, 14), true);
+        Isolate(idle, attacker);
+
+        Assert.True(RunUntil(() => GameHandler.counterList.Contains(attacker), 150));
+        Run("press L");
+
+        Assert.True(attacker.IsStunned());
+        Assert.False(idle.IsStunned());
+        Assert.DoesNotContain(attacker, GameHandler.counterList);
+    }
+
+    [Fact]
+    public void Combo_Whirlwind_PaysABar_AndHitsTheUnitsAndHeroesAround() {
+        GameState.comboInfo.whirlwind = 1;
+        GameState.playerInfo.upgradeLevelSpecialsBarsMax = 1;
+        GameState.playerInfo.upgradeLevelStartingCombo = 2;
+        StartBattle();
+        Vector3 position = Player.instance.GetPosition();
+        Unit minion = Spawn(Unit.Type.Minion, position + new Vector3(15, 0), false);
+        Unit archer = Spawn(Unit.Type.Arrow, position + new Vector3(-10, 15), false);
+        Unit farMinion = Spawn(Unit.Type.Minion, position + new Vector3(0, -60), false);
+        Hero hero = EnemyHero();
+        hero.TeleportTo(position + new Vector3(0, -20));
+        Isolate(minion, archer, farMinion, hero);
+        hero.Wait(999f);
+        Run("wait 1");
+        Assert.Equal(2, Player.instance.GetSpecialsBars());
+
+        Run("press U", "press J", "press J", "press J", "press J", "wait 2");
+
+        Assert.Equal(1, Player.instance.GetSpecialsBars());
+        Assert.True(minion.IsDead());
+        Assert.True(archer.IsDead());
+        Assert.False(farMinion.IsDead());
+        Assert.Equal(1f - (float)hero.heroInfo.healthAmountPerCombo / hero.heroInfo.health, HealthBar(hero), 3);
+        Assert.Equal(3, PlayerPrefs.GetInt("Stats_ComboKills"));
+    }
+
+    [Fact]
+    public void Player_TakesDamageFromEnemyUnits_AndDies() {
+        StartBattle();
+        Isolate();
+        Vector3 position = Player.instance.GetPosition();
+        for (int i = 0; i < 4; i++) {
+            Spawn(Unit.Type.Minion, position + MyUtils.GetVectorFromAngle(i * 90) * 25f, true);
+        }
+        int health = Player.instance.GetHealth();
+
+        Assert.True(RunUntil(() => Player.instance.GetHealth() < health, 120));
+        Assert.True(RunUntil(() => Player.instance.IsDead(), 4000));
+        Assert.False(Player.instance.CanBeTargeted());
+        Assert.Equal(0, Player.instance.GetHealth());
+    }
+
+}

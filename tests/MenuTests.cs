@@ -1,0 +1,256 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Issue [C]: the main menu, the credits, the two character creators and the multiplayer character
+/// menu, driven by typed keys in the host's "MainMenu" and "MultiplayerMenu" scenes.
+/// </summary>
+public class MenuTests {
+
+    public MenuTests() {
+        System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "menu-tests"));
+        File.Delete(Path.Combine(Application.persistentDataPath, "save.txt"));
+        PlayerPrefs.DeleteAll();
+        Multiplayer.multiplayerSkeleton = null;
+        Overmap.heroList = new System.Collections.Generic.List<Overmap_Hero>();
+        GameState.ResetInit();
+    }
+
+    private static void Run(params string[] lines) {
+        foreach (string line in lines) Host.Run(line);
+    }
+
+    private static void Start(string scene) {
+        Host.Start(scene, 1);
+        Run("wait 2");
+    }
+
+    /// <summary>The text shown at that path, or null when it is not on screen.</summary>
+    private static string Text(string path) {
+        string line = EngineLoop.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + "  "));
+        if (line == null) return null;
+        int start = line.IndexOf("text=\"") + 6;
+        return line.Substring(start, line.IndexOf('"', start) - start);
+    }
+
+    /// <summary>Clears the text entry and types the text, then confirms it.</summary>
+    private static void Type(string text) {
+        for (int i = 0; i < 30; i++) Run("press Backspace");
+        foreach (char c in text) {
+            if (char.IsUpper(c)) Run("hold LeftShift");
+            Run("press " + (c == ' ' ? "Space" : c.ToString()));
+            if (char.IsUpper(c)) Run("release LeftShift");
+        }
+        Run("press Return");
+    }
+
+    private static Vector3 AnimDir(Skeleton_Camera skeletonCamera) {
+        return (Vector3)typeof(UnitAnimation_Base).GetField("animDir", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(skeletonCamera.unitAnimation);
+    }
+
+    private static string PartIndex(GameSettings.SpriteType spriteType, int index) {
+        return (GameSettings.GetCurrentIndexInPossibleIndexes(spriteType, index) + 1) + "/" + GameSettings.GetPossibleIndexes(spriteType).Count;
+    }
+
+    private static string KnightIndex(GameState.SkeletonFullKnight knight) {
+        return (GameSettings.GetCurrentIndexInPossibleIndexes(GameSettings.SpriteType.FullKnight, knight.fullKnightSpriteName) + 1) + "/" + GameSettings.GetPossibleIndexes(GameSettings.SpriteType.FullKnight).Count;
+    }
+
+    [Fact]
+    public void MainMenu_EachEntryOpensWhatItNames() {
+        Start("MainMenu");
+        Run("press Return", "wait 1");
+        Assert.True(Window_CharacterCreator.IsVisible_Static());
+        Assert.True(GameState.IsGameMode_Campaign());
+        Assert.Null(Text("Canvas/Window_MainMenu/NewGame/Text"));
+
+        Start("MainMenu");
+        Run("press DownArrow", "press Return", "wait 1");
+        Assert.True(Window_CharacterCreator.IsVisible_Static());
+        Assert.True(GameState.IsGameMode_NewGamePlus());
+
+        // Continue without a save stays on the main window.
+        Start("MainMenu");
+        Run("press DownArrow", "press DownArrow", "press Return", "wait 1");
+        Assert.False(Window_EditCharacterCreator.IsVisible_Static());
+        Assert.Equal("Continue", Text("Canvas/Window_MainMenu/Continue/Text"));
+
+        Start("MainMenu");
+        Run("press UpArrow", "press Return", "wait 1");
+        Assert.Equal("Developer", Text("Canvas/Window_Credits/Label_Developer"));
+        Assert.Null(Text("Canvas/Window_MainMenu/Credits/Text"));
+
+        Start("MainMenu");
+        Run("press UpArrow", "press UpArrow", "press Return", "wait 10");
+        Assert.Equal("MultiplayerMenu", Loader.GetActiveScene());
+    }
+
+    [Fact]
+    public void Credits_WrapBothWays_OpenTheAddress_FollowTheLanguage_AndGoBack() {
+        Start("MainMenu");
+        Run("press UpArrow", "press Return", "wait 1");
+        StringWriter output = new StringWriter();
+        TextWriter console = System.Console.Out;
+        System.Console.SetOut(output);
+        try {
+            Run("press UpArrow", "press Return", "press DownArrow", "press Return");
+        } finally {
+            System.Console.SetOut(console);
+        }
+        Assert.Equal("[overlay] http://artist.example/\n[overlay] https://twitter.com/ExampleStudio\n", output.ToString().Replace("\r", ""));
+
+        Text label = Window_CharacterCreator.instance.transform.parent.Find("Window_Credits/Label_ThankYou").GetComponent<Text>();
+        label.text = "";
+        Localization.onChangeLanguage();
+        Assert.Equal(Localization.GetString(Localization.Key.ThankYouForSupport), label.text);
+
+        Run("press Escape", "wait 1");
+        Assert.Null(Text("Canvas/Window_Credits/Label_Developer"));
+        Assert.Equal("New Campaign", Text("Canvas/Window_MainMenu/NewGame/Text"));
+    }
+
+    [Fact]
+    public void CharacterCreator_EditsNameTypeAndParts_RotatesTheViewAndBeginsTheTutorial() {
+        Start("MainMenu");
+        Run("press Return", "wait 1");
+        string creator = "Canvas/Window_CharacterCreator/";
+
+        Run("press Return");
+        Type("Ann Lee ");
+        Assert.Equal("Ann Lee", GameState.playerInfo.playerName);
+        Assert.Equal("Ann Lee", Text(creator + "Name/Text"));
+        Run("press RightArrow", "press Return");
+        Assert.NotEqual("Ann Lee", GameState.playerInfo.playerName);
+        Assert.Equal(GameState.playerInfo.playerName, Text(creator + "Name/Text"));
+
+        // Skeleton type: Full Knight, then back to body parts; the choice window closes each time.
+        Run("press RightArrow", "press Return", "press DownArrow", "press Return");
+        Assert.IsType<GameState.SkeletonFullKnight>(GameState.playerInfo.skeleton);
+        Assert.Equal("Body", Text(creator + "Helmet/Text"));
+        Assert.Equal("-", Text(creator + "Body/Index"));
+        Assert.Null(Text("Canvas/Window_MultipleChoice/Title"));
+        Run("press Return", "press Return");
+        GameState.Skeleton skeleton = Assert.IsType<GameState.Skeleton>(GameState.playerInfo.skeleton);
+
+        Run("press DownArrow");
+        int helmet = skeleton.helmetIndex;
+        Run("press Return");
+        Assert.NotEqual(helmet, skeleton.helmetIndex);
+        Assert.Equal(PartIndex(GameSettings.SpriteType.Helmet_Down, skeleton.helmetIndex), Text(creator + "Helmet/Index"));
+        Run("press Backspace");
+        Assert.Equal(helmet, skeleton.helmetIndex);
+        int body = skeleton.bodyIndex, weapon = skeleton.weaponIndex, skin = skeleton.skinColorIndex;
+        bool gloves = skeleton.usingGloves;
+        Run("press DownArrow", "press Return", "press DownArrow", "press Return", "press DownArrow", "press Return", "press DownArrow", "press Return");
+        Assert.NotEqual(body, skeleton.bodyIndex);
+        Assert.NotEqual(weapon, skeleton.weaponIndex);
+        Assert.Equal(PartIndex(GameSettings.SpriteType.Weapon, skeleton.weaponIndex), Text(creator + "Weapon/Index"));
+        Assert.Equal((skeleton.skinColorIndex + 1) + "/9", Text(creator + "SkinColor/Index"));
+        Assert.NotEqual(skin, skeleton.skinColorIndex);
+        Assert.NotEqual(gloves, skeleton.usingGloves);
+        string look = skeleton.Save();
+        Run("press DownArrow", "press Return");
+        Assert.NotEqual(look, skeleton.Save());
+
+        Skeleton_Camera skeletonCamera = (Skeleton_Camera)typeof(Window_CharacterCreator).GetField("skeletonCamera", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window_CharacterCreator.instance);
+        Assert.Same(skeleton.GetSkeletonSpriteSheet(), skeletonCamera.skeleton.Find("Body").GetComponent<MeshRenderer>().material.mainTexture);
+        Run("press R");
+        Assert.Equal(new Vector3(1, 0), AnimDir(skeletonCamera));
+
+        Run("press DownArrow", "press Return", "wait 10");
+        Assert.Equal("GameScene", Loader.GetActiveScene());
+        Assert.Equal(OvermapNode.Type.Tutorial, GameHandler.overmapNode.type);
+        Assert.Same(GameHandler.overmapNode, Overmap.temporaryNode);
+        Assert.Same(GameHandler.overmapNode.overmapNodeArmyHolder.GetArmy(), GameHandler.mapArmiesFighting.enemyArmy.armyList[0]);
+    }
+
+    [Fact]
+    public void CharacterCreator_NewGamePlusBeginsOnTheOvermap_AndBackReturnsToTheMainMenu() {
+        Start("MainMenu");
+        Run("press DownArrow", "press Return", "wait 1");
+        for (int i = 0; i < 7; i++) Run("press DownArrow");
+        Run("press Return", "wait 10");
+        Assert.Equal("Overmap", Loader.GetActiveScene());
+
+        Start("MainMenu");
+        Run("press Return", "wait 1");
+        for (int i = 0; i < 7; i++) Run("press DownArrow");
+        Run("press LeftArrow", "press Return", "wait 10");
+        Assert.Equal("MainMenu", Loader.GetActiveScene());
+        Assert.Equal("New Campaign", Text("Canvas/Window_MainMenu/NewGame/Text"));
+    }
+
+    [Fact]
+    public void Continue_EditsTheSavedPlayer_AndOkKeepsTheSkeletonAndLoadsTheOvermap() {
+        GameState.Init(GameState.GameMode.Campaign);
+        Overmap.SpawnInitialHeroes(Overmap.Map.Large);
+        GameState.playerInfo.playerName = "Saved Knight";
+        SaveLoad.AutoSave();
+
+        Start("MainMenu");
+        Run("press DownArrow", "press DownArrow", "press Return", "wait 1");
+        Assert.True(Window_EditCharacterCreator.IsVisible_Static());
+        Assert.Equal("Saved Knight", Text("Canvas/Window_EditCharacterCreator/Name/Text"));
+
+        Run("press Return", "press DownArrow", "press Return");
+        GameState.SkeletonFullKnight knight = Assert.IsType<GameState.SkeletonFullKnight>(((ISkeleton)typeof(Window_EditCharacterCreator).GetField("skeleton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window_EditCharacterCreator.instance)));
+        Assert.IsType<GameState.Skeleton>(GameState.playerInfo.skeleton);
+        string firstKnight = knight.fullKnightSpriteName;
+        Run("press DownArrow", "press Return");
+        Assert.NotEqual(firstKnight, knight.fullKnightSpriteName);
+        Assert.Equal(KnightIndex(knight), Text("Canvas/Window_EditCharacterCreator/Helmet/Index"));
+
+        Run("press UpArrow", "press UpArrow", "press Return");
+        Assert.Same(knight, GameState.playerInfo.skeleton);
+        Run("wait 10");
+        Assert.Equal("Overmap", Loader.GetActiveScene());
+    }
+
+    [Fact]
+    public void MultiplayerCharacter_EditsAreSaved_AndComeBackAtTheNextStart() {
+        Start("MultiplayerMenu");
+        Run("press Return", "wait 1");
+        string menu = "Canvas/Menu_Character/";
+
+        Run("press Return");
+        Type("Ann");
+        Assert.Equal("Ann", Text(menu + "BtnPlayerName/Text"));
+
+        Run("press DownArrow", "press Return");
+        GameState.Skeleton skeleton = Assert.IsType<GameState.Skeleton>(Multiplayer.multiplayerSkeleton);
+        Assert.Equal(PartIndex(GameSettings.SpriteType.Helmet_Down, skeleton.helmetIndex), Text(menu + "BtnHelmet/Index"));
+        Run("press DownArrow", "press DownArrow", "press DownArrow", "press Return");
+        Assert.Equal((skeleton.skinColorIndex + 1) + "/9", Text(menu + "BtnSkinColor/Index"));
+        string look = skeleton.Save();
+        Run("press DownArrow", "press DownArrow", "press Return");
+        Assert.NotEqual(look, skeleton.Save());
+        look = skeleton.Save();
+        Assert.Equal(look, PlayerPrefs.GetString("MultiplayerSkeleton"));
+        Assert.Same(skeleton.GetSkeletonSpriteSheet(), MultiplayerScene.skeletonCamera.skeleton.Find("Body").GetComponent<MeshRenderer>().material.mainTexture);
+        Run("press R", "press R");
+        Assert.Equal(new Vector3(0, 1), AnimDir(MultiplayerScene.skeletonCamera));
+
+        // Back to the main panel.
+        Run("press DownArrow", "press Return", "wait 1");
+        Assert.Null(Text(menu + "BtnPlayerName/Text"));
+        Assert.Equal("Character", Text("Canvas/Main/BtnCharacter/Text"));
+
+        Multiplayer.multiplayerSkeleton = null;
+        Start("MultiplayerMenu");
+        Run("press Return", "wait 1");
+        Assert.Equal("Ann", Text(menu + "BtnPlayerName/Text"));
+        Assert.Equal(look, Multiplayer.multiplayerSkeleton.Save());
+
+        // Full Knight: the helmet row steps knights, the other rows show "-"; that too is saved.
+        Run("press RightArrow", "press Return", "press DownArrow", "press Return");
+        Assert.Equal("-", Text(menu + "BtnBody/Index"));
+        Assert.Equal(KnightIndex((GameState.SkeletonFullKnight)Multiplayer.multiplayerSkeleton), Text(menu + "BtnHelmet/Index"));
+        Assert.Equal(Multiplayer.multiplayerSkeleton.Save(), PlayerPrefs.GetString("MultiplayerSkeleton"));
+        Assert.IsType<GameState.SkeletonFullKnight>(Options.GetMultiplayerSkeleton());
+    }
+
+}
