@@ -72,6 +72,8 @@ public static class Host {
             case "packet": Steamworks.SteamNetworking.ReceiveFromPeer(Convert.FromHexString(arg.Replace(" ", ""))); break;
             case "call":
                 object result = Call(arg);
+                if (result is System.Collections.IEnumerable items && !(result is string)) result = string.Join(", ", items.Cast<object>());
+                if (result is System.Collections.ICollection list) result = "[" + string.Join(", ", list.Cast<object>()) + "]";
                 if (result != null) Console.WriteLine("=> " + result);
                 break;
             default: Console.WriteLine("unknown command: " + parts[0]); break;
@@ -82,15 +84,20 @@ public static class Host {
         return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
     }
 
-    /// <summary>Calls a public static method of the game, "Type.Method args", and gives what it returns.</summary>
+    /// <summary>
+    /// Calls a public static method of the game, "Type.Method args", or a method of an object that a
+    /// public static field holds, "Type.field.Method args", and gives what it returns; a field
+    /// named last gives its value.
+    /// </summary>
     public static object Call(string text) {
         List<string> words = SplitArgs(text);
         string target = words[0];
         int dot = target.LastIndexOf('.');
-        Type type = FindType(target.Substring(0, dot));
+        Type type = Resolve(target.Substring(0, dot), out object instance);
         string methodName = target.Substring(dot + 1);
         List<string> args = words.Skip(1).ToList();
-        foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Static).Where(m => m.Name == methodName)) {
+        BindingFlags flags = BindingFlags.Public | (instance == null ? BindingFlags.Static : BindingFlags.Instance);
+        foreach (MethodInfo method in type.GetMethods(flags).Where(m => m.Name == methodName)) {
             ParameterInfo[] parameters = method.GetParameters();
             if (args.Count > parameters.Length || args.Count < parameters.Count(p => !p.IsOptional)) continue;
             object[] values = new object[parameters.Length];
@@ -99,16 +106,25 @@ public static class Host {
                 if (i >= args.Count) values[i] = parameters[i].DefaultValue;
                 else ok = TryConvert(args[i], parameters[i].ParameterType, out values[i]);
             }
-            if (ok) return method.Invoke(null, values);
+            if (ok) return method.Invoke(instance, values);
         }
-        throw new ArgumentException("no public static " + target + " takes (" + string.Join(", ", args) + ")");
+        FieldInfo field = type.GetField(methodName);
+        if (field != null && args.Count == 0) return field.GetValue(field.IsStatic ? null : instance);
+        throw new ArgumentException("no public " + target + " takes (" + string.Join(", ", args) + ")");
     }
 
-    private static Type FindType(string name) {
+    /// <summary>A type of the game by name, or the object at a path of public fields from one (its type).</summary>
+    private static Type Resolve(string path, out object instance) {
         Assembly game = typeof(Loader).Assembly;
-        Type type = game.GetType(name) ?? game.GetType(name.Replace('.', '+')) ?? game.GetTypes().FirstOrDefault(t => t.FullName.Replace('+', '.') == name);
-        if (type == null) throw new ArgumentException("no type " + name);
-        return type;
+        instance = null;
+        Type type = game.GetType(path) ?? game.GetType(path.Replace('.', '+')) ?? game.GetTypes().FirstOrDefault(t => t.FullName.Replace('+', '.') == path);
+        if (type != null) return type;
+        int dot = path.LastIndexOf('.');
+        FieldInfo field = dot < 0 ? null : Resolve(path.Substring(0, dot), out instance).GetField(path.Substring(dot + 1));
+        if (field == null) throw new ArgumentException("no type or field " + path);
+        instance = field.GetValue(field.IsStatic ? null : instance);
+        if (instance == null) throw new ArgumentException(path + " is null");
+        return instance.GetType();
     }
 
     private static List<string> SplitArgs(string text) {
@@ -141,10 +157,9 @@ public static class Host {
             return true;
         }
         if (type == typeof(bool) && bool.TryParse(text, out bool b)) { value = b; return true; }
-        if (type == typeof(int) && int.TryParse(text, NumberStyles.Integer, inv, out int n)) { value = n; return true; }
-        if (type == typeof(long) && long.TryParse(text, NumberStyles.Integer, inv, out long l)) { value = l; return true; }
-        if (type == typeof(float) && float.TryParse(text, NumberStyles.Float, inv, out float f)) { value = f; return true; }
-        if (type == typeof(double) && double.TryParse(text, NumberStyles.Float, inv, out double d)) { value = d; return true; }
+        if (type.IsPrimitive && type != typeof(bool) && type != typeof(char)) {
+            try { value = Convert.ChangeType(text, type, inv); return true; } catch (FormatException) { return false; } catch (OverflowException) { return false; }
+        }
         if (type == typeof(Vector2) || type == typeof(Vector3)) {
             string[] xy = text.Split(',');
             if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, inv, out float x) || !float.TryParse(xy[1], NumberStyles.Float, inv, out float y)) return false;

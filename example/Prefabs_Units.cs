@@ -7,38 +7,23 @@ using UnityEngine;
 public static class Prefabs_Units {
 
     public static Transform Enemy_Minion() {
-        GameObject unit = UnitBase("Enemy_Minion", true);
-        unit.AddComponent<UnitAnimation_Minion>();
-        unit.AddComponent<Enemy_Minion>().type = Unit.Type.Minion;
-        return unit.transform;
+        return UnitPrefab<UnitAnimation_Minion, Enemy_Minion>("Enemy_Minion", Unit.Type.Minion);
     }
 
     public static Transform Enemy_Arrow() {
-        GameObject unit = UnitBase("Enemy_Arrow", true);
-        unit.AddComponent<UnitAnimation_Arrow>();
-        unit.AddComponent<Enemy_Arrow>().type = Unit.Type.Arrow;
-        return unit.transform;
+        return UnitPrefab<UnitAnimation_Arrow, Enemy_Arrow>("Enemy_Arrow", Unit.Type.Arrow);
     }
 
     public static Transform Friendly_Minion() {
-        GameObject unit = UnitBase("Friendly_Minion", false);
-        unit.AddComponent<UnitAnimation_FMinion>();
-        unit.AddComponent<Friendly_Minion>().type = Unit.Type.FMinion;
-        return unit.transform;
+        return UnitPrefab<UnitAnimation_FMinion, Friendly_Minion>("Friendly_Minion", Unit.Type.FMinion);
     }
 
     public static Transform Friendly_Arrow() {
-        GameObject unit = UnitBase("Friendly_Arrow", false);
-        unit.AddComponent<UnitAnimation_FArrow>();
-        unit.AddComponent<Friendly_Arrow>().type = Unit.Type.FArrow;
-        return unit.transform;
+        return UnitPrefab<UnitAnimation_FArrow, Friendly_Arrow>("Friendly_Arrow", Unit.Type.FArrow);
     }
 
     public static Transform Friendly_Shielder() {
-        GameObject unit = UnitBase("Friendly_Shielder", false);
-        unit.AddComponent<UnitAnimation_FShielder>();
-        unit.AddComponent<Friendly_Shielder>().type = Unit.Type.FShielder;
-        return unit.transform;
+        return UnitPrefab<UnitAnimation_FShielder, Friendly_Shielder>("Friendly_Shielder", Unit.Type.FShielder);
     }
 
     public static Transform Enemy_DeadBody() {
@@ -64,21 +49,23 @@ public static class Prefabs_Units {
     }
 
     /// <summary>
-    /// What every unit has: the walker, the "Body" skeleton and the markers Unit looks up; enemies
-    /// also show when they attack and use a skill.
+    /// What every unit has: the walker, the "Body" skeleton, the markers Unit looks up, its kind's
+    /// animation and class; enemies also show when they attack and use a skill.
     /// </summary>
-    private static GameObject UnitBase(string name, bool enemy) {
+    private static Transform UnitPrefab<TAnimation, TUnit>(string name, Unit.Type type) where TAnimation : UnitAnimation_Base where TUnit : Unit {
         GameObject unit = Build.Prefab(name);
         unit.AddComponent<UnitWalker>();
         Body(unit.transform);
         Build.Obj("VisualUnit_Stopped", unit.transform);
         Marker("Stunned", unit.transform);
         Marker("SquadIcon", unit.transform).SetActive(false);
-        if (enemy) {
+        if (Unit.IsEnemy(type)) {
             Marker("Attacking", unit.transform);
             Marker("SpecialAttack", unit.transform).SetActive(false);
         }
-        return unit;
+        unit.AddComponent<TAnimation>();
+        unit.AddComponent<TUnit>().type = type;
+        return unit.transform;
     }
 
     private static void Body(Transform parent) {

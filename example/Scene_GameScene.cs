@@ -1,10 +1,12 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// "GameScene": the battle. The GameHandler (first, it sets up the battle's lists) with its prefabs,
 /// the SpriteHolder and the dead bodies' mesh, a headquarters and capture points for each side, the
-/// Player, one friendly and one enemy Hero, a few units of each kind, the canvas with the battle's
-/// windows, and the Loader_Callback. Started on its own it fights for an enemy village.
+/// castle's layout when the battle is a siege, the Player, the canvas with the battle's windows and
+/// the Loader_Callback. Started on its own (no armies set) it fights for an enemy village, with one
+/// friendly and one enemy Hero and a few units of each kind.
 /// </summary>
 public static class Scene_GameScene {
 
@@ -46,17 +48,20 @@ public static class Scene_GameScene {
         CapturePoint("CapturePoint_Enemy_1", map.transform, new Vector3(60, 50), true);
         CapturePoint("CapturePoint_Enemy_2", map.transform, new Vector3(60, -50), true);
         map.SetActive(true);
+        CastleSiege(GameHandler.overmapNode);
 
         Object.Instantiate(Prefabs_Battle.Player(), PlayerPosition, Quaternion.identity);
-        Hero(FriendlyHeroPosition, new Hero_Info(false, 3));
-        Hero(EnemyHeroPosition, new Hero_Info(true, 3));
-
-        GameHandler.SpawnUnit(Unit.Type.FMinion, new Vector3(-120, -20), Unit.BehaviourType.Lane, 1);
-        GameHandler.SpawnUnit(Unit.Type.FArrow, new Vector3(-130, -30), Unit.BehaviourType.Lane, 1);
-        GameHandler.SpawnUnit(Unit.Type.FShielder, new Vector3(-120, -40), Unit.BehaviourType.Lane, 1);
-        GameHandler.SpawnUnit(Unit.Type.Minion, new Vector3(80, 10), Unit.BehaviourType.Lane, 1);
-        GameHandler.SpawnUnit(Unit.Type.Minion, new Vector3(80, -10), Unit.BehaviourType.Lane, 1);
-        GameHandler.SpawnUnit(Unit.Type.Arrow, new Vector3(100, 0), Unit.BehaviourType.Lane, 1);
+        if (GameHandler.mapArmiesFighting == null) {
+            Hero(FriendlyHeroPosition, new Hero_Info(false, 3));
+            Hero(EnemyHeroPosition, new Hero_Info(true, 3));
+            // The two lines stand within each other's sight (130), so they close in and fight.
+            GameHandler.SpawnUnit(Unit.Type.FMinion, new Vector3(-40, -20), Unit.BehaviourType.Lane, 1);
+            GameHandler.SpawnUnit(Unit.Type.FArrow, new Vector3(-50, -30), Unit.BehaviourType.Lane, 1);
+            GameHandler.SpawnUnit(Unit.Type.FShielder, new Vector3(-40, -40), Unit.BehaviourType.Lane, 1);
+            GameHandler.SpawnUnit(Unit.Type.Minion, new Vector3(40, 10), Unit.BehaviourType.Lane, 1);
+            GameHandler.SpawnUnit(Unit.Type.Minion, new Vector3(40, -10), Unit.BehaviourType.Lane, 1);
+            GameHandler.SpawnUnit(Unit.Type.Arrow, new Vector3(60, 0), Unit.BehaviourType.Lane, 1);
+        }
 
         GameObject canvas = global::Build.UI("Canvas", null, false);
         GameObject windowInfo = global::Build.UI("Window_Info", canvas.transform);
@@ -70,6 +75,28 @@ public static class Scene_GameScene {
         canvas.SetActive(true);
 
         global::Build.Obj("Loader_Callback").AddComponent<Loader_Callback>();
+    }
+
+    /// <summary>
+    /// A castle battle is a siege of the defender's headquarters: from there toward the attackers
+    /// lie the throne room, the courtyard and the field outside, each with a side passage below.
+    /// </summary>
+    private static void CastleSiege(OvermapNode node) {
+        GameState_CastleSiege.active = node.type == OvermapNode.Type.Castle;
+        if (!GameState_CastleSiege.active) return;
+        GameState_CastleSiege.state = GameState_CastleSiege.State.Outside;
+        Vector3 castle = new Vector3(node.IsEnemy() ? 150 : -150, 0);
+        Vector3 toAttackers = new Vector3(node.IsEnemy() ? -1 : 1, 0);
+        GameState_CastleSiege.attackerMoveToList = new List<Vector3> { castle + toAttackers * 140 + new Vector3(0, 30), castle + toAttackers * 140 + new Vector3(0, -30) };
+        GameState_CastleSiege.defenderMoveToLists.Clear();
+        GameState_CastleSiege.sidePassagePositions.Clear();
+        float[] distances = { 100, 40, 0 };
+        GameState_CastleSiege.Location[] locations = { GameState_CastleSiege.Location.Outside, GameState_CastleSiege.Location.Courtyard, GameState_CastleSiege.Location.ThroneRoom };
+        for (int i = 0; i < locations.Length; i++) {
+            Vector3 center = castle + toAttackers * distances[i];
+            GameState_CastleSiege.defenderMoveToLists[locations[i]] = new List<Vector3> { center + new Vector3(0, 20), center + new Vector3(0, -20) };
+            GameState_CastleSiege.sidePassagePositions[locations[i]] = center + new Vector3(0, -60);
+        }
     }
 
     private static void Headquarters(string name, Transform parent, Vector3 position, bool isEnemy) {

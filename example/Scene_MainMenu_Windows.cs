@@ -14,6 +14,15 @@ public static class Scene_MainMenu_Windows {
         // The creators rebuild sprite sheets, whose overmap form reads its body mask.
         global::Build.Obj("SpriteHolder", canvas).AddComponent<SpriteHolder>();
 
+        // Hidden until the main window opens it; its Awake runs then. It comes before the main
+        // window, so the key that opens it again is not read by it in the same frame.
+        GameObject credits = global::Build.UI("Window_Credits", canvas, false);
+        global::Build.Text("Label_Developer", credits.transform);
+        global::Build.Text("Label_CheckOut", credits.transform);
+        global::Build.Text("Label_ThankYou", credits.transform);
+        foreach (string link in new string[] { "Twitter", "Facebook", "Forum", "Website", "Art" }) Row(link, credits.transform, link);
+        Window_Credits windowCredits = credits.AddComponent<Window_Credits>();
+
         GameObject main = global::Build.UI("Window_MainMenu", canvas);
         Row("NewGame", main.transform, "New Campaign");
         Row("NewGamePlus", main.transform, "New Game+");
@@ -21,18 +30,6 @@ public static class Scene_MainMenu_Windows {
         Row("Multiplayer", main.transform, "Multiplayer");
         Row("Credits", main.transform, "Credits");
         Window_MainMenu windowMain = main.AddComponent<Window_MainMenu>();
-
-        // Hidden until the main window opens it; its Awake runs then.
-        GameObject credits = global::Build.UI("Window_Credits", canvas, false);
-        global::Build.Text("Label_Developer", credits.transform);
-        global::Build.Text("Label_CheckOut", credits.transform);
-        global::Build.Text("Label_ThankYou", credits.transform);
-        Row("Twitter", credits.transform, "Twitter");
-        Row("Facebook", credits.transform, "Facebook");
-        Row("Forum", credits.transform, "Forum");
-        Row("Website", credits.transform, "Website");
-        Row("Art", credits.transform, "Art");
-        Window_Credits windowCredits = credits.AddComponent<Window_Credits>();
 
         MainMenuHandler handler = global::Build.Obj("MainMenuHandler", canvas).AddComponent<MainMenuHandler>();
         handler.window_MainMenu = windowMain;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// "Overmap": the OvermapHandler with the overmap's controls and camera, then the canvas with the
+/// "Overmap": the OvermapHandler with the overmap's controls, camera, map and cursor, then the canvas with the
 /// campaign timer and the windows the story and the controls open, and the Loader_Callback.
 /// </summary>
 public static class Scene_Overmap {
@@ -10,6 +10,8 @@ public static class Scene_Overmap {
         // Built first so that the controls read a key before a closing message hands them back.
         GameObject handler = global::Build.Obj("OvermapHandler", null, false);
         global::Build.Obj("Camera", handler.transform).AddComponent<Camera>();
+        global::Build.Obj("Map", handler.transform);
+        global::Build.Obj("Cursor", handler.transform).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Overmap/Cursor");
         handler.AddComponent<OvermapControls>();
         handler.AddComponent<OvermapHandler>();
 

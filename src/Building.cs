@@ -104,14 +104,6 @@ public class Building : MonoBehaviour, ITargetable {
     public void ShowHighlightHealthButtons() { }
     public void HideHighlightHealthButtons() { }
 
-    public List<Player.GamepadButton> GetHealthButtonList() {
-        return null;
-    }
-
-    public void TeleportTo(Vector3 pos) {
-        transform.position = pos;
-    }
-
     public Vector3 GetPosition() {
         return transform.position;
     }
@@ -132,14 +124,6 @@ public class Building : MonoBehaviour, ITargetable {
         return isEnemy;
     }
 
-    public bool IsPlayer() {
-        return false;
-    }
-
-    public bool IsNeutral() {
-        return false;
-    }
-
     public bool IsDead() {
         return dead;
     }
@@ -158,14 +142,6 @@ public class Building : MonoBehaviour, ITargetable {
 
     public void RemAttacker() {
         attackerCount--;
-    }
-
-    public float GetMoveSpeed() {
-        return 0f;
-    }
-
-    public Vector3 GetMoveVector() {
-        return Vector3.zero;
     }
 
 }

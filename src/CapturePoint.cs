@@ -8,14 +8,14 @@ using UnityEngine;
 /// </summary>
 public class CapturePoint : MonoBehaviour {
 
-    public const float CAPTURE_RADIUS = 30f;
-    public const float CAPTURE_TIME = 5f;
+    private const float CAPTURE_RADIUS = 30f;
+    private const float CAPTURE_TIME = 5f;
 
     public static List<CapturePoint> instanceList;
 
     public bool isEnemy;
     public List<Vector3> roamPositions;
-    public float captureProgress;
+    private float captureProgress;
     private int attackerCount;
 
     public static void Init_Static() {

@@ -10,7 +10,7 @@ public class CursorMenu {
     private class CursorAction {
         public int up, down, left, right;
         public CursorAction actionUp, actionDown, actionLeft, actionRight;
-        public MyUtils.DelVoid onDeselect, onSelect, onConfirm, onLeft, onRight;
+        public MyUtils.DelVoid onDeselect, onSelect, onConfirm, onRight;
     }
 
     /// <summary>While false, Update ignores input (a modal window has the keys).</summary>
@@ -21,8 +21,9 @@ public class CursorMenu {
     private CursorAction selectedAction;
     private int selectFrame = -1;
 
+    /// <summary>Every caller passes null for onLeft.</summary>
     public void AddCursorAction(int id, int up, int down, int left, int right, MyUtils.DelVoid onDeselect, MyUtils.DelVoid onSelect, MyUtils.DelVoid onConfirm, MyUtils.DelVoid onLeft = null, MyUtils.DelVoid onRight = null) {
-        CursorAction action = new CursorAction { up = up, down = down, left = left, right = right, onDeselect = onDeselect, onSelect = onSelect, onConfirm = onConfirm, onLeft = onLeft, onRight = onRight };
+        CursorAction action = new CursorAction { up = up, down = down, left = left, right = right, onDeselect = onDeselect, onSelect = onSelect, onConfirm = onConfirm, onRight = onRight };
         actionDic[id] = action;
         if (firstAction == null) firstAction = action;
     }
@@ -45,8 +46,8 @@ public class CursorMenu {
 
     public void SelectFirstAction() {
         Select(firstAction);
-        // A window that opens this frame does not act on the key that opened it.
-        selectFrame = Time.frameCount;
+        // A window that a key opens does not act on that key in the same frame.
+        if (Input.anyKeyDown) selectFrame = Time.frameCount;
     }
 
     private void Select(CursorAction action) {
@@ -57,18 +58,17 @@ public class CursorMenu {
 
     public void Update() {
         if (!active || selectFrame == Time.frameCount) return;
-        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Up)) Move(selectedAction.actionUp, null);
-        else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Down)) Move(selectedAction.actionDown, null);
-        else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Left)) Move(selectedAction.actionLeft, selectedAction.onLeft);
-        else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Right)) Move(selectedAction.actionRight, selectedAction.onRight);
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Up)) Move(selectedAction.actionUp);
+        else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Down)) Move(selectedAction.actionDown);
+        else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Left)) Move(selectedAction.actionLeft);
+        else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Right)) Move(selectedAction.actionRight);
         else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select)) selectedAction.onConfirm();
         else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Action_2) && selectedAction.onRight != null) selectedAction.onRight();
     }
 
-    /// <summary>Moves to the linked entry; with no link that way, runs the side callback if any.</summary>
-    private void Move(CursorAction action, MyUtils.DelVoid noLink) {
+    /// <summary>Moves to the linked entry, if there is one that way.</summary>
+    private void Move(CursorAction action) {
         if (action != null) Select(action);
-        else if (noLink != null) noLink();
     }
 
 }

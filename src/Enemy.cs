@@ -9,21 +9,24 @@ public class Enemy : Unit {
     private bool healthButtonsAsAny;
 
     /// <summary>
-    /// Probes each distance in turn, and within it each angle, rotated from the target's bearing to
+    /// Probes each distance in turn, and within it each angle, turned from the target's bearing to
     /// this unit; the first point the unit can stop at wins.
     /// </summary>
     protected bool TryRelocateAroundTarget(ITargetable target, float[] distances, int[] angles, out Vector3 pos) {
-        Vector3 fromDir = (GetPosition() - target.GetPosition()).normalized;
-        foreach (float distance in distances) {
-            foreach (int angle in angles) {
-                pos = target.GetPosition() + MyUtils.ApplyRotationToVector(fromDir, angle) * distance;
-                if (CanStopPosition(pos)) {
-                    return true;
-                }
-            }
+        int bearing = MyUtils.GetAngleFromVector(GetPosition() - target.GetPosition()) - 90;
+        return TryRelocateAroundPosition(target.GetPosition(), distances, System.Array.ConvertAll(angles, angle => angle + bearing), out pos, false);
+    }
+
+    /// <summary>
+    /// Killed by the player's slashing combo (or sword during SuperSelf), the unit leaves no body on
+    /// the ground: its corpse is flung off the player instead.
+    /// </summary>
+    protected override void UpdateState() {
+        if (state == BaseState.Dead && !b_SpawnStaticDeadBody) {
+            Enemy_DeadBody deadBody = Instantiate(GameHandler.pfEnemy_DeadBody, GetPosition(), Quaternion.identity).GetComponent<Enemy_DeadBody>();
+            deadBody.Setup(level, transform.Find("Body").GetComponent<MeshRenderer>().material, Player.instance.GetPosition());
         }
-        pos = Vector3.zero;
-        return false;
+        base.UpdateState();
     }
 
     /// <summary>

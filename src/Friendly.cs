@@ -6,21 +6,12 @@ using UnityEngine;
 public class Friendly : Unit {
 
     /// <summary>
-    /// Probes each distance in turn, and within it each angle, rotated from the target's bearing to
+    /// Probes each distance in turn, and within it each angle, turned from the target's bearing to
     /// this unit; the first point the unit can stop at wins.
     /// </summary>
     protected bool TryRelocateAroundTarget(ITargetable target, float[] distances, int[] angles, out Vector3 pos) {
-        Vector3 fromDir = (GetPosition() - target.GetPosition()).normalized;
-        foreach (float distance in distances) {
-            foreach (int angle in angles) {
-                pos = target.GetPosition() + MyUtils.ApplyRotationToVector(fromDir, angle) * distance;
-                if (CanStopPosition(pos)) {
-                    return true;
-                }
-            }
-        }
-        pos = Vector3.zero;
-        return false;
+        int bearing = MyUtils.GetAngleFromVector(GetPosition() - target.GetPosition()) - 90;
+        return TryRelocateAroundPosition(target.GetPosition(), distances, System.Array.ConvertAll(angles, angle => angle + bearing), out pos, false);
     }
 
     /// <summary>

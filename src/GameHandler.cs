@@ -56,8 +56,20 @@ public class GameHandler : MonoBehaviour {
 
     private static ushort lastUniqueId;
 
+    /// <summary>
+    /// When the battle's node takes player reinforcements, the player's side fields this many soldiers
+    /// at the start and the rest of its army arrives at its headquarters in groups of this size, one
+    /// every ten seconds.
+    /// </summary>
+    public const int REINFORCEMENTS_AMOUNT = 20;
+    /// <summary>
+    /// The player's soldiers still to arrive; the battle is not lost while some are.
+    /// </summary>
+    public static int playerReinforcementsLeft;
+
     private bool firstTickDone;
     private float timeTick10Timer;
+    private Squad playerSquad;
 
     private void Awake() {
         Unit.Init_Static();
@@ -72,30 +84,43 @@ public class GameHandler : MonoBehaviour {
         footstepsSoundResumeFunc = null;
         footstepsSoundPaused = false;
         lastUniqueId = 0;
+        playerReinforcementsLeft = 0;
+        GameHandlerLogic_Multiplayer_Defense.playerDeaths_Two = 0;
         timeTick10Timer = TIME_TICK_10;
     }
 
     private void Start() {
         GameState.GameScene_Loaded();
         if (overmapNode.type == OvermapNode.Type.Tutorial) GameState_Tutorial.Begin();
-        Squad playerSquad = new Squad(Player.instance);
+        playerSquad = new Squad(Player.instance);
         if (mapArmiesFighting != null) {
-            SpawnArmy(mapArmiesFighting.myArmy, false, playerSquad);
-            SpawnArmy(mapArmiesFighting.enemyArmy, true, playerSquad);
+            SpawnArmy(mapArmiesFighting.myArmy, false);
+            SpawnArmy(mapArmiesFighting.enemyArmy, true);
         }
         foreach (Hero hero in Hero.instanceList) {
             if (!hero.IsEnemy()) hero.SetPlayerSquad(playerSquad);
         }
+        if (Multiplayer.IsActive()) SpawnRemotePlayer();
+    }
+
+    /// <summary>
+    /// The other peer's player, beside this one. Its upgrades are not sent: it has a new player's
+    /// stats and every combo at the top level, which a multiplayer game's 999 points can buy.
+    /// </summary>
+    private void SpawnRemotePlayer() {
+        GameState.ComboInfo comboInfo = new GameState.ComboInfo();
+        comboInfo.SetupMaxLevel();
+        RemotePlayer remotePlayer = Instantiate(pfRemotePlayer, Player.instance.GetPosition(), Quaternion.identity).GetComponent<RemotePlayer>();
+        remotePlayer.SetUniqueId(Multiplayer.GetPlayerUniqueId(!Multiplayer.HasAuthority()));
+        remotePlayer.Init(new GameState.PlayerInfo(), comboInfo);
     }
 
     /// <summary>
     /// An Overmap_Hero's army comes with its hero. The soldiers first fill the heroes' squads of
     /// their side, the rest follow the player (player's side) or roam the headquarters (enemy side).
-    /// Every fourth soldier is an archer, on the player's side every fourth a shielder, the others minions.
     /// </summary>
-    private void SpawnArmy(ArmyCombined armyCombined, bool isEnemy, Squad playerSquad) {
-        Headquarters headquarters = Headquarters.GetHeadquarters(isEnemy) as Headquarters;
-        Vector3 basePosition = headquarters != null ? headquarters.GetPosition() : new Vector3(isEnemy ? 150f : -150f, 0f);
+    private void SpawnArmy(ArmyCombined armyCombined, bool isEnemy) {
+        Vector3 basePosition = GetBasePosition(isEnemy);
         foreach (Army army in armyCombined.armyList) {
             if (army.holder is Overmap_Hero overmapHero) {
                 Hero hero = Instantiate(pfHero, basePosition, Quaternion.identity).GetComponent<Hero>();
@@ -113,25 +138,12 @@ public class GameHandler : MonoBehaviour {
             heroSquadMaxList.Add(hero.GetSquadUnitMaxAmount());
         }
         int soldierAmount = armyCombined.GetSoldierAmount();
+        if (!isEnemy && overmapNode.playerReinforcements) {
+            playerReinforcementsLeft = Mathf.Max(0, soldierAmount - REINFORCEMENTS_AMOUNT);
+            soldierAmount -= playerReinforcementsLeft;
+        }
         for (int i = 0; i < soldierAmount; i++) {
-            Unit.Type type;
-            int level;
-            switch (i % 4) {
-                default:
-                    type = isEnemy ? Unit.Type.Minion : Unit.Type.FMinion;
-                    level = isEnemy ? 1 : GameState.overmapUpgrades.GetMinionLevel();
-                    break;
-                case 2:
-                    type = isEnemy ? Unit.Type.Minion : Unit.Type.FShielder;
-                    level = isEnemy ? 1 : GameState.overmapUpgrades.GetShielderLevel();
-                    break;
-                case 3:
-                    type = isEnemy ? Unit.Type.Arrow : Unit.Type.FArrow;
-                    level = isEnemy ? 1 : GameState.overmapUpgrades.GetArrowLevel();
-                    break;
-            }
-            Vector3 spawnPosition = basePosition + MyUtils.GetRandomDir() * Random.Range(10f, 40f);
-            Unit unit = SpawnUnit(type, spawnPosition, isEnemy ? Unit.BehaviourType.Roamer : Unit.BehaviourType.Squad, level);
+            Unit unit = SpawnSoldier(i, isEnemy, basePosition);
             Squad squad = isEnemy ? null : playerSquad;
             for (int j = 0; j < heroSquadList.Count; j++) {
                 if (heroSquadMaxList[j] > 0) {
@@ -145,6 +157,49 @@ public class GameHandler : MonoBehaviour {
         }
     }
 
+    private static Vector3 GetBasePosition(bool isEnemy) {
+        Headquarters headquarters = Headquarters.GetHeadquarters(isEnemy) as Headquarters;
+        return headquarters != null ? headquarters.GetPosition() : new Vector3(isEnemy ? 150f : -150f, 0f);
+    }
+
+    /// <summary>
+    /// The army's soldier number index, near basePosition. Every fourth soldier is an archer, on the
+    /// player's side every fourth a shielder, the others minions.
+    /// </summary>
+    private static Unit SpawnSoldier(int index, bool isEnemy, Vector3 basePosition) {
+        Unit.Type type;
+        int level;
+        switch (index % 4) {
+            default:
+                type = isEnemy ? Unit.Type.Minion : Unit.Type.FMinion;
+                level = isEnemy ? 1 : GameState.overmapUpgrades.GetMinionLevel();
+                break;
+            case 2:
+                type = isEnemy ? Unit.Type.Minion : Unit.Type.FShielder;
+                level = isEnemy ? 1 : GameState.overmapUpgrades.GetShielderLevel();
+                break;
+            case 3:
+                type = isEnemy ? Unit.Type.Arrow : Unit.Type.FArrow;
+                level = isEnemy ? 1 : GameState.overmapUpgrades.GetArrowLevel();
+                break;
+        }
+        Vector3 spawnPosition = basePosition + MyUtils.GetRandomDir() * Random.Range(10f, 40f);
+        return SpawnUnit(type, spawnPosition, isEnemy ? Unit.BehaviourType.Roamer : Unit.BehaviourType.Squad, level);
+    }
+
+    /// <summary>
+    /// The next group of the player's soldiers arrives at his headquarters and walks to him.
+    /// </summary>
+    private void SpawnPlayerReinforcements() {
+        int amount = Mathf.Min(REINFORCEMENTS_AMOUNT, playerReinforcementsLeft);
+        int index = mapArmiesFighting.myArmy.GetSoldierAmount() - playerReinforcementsLeft;
+        playerReinforcementsLeft -= amount;
+        for (int i = index; i < index + amount; i++) {
+            playerSquad.AddUnit(SpawnSoldier(i, false, GetBasePosition(false)));
+        }
+        Event_Speaker.Broadcast(Event_Trigger.HasIncomingReinforcements);
+    }
+
     private void Update() {
         if (!firstTickDone) {
             firstTickDone = true;
@@ -154,15 +209,18 @@ public class GameHandler : MonoBehaviour {
         if (timeTick10Timer <= 0f) {
             timeTick10Timer += TIME_TICK_10;
             Event_Speaker.Broadcast(Event_Trigger.Time_Tick_10);
+            if (playerReinforcementsLeft > 0 && !MapResults.IsMapOver()) SpawnPlayerReinforcements();
         }
         cameraShakeTimer = Mathf.Max(0f, cameraShakeTimer - Time.unscaledDeltaTime);
         effectsCameraTimer = Mathf.Max(0f, effectsCameraTimer - Time.unscaledDeltaTime);
+        if (Multiplayer.IsActive()) Multiplayer_Both.ReceivePackets();
     }
 
     public static Unit SpawnUnit(Unit.Type type, Vector3 position, Unit.BehaviourType behaviourType, int level) {
         Unit unit = Instantiate(Unit.GetPrefab(type), position, Quaternion.identity).GetComponent<Unit>();
         unit.SetLevel(level);
         unit.SetBehaviourType(behaviourType);
+        Multiplayer_Both.Send_UnitData_ServerOnly(unit.GetNetwork_UnitSpawn());
         return unit;
     }
 

@@ -1,5 +1,5 @@
 /// <summary>
-/// The multiplayer defense mode's count of the players' deaths.
+/// The multiplayer defense mode's count of the other player's deaths in a battle (GameHandler zeroes it).
 /// </summary>
 public static class GameHandlerLogic_Multiplayer_Defense {
 

@@ -4,11 +4,13 @@ using UnityEngine;
 /// A hero's active attack: it shows the attack cone toward the target, swings after a wind-up, and
 /// the sword hit damages everyone of the other side inside the cone; after a short recovery Update
 /// returns true. The hero hands it its animation events while it runs. The passive actions derive
-/// from it and are updated every frame beside the active one.
+/// from it and are updated every frame beside the active one: they never finish and only run down
+/// their cooldown.
 /// </summary>
 public class Hero_Action {
 
     private enum State {
+        Passive,
         WindUp,
         Swinging,
         Recovering,
@@ -25,13 +27,12 @@ public class Hero_Action {
     private Vector3 aimDir;
     private State state;
     private float timer;
+    protected float cooldownTimer;
 
-    /// <summary>
-    /// Passive actions: they only keep the hero and their kind.
-    /// </summary>
     protected Hero_Action(Hero hero, Hero_ActionInfo.Type type) {
         this.hero = hero;
         this.actionInfo = new Hero_ActionInfo(type);
+        state = State.Passive;
     }
 
     public Hero_Action(Hero hero, UnitAnimation_Hero unitAnimation, ITargetable target) : this(hero, Hero_ActionInfo.Type.Slash) {
@@ -51,8 +52,11 @@ public class Hero_Action {
     /// <summary>
     /// True once the action is over.
     /// </summary>
-    public virtual bool Update() {
+    public bool Update() {
         switch (state) {
+            case State.Passive:
+                cooldownTimer -= Time.deltaTime;
+                return false;
             case State.WindUp:
                 timer -= Time.deltaTime;
                 if (timer <= 0f) {

@@ -9,17 +9,7 @@ public class Hero_Action_Passive_ArrowDeflect : Hero_Action {
     private const float COOLDOWN = 1.5f;
     private const float DEFLECT_DISTANCE = 20f;
 
-    private float cooldownTimer;
-
     public Hero_Action_Passive_ArrowDeflect(Hero hero) : base(hero, Hero_ActionInfo.Type.Passive_ArrowDeflect) {
-    }
-
-    /// <summary>
-    /// Passives never finish; this only runs the cooldown.
-    /// </summary>
-    public override bool Update() {
-        cooldownTimer -= Time.deltaTime;
-        return false;
     }
 
     public void TryDeflectArrows() {

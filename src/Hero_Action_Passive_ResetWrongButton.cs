@@ -6,13 +6,6 @@ public class Hero_Action_Passive_ResetWrongButton : Hero_Action {
     public Hero_Action_Passive_ResetWrongButton(Hero hero) : base(hero, Hero_ActionInfo.Type.Passive_ResetWrongButton) {
     }
 
-    /// <summary>
-    /// Passives never finish and this one keeps no timer.
-    /// </summary>
-    public override bool Update() {
-        return false;
-    }
-
     public void PlayerHitWrongButton() {
         hero.ResetHealthButtons();
     }

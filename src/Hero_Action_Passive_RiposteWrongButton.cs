@@ -9,17 +9,7 @@ public class Hero_Action_Passive_RiposteWrongButton : Hero_Action {
     private const float COOLDOWN = 2f;
     private const float REACH = 40f;
 
-    private float cooldownTimer;
-
     public Hero_Action_Passive_RiposteWrongButton(Hero hero) : base(hero, Hero_ActionInfo.Type.Passive_RiposteWrongButton) {
-    }
-
-    /// <summary>
-    /// Passives never finish; this only runs the cooldown.
-    /// </summary>
-    public override bool Update() {
-        cooldownTimer -= Time.deltaTime;
-        return false;
     }
 
     public void PlayerHitWrongButton() {

@@ -28,7 +28,7 @@ public class Hero_Info {
     public float respawnTimer;
     public float speed;
     public Damage_Info damageInfo;
-    public List<Hero_ActionInfo.Type> passiveActionTypeList;
+    private List<Hero_ActionInfo.Type> passiveActionTypeList;
 
     public Hero_Info(bool isEnemy, int level) {
         this.isEnemy = isEnemy;

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -11,23 +10,17 @@ public interface ITargetable {
     float GetSize();
     ushort GetUniqueId();
     bool IsEnemy();
-    bool IsPlayer();
-    bool IsNeutral();
     bool IsDead();
     bool CanBeTargeted();
     bool CanAddAttacker();
     void AddAttacker();
     void RemAttacker();
-    float GetMoveSpeed();
-    Vector3 GetMoveVector();
-    void TeleportTo(Vector3 pos);
     void Damage(ITargetable attacker, Damage_Info damageInfo);
     void Damage(ITargetableObject attackerObject, Damage_Info damageInfo);
     bool Damage(Player.GamepadButton gamepadButton, ITargetable attacker);
     void DamagePlayerCombo(Player.Combo combo);
     void Knockback(Vector3 from, float distance);
     void GetStunned();
-    List<Player.GamepadButton> GetHealthButtonList();
     void ShowHighlightHealthButtons();
     void HideHighlightHealthButtons();
 

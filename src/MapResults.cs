@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The battle's results: the deaths on each side, each overmap hero's kills and deaths, and the
-/// experience animation the last level-up left. The map is over once no enemy unit is left.
+/// The battle's results: the enemy's deaths, the player's kills, each overmap hero's kills and
+/// deaths, and the experience animation the last level-up left. The map is over once the last unit
+/// of one side died (won, or lost); the battle then ends (MapOver).
 /// </summary>
 public static class MapResults {
 
@@ -25,8 +26,8 @@ public static class MapResults {
 
     public static ExperienceAnim experienceAnim;
 
-    public static int enemyDeaths;
-    public static int friendlyDeaths;
+    private static int enemyDeaths;
+    private static int playerKills;
     public static Dictionary<Overmap_Hero, int> overmapHeroKills = new Dictionary<Overmap_Hero, int>();
     public static Dictionary<Overmap_Hero, int> overmapHeroDeaths = new Dictionary<Overmap_Hero, int>();
     private static bool mapOver;
@@ -36,22 +37,42 @@ public static class MapResults {
     /// </summary>
     public static void Init() {
         enemyDeaths = 0;
-        friendlyDeaths = 0;
+        playerKills = 0;
         overmapHeroKills.Clear();
         overmapHeroDeaths.Clear();
         mapOver = false;
+        Event_Speaker.Add_Listener(Event_Callback, "MapResults");
+    }
+
+    private static void Event_Callback(Event_Trigger trigger, object obj) {
+        if (trigger == Event_Trigger.UnitDied_ByPlayer && ((Unit)((object[])obj)[0]).IsEnemy()) playerKills++;
     }
 
     public static void Trigger(Type type) {
         switch (type) {
             case Type.EnemyDeath:
                 enemyDeaths++;
-                if (Unit.enemyList.Count == 0) mapOver = true;
+                if (Unit.enemyList.Count == 0 && !mapOver) MapOver(true);
                 break;
             case Type.FriendlyDeath:
-                friendlyDeaths++;
+                // The tutorial battle, where the player cannot be hurt, cannot be lost either, nor
+                // one whose player reinforcements are still to arrive.
+                if (Unit.friendlyList.Count == 0 && !mapOver && !GameState_Tutorial.active && GameHandler.playerReinforcementsLeft == 0) MapOver(false);
                 break;
         }
+    }
+
+    /// <summary>
+    /// The player earns the battle's experience (his own kills count full, the others' half); a few
+    /// seconds later the node goes to the winner and the overmap comes back.
+    /// </summary>
+    private static void MapOver(bool playerWon) {
+        mapOver = true;
+        GameState.playerInfo.CalculatePlayerExperience(playerKills, enemyDeaths - playerKills);
+        FunctionTimer.NewTimer(delegate () {
+            GameHandler.overmapNode.OvermapBattleOver(playerWon);
+            Loader.Load("Overmap");
+        }, 3f);
     }
 
     public static bool IsMapOver() {

@@ -1,26 +1,36 @@
 using UnityEngine;
 
 /// <summary>
-/// The multiplayer session: whether one runs and whether this peer has authority over the units
-/// (the server). In single play it is inactive and this peer decides everything. Also the look of
-/// the player's multiplayer character and the extra data that unit messages carry.
+/// The multiplayer game: one runs in GameState's multiplayer modes, and this machine has authority
+/// over the units when it hosts. In single play this machine decides everything. Also the look of
+/// the player's multiplayer character, the players' ids and the extra data unit messages carry.
 /// </summary>
 public static class Multiplayer {
 
-    public static bool active;
-    public static bool isServer;
+    /// <summary>
+    /// There is no lobby: the machine that starts a multiplayer battle hosts it, the other peer joins.
+    /// </summary>
+    public static bool isHost = true;
     public static ISkeleton multiplayerSkeleton;
 
     public static bool IsActive() {
-        return active;
+        return GameState.IsGameMode_Multiplayer();
     }
 
     public static bool HasAuthority() {
-        return isServer;
+        return isHost;
     }
 
     public static bool InactiveOrHasAuthority() {
         return !IsActive() || HasAuthority();
+    }
+
+    /// <summary>
+    /// The players' ids, the same on both peers: the host's player has the highest id and the
+    /// joining player the one below; units, heroes and buildings count theirs up from 1.
+    /// </summary>
+    public static ushort GetPlayerUniqueId(bool host) {
+        return host ? ushort.MaxValue : (ushort)(ushort.MaxValue - 1);
     }
 
     /// <summary>

@@ -9,8 +9,4 @@ public class Object_Arrow : Object_Projectile<Object_Arrow> {
         return Spawn(GameHandler.pfObject_Arrow, shooter.GetPosition(), target, shooter.IsEnemy(), damageInfo);
     }
 
-    protected override void HitTarget() {
-        target.Damage(this, damageInfo);
-    }
-
 }

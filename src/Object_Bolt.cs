@@ -2,9 +2,4 @@
 /// A bolt: flies at the target and deals its damage on arrival.
 /// </summary>
 public class Object_Bolt : Object_Projectile<Object_Bolt> {
-
-    protected override void HitTarget() {
-        target.Damage(this, damageInfo);
-    }
-
 }

@@ -64,7 +64,12 @@ public abstract class Object_Projectile<T> : MonoBehaviour, ITargetableObject wh
         }
     }
 
-    protected abstract void HitTarget();
+    /// <summary>
+    /// Deals the shooter's damage; a kind that does something else on arrival overrides it.
+    /// </summary>
+    protected virtual void HitTarget() {
+        target.Damage(this, damageInfo);
+    }
 
     public Vector3 GetPosition() {
         return transform.position;

@@ -22,7 +22,8 @@ public static class Options {
     public static KeyCode K_Right = KeyCode.D;
     public static KeyCode K_Menu_Select = KeyCode.Return;
     public static KeyCode K_Menu_Back = KeyCode.Escape;
-    public static KeyCode K_Menu_Action_1 = KeyCode.R;
+    // Not a letter, digit or space: the creators read it while their text entry is open.
+    public static KeyCode K_Menu_Action_1 = KeyCode.LeftControl;
     public static KeyCode K_Menu_Action_2 = KeyCode.Backspace;
     public static KeyCode K_Menu_Up = KeyCode.UpArrow;
     public static KeyCode K_Menu_Down = KeyCode.DownArrow;

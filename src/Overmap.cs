@@ -169,7 +169,8 @@ public static class Overmap {
                 SavePosition(roamer.position),
                 SavePosition(roamer.roamPosition),
                 roamer.GetArmy().soldierAmount + "",
-                roamer.boosted ? "1" : "0" }), "#ROAMER#"),
+                roamer.boosted ? "1" : "0",
+                roamer.isEnemy ? "1" : "0" }), "#ROAMER#"),
             MyUtils.Save_List(convoyList, convoy => string.Join(",", new string[] {
                 SavePosition(convoy.position),
                 convoy.GetArmy().soldierAmount + "",
@@ -206,6 +207,7 @@ public static class Overmap {
             Overmap_Roamer roamer = nodeList[int.Parse(r[0])].SpawnRoamer(LoadPosition(r, 2), regionList[int.Parse(r[1])].roamerAreas, int.Parse(r[6]));
             roamer.SetRoamPosition(LoadPosition(r, 4));
             roamer.boosted = r[7] == "1";
+            roamer.isEnemy = r[8] == "1";
         }
         foreach (string s in MyUtils.Load_List(arr[3], s => s, "#CONVOY#")) {
             string[] c = s.Split(',');

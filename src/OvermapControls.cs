@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The player's input on the overmap: the arrow keys move the cursor, select opens the info of the
-/// node under it and the select button (K_SelectButton) opens the info window. The story turns it
-/// off while it talks.
+/// node under it (or sends the knight being ordered there) and the select button (K_SelectButton)
+/// opens the info window. The story turns it off while it talks.
 /// </summary>
 public class OvermapControls : MonoBehaviour {
 
@@ -12,6 +12,10 @@ public class OvermapControls : MonoBehaviour {
 
     public static bool isEnabled = true;
     public static Vector3 cursorPosition;
+    /// <summary>
+    /// The knight picked in the knights tab, waiting for the place to go to.
+    /// </summary>
+    public static Overmap_Hero orderingHero;
 
     private void Update() {
         if (!isEnabled || Window_NodeInfo.IsVisible_Static() || Window_RecruitHero.IsVisible_Static() || Window_PlayerUpgrades_2.IsVisible_Static() || Window_HeroOrders.IsVisible_Static()) return;
@@ -23,7 +27,10 @@ public class OvermapControls : MonoBehaviour {
         if (Input.GetKey(KeyCode.UpArrow)) move.y += 1f;
         cursorPosition += move * cursorSpeed * Time.deltaTime;
 
-        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select)) {
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select) && orderingHero != null) {
+            orderingHero.targetPosition = cursorPosition;
+            orderingHero = null;
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select)) {
             OvermapNode nearest = null;
             foreach (OvermapNode node in Overmap.GetNodeList()) {
                 float distance = Vector3.Distance(cursorPosition, node.position);

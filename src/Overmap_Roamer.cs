@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// An army a castle sent out. It wanders around its roam position, which starts in one of its
-/// roamer areas.
+/// An army a castle sent out, of the castle's side then (taking the castle later does not win it).
+/// It wanders around its roam position, which starts in one of its roamer areas.
 /// </summary>
 public class Overmap_Roamer : IArmyHolder {
 
@@ -15,6 +15,7 @@ public class Overmap_Roamer : IArmyHolder {
     public Vector2 position;
     public Vector2 roamPosition;
     public bool boosted;
+    public bool isEnemy;
     private Vector2 targetPosition;
     private Army army;
 
@@ -22,6 +23,7 @@ public class Overmap_Roamer : IArmyHolder {
         this.castle = castle;
         this.position = position;
         this.roamerAreas = roamerAreas;
+        isEnemy = castle.IsEnemy();
         army = new Army(this, Army.Type.Roamer, soldierAmount);
         SetRoamPosition(roamerAreas[Random.Range(0, roamerAreas.Count)]);
     }
@@ -58,7 +60,7 @@ public class Overmap_Roamer : IArmyHolder {
     }
 
     public bool IsEnemy() {
-        return castle.IsEnemy();
+        return isEnemy;
     }
 
     public Vector3 GetPosition() {

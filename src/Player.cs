@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The local player's hero. It walks with the movement keys; X and Y strike the closest enemy unit
-/// or hero on its button sequence, B counters the attacker in reach, and the combo button followed
-/// by a known combo's four buttons spends specials bars on that combo. Successful hits fill the
+/// The local player's hero. It walks with the movement keys; X and Y strike the aimed enemy unit
+/// or hero on its button sequence, B counters, and the combo button followed by a known combo's
+/// buttons spends specials bars on it. As RemotePlayer shows, a combo plays its animation and the
+/// animation's triggers apply the effects; the player can't be hurt until it ends. Hits fill the
 /// specials counter, a full counter gives a bar. It takes damage from units, heroes and
 /// projectiles, gets knocked back and stunned, dies and respawns after a while.
 /// </summary>
@@ -38,12 +40,11 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         Dead,
     }
 
-    public const float ATTACK_REACH = 60f;
-    public const float ATTACK_FOV = 90f;
-    public const float LUNGE_DISTANCE = 10f;
-    public const float ATTACK_BLOCK_MOVE_TIME = .25f;
-    public const float COMBO_TIME = .6f;
-    public const int COMBO_LENGTH = 4;
+    private const float ATTACK_REACH = 60f;
+    private const float ATTACK_FOV = 90f;
+    private const float LUNGE_DISTANCE = 10f;
+    private const float ATTACK_BLOCK_MOVE_TIME = .25f;
+    private const int COMBO_LENGTH = 4;
 
     public static Player instance;
 
@@ -57,9 +58,10 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
     private float movementSpeed;
     private bool isMoving;
     private Vector3 aimVector;
+    private Vector3 comboAimVector;
     private Vector3 lastMovementVector;
     private float attackBlockMoveTimer;
-    private float invulnerableTimer;
+    private ITargetable aimTarget;
 
     private int specialsBars;
     private int specialsBarsMax;
@@ -68,6 +70,8 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
     private float specialsCounterPassiveTimer;
     private float specialsCounterPassiveTimerMax;
     private List<GamepadButton> comboButtonList;
+    private bool comboActive;
+    private Combo_SuperSlash comboSuperSlash;
 
     private float stunnedTimer;
     private float stunnedImmuneTimer;
@@ -81,25 +85,25 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         playerInfo = GameState.playerInfo;
         comboInfo = GameState.comboInfo;
         unitAnimation = transform.GetComponent<UnitAnimation>();
-        uniqueId = GameHandler.GetNextUniqueId();
+        unitAnimation.onAnimTrigger = OnAnimTrigger;
+        unitAnimation.onAnimComplete = OnAnimComplete;
+        uniqueId = Multiplayer.IsActive() ? Multiplayer.GetPlayerUniqueId(Multiplayer.HasAuthority()) : GameHandler.GetNextUniqueId();
 
         healthMax = playerInfo.GetHealth();
         health = healthMax;
         movementSpeed = playerInfo.GetMovementSpeed();
         specialsBarsMax = playerInfo.GetSpecialsBarsMax();
-        specialsBars = Mathf.Min(playerInfo.GetStartingCombo(), specialsBarsMax);
+        specialsBars = playerInfo.GetStartingCombo();
         specialsCounterMax = playerInfo.GetSpecialsCounterMax();
         specialsCounterPassiveTimerMax = playerInfo.GetPassiveCombo() / specialsCounterMax;
 
         aimVector = new Vector3(0, -1);
         lastMovementVector = aimVector;
         respawnPosition = transform.position;
-        state = State.Normal;
         transform.Find("Stunned").gameObject.SetActive(false);
     }
 
     private void Update() {
-        if (invulnerableTimer > 0f) invulnerableTimer -= Time.deltaTime;
         if (specialsCounterPassiveTimerMax > 0f) {
             specialsCounterPassiveTimer += Time.deltaTime;
             if (specialsCounterPassiveTimer >= specialsCounterPassiveTimerMax) {
@@ -111,12 +115,16 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         switch (state) {
             case State.Normal:
                 UpdateMovement();
-                if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Combo)) TryStartCombo();
+                Multiplayer_Both.Send_PlayerData(new Network_PlayerFullState(GetPosition(), GetMoveVector(), attackBlockMoveTimer));
+                if (comboActive) break;
+                HighlightAimTarget();
+                if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Combo) && comboButtonList == null && specialsBars > 0) {
+                    comboButtonList = new List<GamepadButton>();
+                }
                 if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_X)) ButtonPressed(GamepadButton.X);
                 if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_Y)) ButtonPressed(GamepadButton.Y);
                 if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Dash)) ButtonPressed(GamepadButton.A);
                 if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Counter)) ButtonPressed(GamepadButton.B);
-                Multiplayer_Both.Send_PlayerData(new Network_PlayerFullState(GetPosition(), GetMoveVector(), attackBlockMoveTimer));
                 break;
             case State.Stunned:
                 stunnedTimer -= Time.deltaTime;
@@ -138,7 +146,7 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         }
         if (isMoving) {
             float moveDistance = movementSpeed * Time.deltaTime;
-            if (Physics2D.Raycast(GetPosition(), movementVector, moveDistance, GameHandler.layerMaskPathBlockers).collider == null) {
+            if (TestRaycast(movementVector, moveDistance).collider == null) {
                 transform.position += movementVector * moveDistance;
             }
             lastMovementVector = movementVector;
@@ -148,33 +156,41 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         }
     }
 
+    private RaycastHit2D TestRaycast(Vector3 dir, float distance) {
+        return Physics2D.Raycast(GetPosition(), dir, distance, GameHandler.layerMaskPathBlockers);
+    }
+
+    /// <summary>
+    /// The enemy a press would strike shows the highlight on its pending health buttons.
+    /// </summary>
+    private void HighlightAimTarget() {
+        ITargetable target = Unit.GetClosestTarget(InputHandler.GetMovementVector());
+        if (target == aimTarget) return;
+        if (aimTarget != null) aimTarget.HideHighlightHealthButtons();
+        aimTarget = target;
+        if (aimTarget != null) aimTarget.ShowHighlightHealthButtons();
+    }
+
     /// <summary>
     /// While a combo is being entered every button goes to it; otherwise X and Y attack and B counters.
     /// </summary>
     private void ButtonPressed(GamepadButton gamepadButton) {
         if (comboButtonList != null) {
             ComboAdd(gamepadButton);
-            return;
-        }
-        switch (gamepadButton) {
-            case GamepadButton.X:
-            case GamepadButton.Y:
-                Attack(gamepadButton);
-                break;
-            case GamepadButton.B:
-                Counter();
-                break;
+        } else if (gamepadButton == GamepadButton.X || gamepadButton == GamepadButton.Y) {
+            Attack(gamepadButton);
+        } else if (gamepadButton == GamepadButton.B) {
+            Counter();
         }
     }
 
     #region Attack
 
     /// <summary>
-    /// Aims at the closest enemy (toward the movement keys' direction when pressed), lunges next to
-    /// it and strikes its button sequence; while SuperSelf runs any button matches.
+    /// Strikes the closest enemy toward the movement keys, lunging next to it; while SuperSelf
+    /// runs any button matches.
     /// </summary>
     private void Attack(GamepadButton gamepadButton) {
-        GamepadButton hitButton = Combo_SuperSelf.IsActive() ? GamepadButton.All : gamepadButton;
         ITargetable target = Unit.GetClosestTarget(InputHandler.GetMovementVector());
         attackBlockMoveTimer = ATTACK_BLOCK_MOVE_TIME;
         if (target == null) {
@@ -188,17 +204,13 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         }
         unitAnimation.PlayAnimForced(UnitAnimType.Sword, aimVector);
         Multiplayer_Both.Send_PlayerData(new Network_PlayerAttackTarget(target, GetPosition(), gamepadButton));
-        bool hit;
-        if (target is Hero) {
-            hit = target.Damage(hitButton, this);
-        } else {
-            hit = Unit.PlayerAttack(aimVector, ATTACK_FOV, ATTACK_REACH, hitButton, target, this);
-        }
+        GamepadButton hitButton = Combo_SuperSelf.IsActive() ? GamepadButton.All : gamepadButton;
+        bool hit = target is Hero ? target.Damage(hitButton, this) : Unit.PlayerAttack(aimVector, ATTACK_FOV, ATTACK_REACH, hitButton, target, this);
         if (hit) AddSpecialsCounter(1);
     }
 
     /// <summary>
-    /// Counters the attacker about to strike, else the closest enemy in reach, by priority first.
+    /// Counters the attacker about to strike, else an enemy in reach, by priority first.
     /// </summary>
     private void Counter() {
         ICounterable counterable = Unit.GetPlayerCounterTarget_FromAttackers();
@@ -231,114 +243,145 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
     }
 
     /// <summary>
-    /// Needs at least one specials bar.
-    /// </summary>
-    private void TryStartCombo() {
-        if (comboButtonList == null && specialsBars > 0) {
-            comboButtonList = new List<GamepadButton>();
-        }
-    }
-
-    /// <summary>
-    /// After four buttons the sequence is looked up among the known combos; a match the bars can
-    /// pay for runs, anything else is lost.
+    /// A sequence that is a known combo's runs it if the bars pay for it; four buttons that are
+    /// none are lost.
     /// </summary>
     private void ComboAdd(GamepadButton gamepadButton) {
         comboButtonList.Add(gamepadButton);
-        if (comboButtonList.Count < COMBO_LENGTH) return;
-        Combo? combo = GetCombo(comboButtonList);
-        comboButtonList = null;
-        if (combo != null && GameState.ComboInfo.GetComboBarCost((Combo)combo) <= specialsBars) {
-            specialsBars -= GameState.ComboInfo.GetComboBarCost((Combo)combo);
-            ComboCompleted((Combo)combo);
-        }
-    }
-
-    private Combo? GetCombo(List<GamepadButton> buttonList) {
         foreach (Combo combo in comboInfo.GetKnownCombos()) {
-            GamepadButton[] comboButtons = GameState.ComboInfo.GetComboButtons(combo);
-            if (comboButtons.Length != buttonList.Count) continue;
-            bool match = true;
-            for (int i = 0; i < comboButtons.Length; i++) {
-                if (comboButtons[i] != buttonList[i]) match = false;
+            if (!GameState.ComboInfo.GetComboButtons(combo).SequenceEqual(comboButtonList)) continue;
+            comboButtonList = null;
+            if (GameState.ComboInfo.GetComboBarCost(combo) <= specialsBars) {
+                specialsBars -= GameState.ComboInfo.GetComboBarCost(combo);
+                ComboCompleted(combo);
             }
-            if (match) return combo;
+            return;
         }
-        return null;
+        if (comboButtonList.Count >= COMBO_LENGTH) comboButtonList = null;
     }
 
     /// <summary>
-    /// Runs the combo's effect around the player and along the aim; the player stands still and
-    /// cannot be hurt while it plays.
+    /// Plays the combo's animation toward the aim; its triggers apply the effect (OnAnimTrigger),
+    /// its end gives the player back (OnAnimComplete).
     /// </summary>
     private void ComboCompleted(Combo combo) {
         Multiplayer_Both.Send_PlayerData(new Network_PlayerCombo(aimVector, GetPosition(), combo));
-        attackBlockMoveTimer = COMBO_TIME;
-        invulnerableTimer = COMBO_TIME;
-        Vector3 position = GetPosition();
-        object effect = comboInfo.GetEffect(combo);
+        comboActive = true;
+        attackBlockMoveTimer = 999f;
+        comboAimVector = aimVector;
+        if (combo == Combo.SuperSlash) {
+            GameHandler.FootstepsSoundPause();
+            transform.Find("Body").gameObject.layer = 13;
+            GameHandler.EffectsCamera_Enable(2.5f, .7f);
+            comboSuperSlash = new Combo_SuperSlash(comboInfo);
+        }
+        unitAnimation.PlayAnimForced(GetComboAnimType(combo), aimVector);
+    }
+
+    private static UnitAnimType GetComboAnimType(Combo combo) {
         switch (combo) {
-            case Combo.Spike:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboSpike, aimVector);
+            default:
+            case Combo.Spike:           return UnitAnimType.ComboSpike;
+            case Combo.Whirlwind:       return UnitAnimType.ComboWhirlwind;
+            case Combo.Healing:         return UnitAnimType.ComboHeal;
+            case Combo.Shield:          return UnitAnimType.ComboShield;
+            case Combo.Flurry:          return UnitAnimType.ComboFlurry;
+            case Combo.Inspire:         return UnitAnimType.ComboBoostMinions;
+            case Combo.Earthshatter:    return UnitAnimType.ComboEarthshatter;
+            case Combo.Refresh:         return UnitAnimType.ComboRefresh;
+            case Combo.Bolt:            return UnitAnimType.ComboBolt;
+            case Combo.SuperSlash:      return UnitAnimType.ComboSuperSlashStart;
+            case Combo.SuperSelf:       return UnitAnimType.ComboSuperSelf;
+        }
+    }
+
+    private void OnAnimTrigger(string trigger) {
+        Vector3 position = GetPosition();
+        switch (trigger) {
+            case "COMBO_SPIKE":
+                float[] spike = (float[])comboInfo.GetEffect(Combo.Spike);
                 GameHandler.ShakeCamera(2f, .1f);
-                Unit.PlayerComboAttack(position, combo, aimVector, ((float[])effect)[1], ((float[])effect)[0]);
+                Unit.PlayerComboAttack(position, Combo.Spike, comboAimVector, spike[1], spike[0]);
                 break;
-            case Combo.Whirlwind:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboWhirlwind, aimVector);
-                Unit.PlayerComboAttack(position, combo, aimVector, 360f, (float)effect);
+            case "COMBO_WHIRLWIND_RIGHT":
+                Unit.PlayerComboAttack(position, Combo.Whirlwind, comboAimVector, 360f, (float)comboInfo.GetEffect(Combo.Whirlwind));
                 break;
-            case Combo.Flurry:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboFlurry, aimVector);
-                Unit.PlayerComboAttack(position, combo, aimVector, ATTACK_FOV, ATTACK_REACH / 2f);
+            case "COMBO_SHIELD":
+                Transform shieldTransform = Instantiate(SpriteHolder.instance.t_pfCombo_Shield, position + comboAimVector * 30f, Quaternion.identity);
+                shieldTransform.localEulerAngles = new Vector3(0, 0, MyUtils.GetAngleFromVector(comboAimVector));
+                shieldTransform.Find("Sprite").localScale = new Vector3(10, (float)comboInfo.GetEffect(Combo.Shield));
                 break;
-            case Combo.Healing:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboHeal, aimVector);
+            case "COMBO_HEAL":
                 Sound_Manager.PlaySound(Sound.Combo_Healing, position);
-                HealthHeal((int)effect, true);
+                HealthHeal((int)comboInfo.GetEffect(Combo.Healing), true);
                 break;
-            case Combo.Refresh:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboRefresh, aimVector);
-                HealOverTime(((float[])effect)[0], ((float[])effect)[1]);
+            case "COMBO_REFRESH":
+                Sound_Manager.PlaySound(Sound.Combo_Healing, position);
+                float[] refresh = (float[])comboInfo.GetEffect(Combo.Refresh);
+                HealOverTime(refresh[0], refresh[1]);
                 break;
-            case Combo.Shield:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboShield, aimVector);
-                Transform shieldTransform = Instantiate(SpriteHolder.instance.t_pfCombo_Shield, position + aimVector * 30f, Quaternion.identity);
-                shieldTransform.localEulerAngles = new Vector3(0, 0, MyUtils.GetAngleFromVector(aimVector));
-                shieldTransform.Find("Sprite").localScale = new Vector3(10, (float)effect);
+            case "COMBO_BOLT":
+                Sound_Manager.PlaySound(Sound.Combo_Healing, position);
+                new Combo_Bolt(this, comboAimVector, comboInfo);
                 break;
-            case Combo.Bolt:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboBolt, aimVector);
-                new Combo_Bolt(this, aimVector, comboInfo);
+            case "COMBO_SUPERSELF":
+                Sound_Manager.PlaySound(Sound.Combo_Healing, position);
+                new Combo_SuperSelf(comboInfo);
                 break;
-            case Combo.Inspire:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboBoostMinions, aimVector);
-                foreach (ITargetable target in Unit.GetUnitsInsideAoeArea(position, ((float[])effect)[0], false)) {
-                    if (target is Friendly) (target as Friendly).BoostMinion(((float[])effect)[1]);
+            case "COMBO_SUPERSLASH_START":
+                comboSuperSlash.Strike(position);
+                break;
+            case "COMBO_BOOSTMINIONS":
+                float[] inspire = (float[])comboInfo.GetEffect(Combo.Inspire);
+                Instantiate(SpriteHolder.instance.t_pfEffect_BoostMinionsCircle, position, Quaternion.identity).GetComponent<Effect_BoostMinionsCircle>().maxSize = inspire[0] * 2f;
+                foreach (ITargetable target in Unit.GetUnitsInsideAoeArea(position, inspire[0], false)) {
+                    if (!(target is Friendly)) continue;
+                    Transform fire = Instantiate(SpriteHolder.instance.t_pfEffect_BoostMinionsFire);
+                    fire.parent = target.GetTransform();
+                    fire.localPosition = Vector3.zero;
+                    fire.GetComponent<Effect_BoostMinionsFire>().SetTimer(inspire[1]);
+                    (target as Friendly).BoostMinion(inspire[1]);
                 }
                 break;
-            case Combo.Earthshatter:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboEarthshatter, aimVector);
+            case "COMBO_EARTHSHATTER":
+                float[] earthshatter = (float[])comboInfo.GetEffect(Combo.Earthshatter);
                 Sound_Manager.PlaySound(Sound.Combo_Earthshatter, position);
+                Instantiate(SpriteHolder.instance.t_pfEffect_Earthshatter, position, Quaternion.identity);
                 GameHandler.ShakeCamera(10f, .2f);
-                float range = ((float[])effect)[0];
-                Damage_Info buildingDamageInfo = new Damage_Info(1, 1, 1, 1, 1, (int)((float[])effect)[1]);
-                foreach (ITargetable target in Unit.GetUnitsInsideAoeArea(position, range, true)) {
+                Damage_Info buildingDamageInfo = new Damage_Info(1, 1, 1, 1, 1, (int)earthshatter[1]);
+                foreach (ITargetable target in Unit.GetUnitsInsideAoeArea(position, earthshatter[0], true)) {
                     target.GetStunned();
                 }
-                foreach (ITargetable target in Building.GetTargetsInsideAoeArea_Alive(position, range, true)) {
+                foreach (ITargetable target in Building.GetTargetsInsideAoeArea_Alive(position, earthshatter[0], true)) {
                     target.Damage(this, buildingDamageInfo);
                 }
                 break;
-            case Combo.SuperSlash:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboSuperSlashStart, aimVector);
-                GameHandler.FootstepsSoundPause();
-                GameHandler.EffectsCamera_Enable(2.5f, .7f);
-                new Combo_SuperSlash(comboInfo);
+        }
+    }
+
+    /// <summary>
+    /// Flurry's slashes land as its animation ends; SuperSlash slides and ends after its start.
+    /// A finished combo gives the player back.
+    /// </summary>
+    private void OnAnimComplete(UnitAnim unitAnim) {
+        UnitAnimType unitAnimType = UnitAnimation.ConvertUnitAnimToUnitAnimType(unitAnim);
+        switch (unitAnimType) {
+            case UnitAnimType.ComboSuperSlashStart:
+                unitAnimation.PlayAnimForced(UnitAnimType.ComboSuperSlashSlide, comboAimVector);
+                return;
+            case UnitAnimType.ComboSuperSlashSlide:
+                unitAnimation.PlayAnimForced(UnitAnimType.ComboSuperSlashEnd, comboAimVector);
+                return;
+            case UnitAnimType.ComboSuperSlashEnd:
+                transform.Find("Body").gameObject.layer = 0;
                 break;
-            case Combo.SuperSelf:
-                unitAnimation.PlayAnimForced(UnitAnimType.ComboSuperSelf, aimVector);
-                new Combo_SuperSelf(comboInfo);
+            case UnitAnimType.ComboFlurry:
+                Unit.PlayerComboAttack(GetPosition(), Combo.Flurry, comboAimVector, ATTACK_FOV, ATTACK_REACH / 2f);
                 break;
+        }
+        if (UnitSkeleton.IsComboAnim(unitAnimType)) {
+            comboActive = false;
+            attackBlockMoveTimer = 0f;
         }
     }
 
@@ -368,42 +411,42 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
 
     public void HealthHeal(int amount, bool flash) {
         health = Mathf.Min(health + amount, healthMax);
-        if (flash) {
-            float otherColor = 0f;
-            Color color = new Color(0f, 1f, 0f);
-            Material mat = transform.Find("Body").GetComponent<MeshRenderer>().material;
-            FunctionUpdater.NewFunc(() => {
-                otherColor += 2f * Time.deltaTime;
-                color.r = otherColor;
-                color.b = otherColor;
-                mat.color = color;
-                return otherColor >= 1f;
-            }, "HealthHealFlash", true);
-        }
+        if (flash) FlashBody(new Color(0f, 1f, 0f), "HealthHealFlash");
     }
 
     /// <summary>
-    /// Nothing is taken while dead, during a combo or in the tutorial battle; at zero the player dies.
+    /// The body shows color and fades back to white in half a second.
+    /// </summary>
+    private void FlashBody(Color color, string name) {
+        Material mat = transform.Find("Body").GetComponent<MeshRenderer>().material;
+        float fade = 0f;
+        FunctionUpdater.NewFunc(() => {
+            fade += 2f * Time.deltaTime;
+            mat.color = Color.Lerp(color, Color.white, fade);
+            return fade >= 1f;
+        }, name, true);
+    }
+
+    /// <summary>
+    /// Nothing is taken while dead or invulnerable; at zero the player dies.
     /// </summary>
     private void HealthDamage(int amount) {
-        if (dead || invulnerableTimer > 0f || GameState_Tutorial.active) return;
+        if (dead || IsInvulnerable()) return;
         health = Mathf.Max(0, health - amount);
         Sound_Manager.PlaySound(Sound.Player_Hit, GetPosition());
         Multiplayer_Both.Send_PlayerData(new Network_PlayerDamage(amount));
         if (health <= 0) {
             PlayerDead();
         } else {
-            float otherColor = 0f;
-            Color color = new Color(1f, 0f, 0f);
-            Material mat = transform.Find("Body").GetComponent<MeshRenderer>().material;
-            FunctionUpdater.NewFunc(() => {
-                otherColor += 2f * Time.deltaTime;
-                color.g = otherColor;
-                color.b = otherColor;
-                mat.color = color;
-                return otherColor >= 1f;
-            }, "PlayerDamageColor", true);
+            FlashBody(new Color(1f, 0f, 0f), "PlayerDamageColor");
         }
+    }
+
+    /// <summary>
+    /// During a combo and in the tutorial battle.
+    /// </summary>
+    private bool IsInvulnerable() {
+        return comboActive || GameState_Tutorial.active;
     }
 
     /// <summary>
@@ -426,7 +469,7 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         health = healthMax;
         transform.position = respawnPosition;
         state = State.Normal;
-        transform.Find("Body").GetComponent<MeshRenderer>().material.color = new Color(1f, 1f, 1f, 1f);
+        transform.Find("Body").GetComponent<MeshRenderer>().material.color = Color.white;
         Multiplayer_Both.Send_PlayerData(new Network_PlayerSimpleAction(Network_PlayerSimpleAction.Type.Respawn));
     }
 
@@ -458,19 +501,26 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         return null;
     }
 
-    // The player shows no health buttons to highlight.
-    public void ShowHighlightHealthButtons() { }
-    public void HideHighlightHealthButtons() { }
+    /// <summary>
+    /// The player shows no health buttons, so there is nothing to highlight.
+    /// </summary>
+    public void ShowHighlightHealthButtons() {
+        Debug.LogError("PLAYER HAS NO HEALTH BUTTONS!");
+    }
+
+    public void HideHighlightHealthButtons() {
+        Debug.LogError("PLAYER HAS NO HEALTH BUTTONS!");
+    }
 
     #endregion
 
     #region Stun
 
     /// <summary>
-    /// A stun lasts 1.15 s and no new one takes for 2.3 s from its start; none while dead or in a combo.
+    /// A stun lasts 1.15 s and no new one takes for 2.3 s from its start; none while dead or invulnerable.
     /// </summary>
     public void GetStunned() {
-        if (state != State.Normal || invulnerableTimer > 0f || Time.time < stunnedImmuneTimer) return;
+        if (state != State.Normal || IsInvulnerable() || Time.time < stunnedImmuneTimer) return;
         stunnedImmuneTimer = Time.time + 2.3f;
         stunnedTimer = 1.15f;
         state = State.Stunned;
@@ -556,7 +606,7 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
     /// </summary>
     public void Knockback(Vector3 from, float distance) {
         Vector3 dir = (GetPosition() - from).normalized;
-        RaycastHit2D raycastHit = Physics2D.Raycast(GetPosition(), dir, distance, GameHandler.layerMaskPathBlockers);
+        RaycastHit2D raycastHit = TestRaycast(dir, distance);
         if (raycastHit.collider != null) {
             distance = raycastHit.distance - 1f;
         }
@@ -580,12 +630,23 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
         SimpleAction,
     }
 
+    /// <summary>
+    /// Sent as Unit.Network_UnitData is: the network type byte, '8' (FullState) to '>' (SimpleAction)
+    /// after the units' '0' to '7', then the Save() bytes.
+    /// </summary>
     public interface Network_PlayerData {
         byte[] Save();
+        byte GetNetworkTypeByte() {
+            return (byte)('0' + Save()[0]);
+        }
+        bool DoSendAsReliable() {
+            return true;
+        }
     }
 
     /// <summary>
-    /// Position 0-3, movement direction 4-5, move block timer 6-9 (a float).
+    /// Position 0-3, movement direction 4-5, move block timer 6-9 (a float). Sent unreliably: it
+    /// repeats every frame, so a lost one is followed by the next.
     /// </summary>
     public struct Network_PlayerFullState : Network_PlayerData {
         public Vector3 position;
@@ -604,6 +665,10 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
             byteList.AddRange(MyUtils.Save_ByteDir(movementVector));
             byteList.AddRange(System.BitConverter.GetBytes(attackBlockMoveTimer));
             return byteList.ToArray();
+        }
+
+        public bool DoSendAsReliable() {
+            return false;
         }
 
         public static Network_PlayerFullState Load(byte[] byteArr) {

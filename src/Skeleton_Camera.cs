@@ -1,4 +1,4 @@
-// Rendering stand-in for the character preview camera: keeps the sheet, the render texture and the animation played; draws nothing.
+// Rendering stand-in for the character preview camera: keeps the sheet, the render texture and the animation played; its render is the texture's name.
 using UnityEngine;
 
 /// <summary>
@@ -12,6 +12,8 @@ public class Skeleton_Camera : MonoBehaviour {
     public UnitAnimation unitAnimation;
     public RenderTexture renderTexture;
 
+    private Texture2D spriteSheet;
+
     /// <summary>A square render texture of that size for the camera, and the sheet on the skeleton.</summary>
     public void Setup(Texture2D spriteSheet, int size) {
         renderTexture = new RenderTexture(size, size, 24);
@@ -20,7 +22,13 @@ public class Skeleton_Camera : MonoBehaviour {
     }
 
     public void ChangeSpriteSheet(Texture2D spriteSheet) {
+        this.spriteSheet = spriteSheet;
         skeleton.Find("Body").GetComponent<MeshRenderer>().material.mainTexture = spriteSheet;
+    }
+
+    /// <summary>The frame's render: the texture tells which sheet it shows and the way the skeleton faces.</summary>
+    private void LateUpdate() {
+        renderTexture.name = (spriteSheet == null ? "none" : spriteSheet.name) + " facing " + (Vector2)unitAnimation.GetAnimDir();
     }
 
 }

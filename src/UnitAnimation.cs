@@ -16,6 +16,15 @@ public class UnitAnimation : UnitAnimation_Base {
         this.frameRateMod = frameRateMod;
     }
 
+    /// <summary>
+    /// A looping animation (idle, walk) waits for a running one-shot one (an attack, a combo) to
+    /// complete instead of cutting it: the players ask for their idle or walk every frame.
+    /// </summary>
+    public override void MovementDir(Vector3 dir, UnitAnimType unitAnimType) {
+        if (activeUnitAnim != null && !activeUnitAnim.loop && IsActiveAnimType(activeUnitAnim.unitAnimType) && UnitSkeleton.GetUnitAnim(unitAnimType).loop) return;
+        base.MovementDir(dir, unitAnimType);
+    }
+
     public void MovementDirForced(Vector3 dir, UnitAnimType unitAnimType) {
         PlayAnimForced(unitAnimType, dir);
     }

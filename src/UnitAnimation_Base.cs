@@ -97,7 +97,7 @@ public class UnitAnimation_Base : MonoBehaviour {
     /// <summary>
     /// Faces dir with the animation, starting it unless it is already playing.
     /// </summary>
-    public void MovementDir(Vector3 dir, UnitAnimType unitAnimType) {
+    public virtual void MovementDir(Vector3 dir, UnitAnimType unitAnimType) {
         if (IsActiveAnimType(unitAnimType)) {
             SetDir(dir);
         } else {
@@ -112,6 +112,10 @@ public class UnitAnimation_Base : MonoBehaviour {
         if (IsActiveAnimType(unitAnimType)) {
             SetDir(dir);
         }
+    }
+
+    public Vector3 GetAnimDir() {
+        return animDir;
     }
 
     public void PlayAnim(UnitAnimType unitAnimType) {

@@ -48,7 +48,9 @@ public class UnitWalker : MonoBehaviour {
         if (pathIndex >= pathList.Count) {
             MyUtils.DelVoid arrived = onArrival;
             StopMoving();
-            if (arrived != null) {
+            // A unit killed earlier this frame must not be sent back to work by its arrival.
+            ITargetable owner = GetComponent<ITargetable>();
+            if (arrived != null && (owner == null || !owner.IsDead())) {
                 arrived();
             }
         }

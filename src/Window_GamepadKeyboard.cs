@@ -14,12 +14,16 @@ public class Window_GamepadKeyboard : MonoBehaviour {
     private int maxLength;
     private System.Action<string> onOk;
 
+    private int shownFrame;
+
     private void Awake() {
         instance = this;
         gameObject.SetActive(false);
     }
 
     private void Update() {
+        // The key that opened the window is not read again by it.
+        if (Time.frameCount == shownFrame) return;
         bool shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
         // KeyCode values from Space to Z are the characters' codes: ' ', '0'..'9', 'a'..'z'.
         for (KeyCode key = KeyCode.Space; key <= KeyCode.Z; key++) {
@@ -41,6 +45,7 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 
     private void Show_Instance(string title, string text, System.Action<string> onOk, int maxLength) {
         gameObject.SetActive(true);
+        shownFrame = Time.frameCount;
         transform.Find("Title").GetComponent<Text>().text = title;
         transform.Find("Text").GetComponent<Text>().text = text;
         this.text = text;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The info window's knights tab: the player's knights, one a line. Up and down pick one, select
-/// orders him to the cursor, back closes.
+/// closes the tab to order him: the next select on the overmap sends him to the cursor.
 /// </summary>
 public class Window_HeroOrders : MonoBehaviour {
 
@@ -33,10 +33,9 @@ public class Window_HeroOrders : MonoBehaviour {
             selectedIndex++;
             Refresh(heroList);
         } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select) && selectedIndex < heroList.Count) {
-            Overmap_Hero hero = heroList[selectedIndex];
-            hero.targetPosition = OvermapControls.cursorPosition;
+            OvermapControls.orderingHero = heroList[selectedIndex];
             Hide_Instance();
-            Event_Speaker.Broadcast(Event_Trigger.Window_HeroOrders_OrderingHero, hero);
+            Event_Speaker.Broadcast(Event_Trigger.Window_HeroOrders_OrderingHero, OvermapControls.orderingHero);
         }
     }
 

@@ -24,12 +24,16 @@ public class Window_MultipleChoice : MonoBehaviour {
     private Choice[] choices;
     private int selected;
 
+    private int shownFrame;
+
     private void Awake() {
         instance = this;
         gameObject.SetActive(false);
     }
 
     private void Update() {
+        // The key that opened the window is not read again by it.
+        if (Time.frameCount == shownFrame) return;
         if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Up)) {
             selected = (selected + choices.Length - 1) % choices.Length;
             RefreshChoices();
@@ -55,6 +59,7 @@ public class Window_MultipleChoice : MonoBehaviour {
 
     private void Show_Instance(string title, Choice[] choices) {
         gameObject.SetActive(true);
+        shownFrame = Time.frameCount;
         transform.Find("Title").GetComponent<Text>().text = title;
         this.choices = choices;
         selected = 0;

@@ -144,6 +144,27 @@ public class BattleTests {
     }
 
     [Fact]
+    public void HeroOrders_InACastleSiege_TheDefenderComesOutThroughTheSidePassage() {
+        OvermapNode castle = new OvermapNode();
+        castle.type = OvermapNode.Type.Castle;
+        castle.overmapNodeArmyHolder = new Overmap_NodeArmyHolder(castle, true, 1);
+        GameHandler.overmapNode = castle;
+        StartBattle();
+        Hero defender = EnemyHero();
+        Isolate(defender);
+        Player.instance.TeleportTo(new Vector3(-3000, 0));
+        Vector3 courtyardPassage = GameState_CastleSiege.GetHeroSidePassagePosition(GameState_CastleSiege.Location.Courtyard);
+
+        Assert.True(RunUntil(() => Vector3.Distance(defender.GetPosition(), courtyardPassage) < 15f, 300));
+        Run("wait 1");
+        Event_Speaker.Broadcast(Event_Trigger.Time_Tick_10);
+
+        Assert.Equal(GameState_CastleSiege.GetHeroSidePassagePosition(GameState_CastleSiege.Location.Outside), defender.GetPosition());
+        List<Vector3> outside = GameState_CastleSiege.GetDefenderMoveToList(GameState_CastleSiege.Location.Outside);
+        Assert.True(RunUntil(() => outside.Any(position => Vector3.Distance(defender.GetPosition(), position) < 15f), 300));
+    }
+
+    [Fact]
     public void HeroFighting_ChasesATarget_SlashesInItsConeAndKillsIt() {
         StartBattle();
         Hero hero = EnemyHero();
@@ -219,25 +240,28 @@ public class BattleTests {
     }
 
     [Fact]
-    public void HeroPrompts_ShowTheSequenceOnEnemyHeroes_AndFollowTheInputDevice() {
+    public void HeroPrompts_ShowTheSequenceOnEnemyHeroes_HighlightedWhenAimed_AndFollowTheInputDevice() {
         StartBattle();
         Hero hero = EnemyHero();
+        hero.TeleportTo(Player.instance.GetPosition() + new Vector3(20, 0));
         Isolate(hero);
         hero.Wait(999f);
+        hero.SetInvulnerableAngle(120, 0);
+        Run("wait 1");
         Transform prompts = hero.transform.Find("HealthButtons");
         List<Player.GamepadButton> sequence = hero.GetHealthButtonList();
 
         Assert.Equal(sequence.Count, prompts.childCount);
         Assert.Equal(0, FriendlyHero().transform.Find("HealthButtons").childCount);
         Assert.Equal(sequence[0] == Player.GamepadButton.X ? "J" : "K", prompts.GetChild(0).GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("s_KeyboardSquare", prompts.GetChild(0).Find("Highlight").GetComponent<SpriteRenderer>().sprite.name);
 
-        Run("press Joystick1Button1");
-        Assert.Equal(sequence[0] == Player.GamepadButton.X ? "Joystick1Button2" : "Joystick1Button3", prompts.GetChild(0).GetComponent<SpriteRenderer>().sprite.name);
-
-        hero.Damage(sequence[0], Player.instance);
-        Run("wait 1");
+        Run(sequence[0] == Player.GamepadButton.X ? "press Joystick1Button2" : "press Joystick1Button3", "wait 1");
         Assert.Equal(.3f, PromptAlphas(hero)[0], 3);
-        Assert.Equal(1f, PromptAlphas(hero)[1], 3);
+        Assert.Null(prompts.GetChild(0).Find("Highlight"));
+        Assert.Equal(sequence[1] == Player.GamepadButton.X ? "Joystick1Button2" : "Joystick1Button3", prompts.GetChild(1).GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("s_Circle", prompts.GetChild(1).Find("Highlight").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.True(prompts.GetChild(1).Find("Highlight").gameObject.activeSelf);
     }
 
     // ---------------------------------------------------------------- [F] the player
@@ -307,7 +331,7 @@ public class BattleTests {
     }
 
     [Fact]
-    public void Combo_Whirlwind_PaysABar_AndHitsTheUnitsAndHeroesAround() {
+    public void Combo_Whirlwind_PaysABar_AndItsAnimationHitsTheUnitsAndHeroesAround() {
         GameState.comboInfo.whirlwind = 1;
         GameState.playerInfo.upgradeLevelSpecialsBarsMax = 1;
         GameState.playerInfo.upgradeLevelStartingCombo = 2;
@@ -323,14 +347,40 @@ public class BattleTests {
         Run("wait 1");
         Assert.Equal(2, Player.instance.GetSpecialsBars());
 
-        Run("press U", "press J", "press J", "press J", "press J", "wait 2");
-
+        Run("press U", "press J", "press J", "press J", "press J");
         Assert.Equal(1, Player.instance.GetSpecialsBars());
+        Assert.False(minion.IsDead());
+
+        Run("wait 10");
         Assert.True(minion.IsDead());
         Assert.True(archer.IsDead());
         Assert.False(farMinion.IsDead());
         Assert.Equal(1f - (float)hero.heroInfo.healthAmountPerCombo / hero.heroInfo.health, HealthBar(hero), 3);
         Assert.Equal(3, PlayerPrefs.GetInt("Stats_ComboKills"));
+    }
+
+    [Fact]
+    public void Combo_SuperSlash_ThePlayerCannotBeHurtUntilItsLastAnimationEnds_ThenMovesAgain() {
+        GameState.comboInfo.superslash = 1;
+        GameState.playerInfo.upgradeLevelSpecialsBarsMax = 3;
+        GameState.playerInfo.upgradeLevelStartingCombo = 4;
+        StartBattle();
+        Vector3 position = Player.instance.GetPosition();
+        Unit minion = Spawn(Unit.Type.Minion, position + new Vector3(100, 0), false);
+        Isolate(minion);
+        int health = Player.instance.GetHealth();
+
+        Run("press U", "press L", "press L", "press L", "press L", "wait 10");
+        Assert.True(minion.IsDead());
+        Player.instance.Damage(minion, new Damage_Info(10, 1, 1, 1, 1, 1));
+        Run("hold D", "wait 20");
+        Assert.Equal(health, Player.instance.GetHealth());
+        Assert.InRange(Player.instance.GetPosition().x, position.x - 1f, position.x + 1f);
+
+        Run("wait 30");
+        Assert.True(Player.instance.GetPosition().x > position.x + 10f);
+        Player.instance.Damage(minion, new Damage_Info(10, 1, 1, 1, 1, 1));
+        Assert.Equal(health - 10, Player.instance.GetHealth());
     }
 
     [Fact]

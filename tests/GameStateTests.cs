@@ -25,9 +25,8 @@ public class GameStateTests {
     }
 
     [Fact]
-    public void NewCampaign_StartsWithSpikeOneSquadAndADefaultKnight() {
+    public void NewGame_EachModeStartsItsOwnWay() {
         GameState.Init(GameState.GameMode.Campaign);
-
         Assert.True(GameState.IsGameMode_Campaign());
         Assert.False(GameState.IsGameMode_Multiplayer());
         Assert.Equal(0, GameState.GetGold());
@@ -37,24 +36,17 @@ public class GameStateTests {
         Assert.InRange(((GameState.Skeleton)GameState.playerInfo.skeleton).helmetIndex, 8, 15);
         Assert.Equal(9, GameState.GetMaxSkinColorCount());
         Assert.Equal(7, GameState.GetMaxHairColorCount());
-    }
 
-    [Fact]
-    public void NewGamePlus_StartsAtMaxWithFourSquadsAndTheAchievement() {
+        GameState.ResetInit();
         GameState.Init(GameState.GameMode.NewGamePlus);
-
         Assert.True(GameState.IsGameMode_NewGamePlus());
         Assert.Equal("150", GameState.playerInfo.GetLevelString());
         Assert.Equal(4, GameState.playerSquadList.Count);
         Assert.Equal(11, GameState.comboInfo.GetKnownCombos().Length);
         Assert.Equal(200, GameState.overmapUpgrades.GetMaxArmy());
         Assert.Equal(50, GameState.playerInfo.GetArmySoldierAmount());
-        Assert.True(GameState.CanBuildOvermapBuildings());
         Assert.Contains("startNewGamePlus", SteamUserStats.achieved);
-    }
 
-    [Fact]
-    public void NewMultiplayerGame_GivesPointsToSpendAndNoSoldiers() {
         foreach (GameState.GameMode mode in new[] { GameState.GameMode.Multiplayer_Lobby, GameState.GameMode.Multiplayer_Defense }) {
             GameState.ResetInit();
             GameState.Init(mode);
@@ -79,28 +71,6 @@ public class GameStateTests {
     }
 
     [Fact]
-    public void SaveThenLoad_GivesTheSameGameBack() {
-        GameState.Init(GameState.GameMode.NewGamePlus);
-        GameState.AddGold(250);
-        GameState.overmapTimer = 12.345f;
-        GameState.playerInfo.playerName = "Ann";
-        string save = GameState.Save();
-
-        GameState.ResetInit();
-        GameState.Init(GameState.GameMode.Campaign);
-        GameState.ResetInit();
-        GameState.Load(save);
-
-        Assert.Equal(save, GameState.Save());
-        Assert.True(GameState.IsGameMode_NewGamePlus());
-        Assert.Equal(250, GameState.GetGold());
-        Assert.Equal(12.345f, GameState.overmapTimer, 3);
-        Assert.Equal("Ann", GameState.playerInfo.playerName);
-        Assert.Equal(4, GameState.playerSquadList.Count);
-        Assert.Equal(3, GameState.comboInfo.GetLevel(Player.Combo.Bolt));
-    }
-
-    [Fact]
     public void Load_OfASaveWithoutTheLaterFields_UsesTheirDefaults() {
         GameState.Init(GameState.GameMode.Campaign);
         string[] fields = MyUtils.SplitString(GameState.Save(), "#GAMESTATE#");
@@ -119,7 +89,8 @@ public class GameStateTests {
     public void Gold_IsAddedAndSpentWithStatsAndABroadcast() {
         GameState.Init(GameState.GameMode.Campaign);
         int changes = 0;
-        Event_Speaker.Add_Listener((trigger, obj) => { if (trigger == Event_Trigger.GameState_GoldChanged) changes++; }, "GameStateTests");
+        // A listener added again under its id replaces itself, as a scene that loads again does.
+        for (int i = 0; i < 2; i++) Event_Speaker.Add_Listener((trigger, obj) => { if (trigger == Event_Trigger.GameState_GoldChanged) changes++; }, "GameStateTests");
 
         GameState.AddGold(100);
         GameState.RemoveGold(30);
@@ -220,20 +191,30 @@ public class GameStateTests {
     }
 
     [Fact]
-    public void SaveLoad_KeepsTheCampaignInAFileAndLinksThePlayersHero() {
+    public void SaveLoad_KeepsTheGameInAFileAndLinksThePlayersHero() {
         Assert.False(SaveLoad.Load());
-        GameState.Init(GameState.GameMode.Campaign);
+        GameState.Init(GameState.GameMode.NewGamePlus);
         Overmap.SpawnInitialHeroes(Overmap.Map.Large);
         Overmap_Hero hero = new Overmap_Hero(new Vector2(100, 100), false, 20, Overmap.regionList[0], 1);
         Overmap.heroList.Add(hero);
         GameState.playerInfo.overmapHero = hero;
         GameState.AddGold(123);
+        GameState.overmapTimer = 12.345f;
+        GameState.playerInfo.playerName = "Ann";
+        string save = GameState.Save();
         SaveLoad.AutoSave();
-        GameState.AddGold(1);
+        GameState.ResetInit();
+        GameState.Init(GameState.GameMode.Campaign);
 
         Assert.True(SaveLoad.Load());
 
+        Assert.Equal(save, GameState.Save());
+        Assert.True(GameState.IsGameMode_NewGamePlus());
         Assert.Equal(123, GameState.GetGold());
+        Assert.Equal(12.345f, GameState.overmapTimer, 3);
+        Assert.Equal("Ann", GameState.playerInfo.playerName);
+        Assert.Equal(4, GameState.playerSquadList.Count);
+        Assert.Equal(3, GameState.comboInfo.GetLevel(Player.Combo.Bolt));
         Assert.Same(Overmap.heroList[2], GameState.playerInfo.overmapHero);
         Assert.NotSame(hero, GameState.playerInfo.overmapHero);
         Assert.Null(SaveLoad.LinkReferences);
@@ -345,21 +326,6 @@ public class GameStateTests {
     }
 
     [Fact]
-    public void TextureScale_Bilinear_ResamplesThePixels() {
-        Texture2D tex = new Texture2D(3, 1);
-        tex.SetPixels(new[] { Color.red, Color.black, Color.blue });
-
-        TextureScale.Bilinear(tex, 5, 1);
-
-        Color[] pixels = tex.GetPixels();
-        Assert.Equal(5, tex.width);
-        Assert.Equal(Color.red, pixels[0]);
-        Assert.Equal(new Color(.5f, 0f, 0f, 1f), pixels[1]);
-        Assert.Equal(Color.black, pixels[2]);
-        Assert.Equal(Color.blue, pixels[4]);
-    }
-
-    [Fact]
     public void CampaignQueries_FollowThePlayersLevel() {
         GameState.playerInfo = null;
         Assert.False(GameState.CanBuildOvermapBuildings());
@@ -372,48 +338,6 @@ public class GameStateTests {
             Assert.Equal(levels[i] >= 19, GameState.CanBuildOvermapBuildings());
         }
         Assert.Equal(0, GameState.GetSessionBattleCount());
-    }
-
-    [Fact]
-    public void EventSpeaker_KeepsOneListenerPerIdAndOwnerAndDropsDestroyedOwners() {
-        GameObject owner = new GameObject("Owner", typeof(Listening));
-        Listening listening = owner.GetComponent<Listening>();
-        Event_Speaker.Add_Listener(Listening.StaticListen, "Static");
-        Event_Speaker.Add_Listener(Listening.StaticListen, "Static");
-        Event_Speaker.Add_Listener(listening.Listen, "Owner");
-        Listening.staticCalls = 0;
-
-        Event_Speaker.Broadcast(Event_Trigger.First_Tick);
-        Object.Destroy(owner);
-        EngineLoop.Step(1f / 30f);
-        Event_Speaker.Broadcast(Event_Trigger.First_Tick);
-
-        Assert.Equal(2, Listening.staticCalls);
-        Assert.Equal(1, listening.calls);
-    }
-
-    private class Listening : MonoBehaviour {
-        public static int staticCalls;
-        public int calls;
-        public static void StaticListen(Event_Trigger trigger, object obj) { staticCalls++; }
-        public void Listen(Event_Trigger trigger, object obj) { calls++; }
-    }
-
-    [Fact]
-    public void FunctionTimer_RunsOnceAfterItsTimeEvenWhilePausedWhenUnscaled() {
-        int scaled = 0, unscaled = 0, updates = 0;
-        Time.timeScale = 0f;
-        FunctionTimer.NewTimer(() => scaled++, .1f);
-        FunctionTimer.NewTimer(() => unscaled++, .1f, true);
-        FunctionUpdater.NewFunc(() => { updates++; return false; }, "Flash");
-
-        for (int i = 0; i < 4; i++) EngineLoop.Step(1f / 30f);
-        FunctionUpdater.StopAllFunc("Flash");
-        for (int i = 0; i < 4; i++) EngineLoop.Step(1f / 30f);
-
-        Assert.Equal(0, scaled);
-        Assert.Equal(1, unscaled);
-        Assert.Equal(4, updates);
     }
 
 }

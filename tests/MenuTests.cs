@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -24,17 +23,28 @@ public class MenuTests {
         foreach (string line in lines) Host.Run(line);
     }
 
+    /// <summary>Starts the program at that scene; the keys typed next act at once.</summary>
     private static void Start(string scene) {
         Host.Start(scene, 1);
-        Run("wait 2");
+    }
+
+    /// <summary>What the screen shows at that path, or null when it is not on screen.</summary>
+    private static string Shown(string path) {
+        string line = EngineLoop.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + "  "));
+        return line == null ? null : line.Substring(path.Length + 2);
     }
 
     /// <summary>The text shown at that path, or null when it is not on screen.</summary>
     private static string Text(string path) {
-        string line = EngineLoop.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + "  "));
-        if (line == null) return null;
-        int start = line.IndexOf("text=\"") + 6;
-        return line.Substring(start, line.IndexOf('"', start) - start);
+        string shown = Shown(path);
+        if (shown == null) return null;
+        int start = shown.IndexOf("text=\"") + 6;
+        return shown.Substring(start, shown.IndexOf('"', start) - start);
+    }
+
+    /// <summary>The preview at that path shows the sheet facing that way.</summary>
+    private static void AssertPreview(string path, Texture2D sheet, string facing) {
+        Assert.Equal("alpha=1 texture=" + sheet.name + " facing " + facing, Shown(path));
     }
 
     /// <summary>Clears the text entry and types the text, then confirms it.</summary>
@@ -46,10 +56,6 @@ public class MenuTests {
             if (char.IsUpper(c)) Run("release LeftShift");
         }
         Run("press Return");
-    }
-
-    private static Vector3 AnimDir(Skeleton_Camera skeletonCamera) {
-        return (Vector3)typeof(UnitAnimation_Base).GetField("animDir", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(skeletonCamera.unitAnimation);
     }
 
     private static string PartIndex(GameSettings.SpriteType spriteType, int index) {
@@ -108,9 +114,19 @@ public class MenuTests {
         Localization.onChangeLanguage();
         Assert.Equal(Localization.GetString(Localization.Key.ThankYouForSupport), label.text);
 
-        Run("press Escape", "wait 1");
+        Run("press Escape");
         Assert.Null(Text("Canvas/Window_Credits/Label_Developer"));
         Assert.Equal("New Campaign", Text("Canvas/Window_MainMenu/NewGame/Text"));
+
+        // Opened again, it does not act on the key that opened it.
+        System.Console.SetOut(output = new StringWriter());
+        try {
+            Run("press Return");
+        } finally {
+            System.Console.SetOut(console);
+        }
+        Assert.Equal("", output.ToString());
+        Assert.Equal("Developer", Text("Canvas/Window_Credits/Label_Developer"));
     }
 
     [Fact]
@@ -119,21 +135,26 @@ public class MenuTests {
         Run("press Return", "wait 1");
         string creator = "Canvas/Window_CharacterCreator/";
 
+        // Typing a name does not turn the preview.
         Run("press Return");
-        Type("Ann Lee ");
-        Assert.Equal("Ann Lee", GameState.playerInfo.playerName);
-        Assert.Equal("Ann Lee", Text(creator + "Name/Text"));
+        Type("Ann Lee r ");
+        Assert.Equal("Ann Lee r", GameState.playerInfo.playerName);
+        Assert.Equal("Ann Lee r", Text(creator + "Name/Text"));
+        AssertPreview(creator + "SkeletonCamera", GameState.playerInfo.GetSkeletonSpriteSheet(), "(0.00, -1.00)");
         Run("press RightArrow", "press Return");
-        Assert.NotEqual("Ann Lee", GameState.playerInfo.playerName);
+        Assert.NotEqual("Ann Lee r", GameState.playerInfo.playerName);
         Assert.Equal(GameState.playerInfo.playerName, Text(creator + "Name/Text"));
 
-        // Skeleton type: Full Knight, then back to body parts; the choice window closes each time.
+        // Skeleton type: Full Knight, then back to body parts; the choice window stays open until a
+        // choice, each time it opens.
         Run("press RightArrow", "press Return", "press DownArrow", "press Return");
         Assert.IsType<GameState.SkeletonFullKnight>(GameState.playerInfo.skeleton);
         Assert.Equal("Body", Text(creator + "Helmet/Text"));
         Assert.Equal("-", Text(creator + "Body/Index"));
         Assert.Null(Text("Canvas/Window_MultipleChoice/Title"));
-        Run("press Return", "press Return");
+        Run("press Return");
+        Assert.Equal("Skeleton Type", Text("Canvas/Window_MultipleChoice/Title"));
+        Run("press Return");
         GameState.Skeleton skeleton = Assert.IsType<GameState.Skeleton>(GameState.playerInfo.skeleton);
 
         Run("press DownArrow");
@@ -156,10 +177,8 @@ public class MenuTests {
         Run("press DownArrow", "press Return");
         Assert.NotEqual(look, skeleton.Save());
 
-        Skeleton_Camera skeletonCamera = (Skeleton_Camera)typeof(Window_CharacterCreator).GetField("skeletonCamera", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window_CharacterCreator.instance);
-        Assert.Same(skeleton.GetSkeletonSpriteSheet(), skeletonCamera.skeleton.Find("Body").GetComponent<MeshRenderer>().material.mainTexture);
-        Run("press R");
-        Assert.Equal(new Vector3(1, 0), AnimDir(skeletonCamera));
+        Run("press LeftControl");
+        AssertPreview(creator + "SkeletonCamera", skeleton.GetSkeletonSpriteSheet(), "(1.00, 0.00)");
 
         Run("press DownArrow", "press Return", "wait 10");
         Assert.Equal("GameScene", Loader.GetActiveScene());
@@ -197,15 +216,15 @@ public class MenuTests {
         Assert.Equal("Saved Knight", Text("Canvas/Window_EditCharacterCreator/Name/Text"));
 
         Run("press Return", "press DownArrow", "press Return");
-        GameState.SkeletonFullKnight knight = Assert.IsType<GameState.SkeletonFullKnight>(((ISkeleton)typeof(Window_EditCharacterCreator).GetField("skeleton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window_EditCharacterCreator.instance)));
-        Assert.IsType<GameState.Skeleton>(GameState.playerInfo.skeleton);
-        string firstKnight = knight.fullKnightSpriteName;
+        Assert.Equal("Body", Text("Canvas/Window_EditCharacterCreator/Helmet/Text"));
+        string firstKnight = Text("Canvas/Window_EditCharacterCreator/Helmet/Index");
         Run("press DownArrow", "press Return");
-        Assert.NotEqual(firstKnight, knight.fullKnightSpriteName);
-        Assert.Equal(KnightIndex(knight), Text("Canvas/Window_EditCharacterCreator/Helmet/Index"));
+        string knightIndex = Text("Canvas/Window_EditCharacterCreator/Helmet/Index");
+        Assert.NotEqual(firstKnight, knightIndex);
+        Assert.IsType<GameState.Skeleton>(GameState.playerInfo.skeleton);
 
         Run("press UpArrow", "press UpArrow", "press Return");
-        Assert.Same(knight, GameState.playerInfo.skeleton);
+        Assert.Equal(knightIndex, KnightIndex(Assert.IsType<GameState.SkeletonFullKnight>(GameState.playerInfo.skeleton)));
         Run("wait 10");
         Assert.Equal("Overmap", Loader.GetActiveScene());
     }
@@ -230,9 +249,8 @@ public class MenuTests {
         Assert.NotEqual(look, skeleton.Save());
         look = skeleton.Save();
         Assert.Equal(look, PlayerPrefs.GetString("MultiplayerSkeleton"));
-        Assert.Same(skeleton.GetSkeletonSpriteSheet(), MultiplayerScene.skeletonCamera.skeleton.Find("Body").GetComponent<MeshRenderer>().material.mainTexture);
-        Run("press R", "press R");
-        Assert.Equal(new Vector3(0, 1), AnimDir(MultiplayerScene.skeletonCamera));
+        Run("press LeftControl", "press LeftControl");
+        AssertPreview(menu + "SkeletonCamera", skeleton.GetSkeletonSpriteSheet(), "(0.00, 1.00)");
 
         // Back to the main panel.
         Run("press DownArrow", "press Return", "wait 1");

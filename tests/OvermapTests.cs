@@ -69,26 +69,48 @@ public class OvermapTests {
         Overmap.regionList[region].castle.OvermapBattleOver(true);
     }
 
-    [Fact]
-    public void TutorialChain_FromTutorialBattleToVillageTutorial() {
-        NewGame(GameState.GameMode.Campaign);
-        OvermapNode tutorialNode = new OvermapNode();
-        tutorialNode.type = OvermapNode.Type.Tutorial;
-        tutorialNode.overmapNodeArmyHolder = new Overmap_NodeArmyHolder(tutorialNode, true, 1);
-        Overmap.temporaryNode = tutorialNode;
-        GameState_Tutorial.Begin();
+    /// <summary>Holds the arrow keys until the cursor (5 a frame) is on the spot, then selects and attacks it.</summary>
+    private static void AttackAt(Vector2 spot) {
+        Vector2 move = spot - (Vector2)OvermapControls.cursorPosition;
+        string x = move.x < 0 ? "LeftArrow" : "RightArrow", y = move.y < 0 ? "DownArrow" : "UpArrow";
+        Run("hold " + x, "wait " + Mathf.RoundToInt(Mathf.Abs(move.x) / 5), "release " + x);
+        Run("hold " + y, "wait " + Mathf.RoundToInt(Mathf.Abs(move.y) / 5), "release " + y);
+        Run("press Return", "press Return", "wait 10");
+        Assert.Equal("GameScene", Loader.GetActiveScene());
+    }
 
-        // The tutorial battle being over completes the tutorial.
-        tutorialNode.OvermapBattleOver(true);
+    /// <summary>The player's hits kill every unit of that side; the battle then ends by itself.</summary>
+    private static void KillAll(bool enemies) {
+        foreach (Unit unit in (enemies ? Unit.enemyList : Unit.friendlyList).ToArray()) {
+            while (!unit.IsDead()) unit.Damage(Player.GamepadButton.All, Player.instance);
+        }
+        Run("wait 100");
+    }
+
+    [Fact]
+    public void TutorialChain_FromNewCampaignThroughTheTutorialAndVillageBattles() {
+        NewGame(GameState.GameMode.Campaign);
+        MapResults.experienceAnim = null;
+        Host.Start("MainMenu", 1);
+        Run("wait 2", "press Return", "wait 1");
+        for (int i = 0; i < 7; i++) Run("press DownArrow");
+        Run("press Return", "wait 10");
+        Assert.Equal("GameScene", Loader.GetActiveScene());
+        Assert.True(GameState_Tutorial.active);
+
+        // Winning the tutorial battle records its experience, completes the tutorial and returns.
+        KillAll(true);
+        Assert.Equal("Overmap", Loader.GetActiveScene());
+        Assert.Equal(0, MapResults.experienceAnim.startLevel);
+        Assert.Equal(GameState.playerInfo.level, MapResults.experienceAnim.lastLevel);
+        Assert.True(GameState.playerInfo.level > 0);
         Assert.False(GameState_Tutorial.active);
         Assert.Null(Overmap.temporaryNode);
         Assert.Equal(1, GameState.comboInfo.healing);
         Assert.Equal(50, GameState.playerInfo.GetArmy().soldierAmount);
-        Assert.Equal("TutorialComplete", State());
         Assert.Equal(new Vector2(875, 137), Overmap.regionList[0].castle.roamerList[1].position);
         Assert.Equal(new Vector2(815, 180), Overmap.regionList[0].castle.roamerList[3].roamPosition);
 
-        OpenOvermap();
         Assert.Equal(Say(Localization.Key.WeManagedToGetOut), Message());
         Assert.False(OvermapControls.isEnabled);
         Run("press Return");
@@ -106,17 +128,16 @@ public class OvermapTests {
         // No autosave while the chain ran.
         Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "save.txt")));
 
-        // The next battle is the village: it starts the village tutorial, which ends with that battle.
+        // The village's battle is the village tutorial.
         OvermapNode village = Overmap.regionList[0].nodeList[0];
-        GameHandler.overmapNode = village;
-        GameState.GameScene_Loaded();
+        AttackAt(village.position);
+        Assert.Same(village, GameHandler.overmapNode);
         Assert.True(GameState_TutorialVillage.active);
         Assert.Equal("TeachGrabReinforcements", State());
-        village.OvermapBattleOver(true);
+        KillAll(true);
         Assert.False(GameState_TutorialVillage.active);
         Assert.False(village.IsEnemy());
 
-        OpenOvermap();
         Assert.Equal(Say(Localization.Key.WeTookSomeLosses), Message());
         Assert.Equal(new Vector3(770, 28), CameraPin());
         Assert.Equal("WaitingToCaptureFirstCastle", State());
@@ -126,65 +147,82 @@ public class OvermapTests {
     }
 
     [Fact]
+    public void Battle_LostWhenTheLastFriendlyUnitDies_TheNodeStaysTheEnemys() {
+        NewGame(GameState.GameMode.Campaign);
+        GameState.playerInfo.GetArmy().soldierAmount = 30;
+        SetState("Waiting");
+        OpenOvermap();
+        AttackAt(Overmap.regionList[0].castle.position);
+        // Not while the last 10 soldiers are still to come (after ten seconds).
+        KillAll(false);
+        Assert.Equal("GameScene", Loader.GetActiveScene());
+        Run("wait 200");
+        Assert.Equal(10, Unit.friendlyList.Count);
+        KillAll(false);
+        Assert.Equal("Overmap", Loader.GetActiveScene());
+        Assert.True(Overmap.regionList[0].castle.IsEnemy());
+    }
+
+    [Fact]
     public void TutorialChain_BattlePrompts_CapturePointsAndReinforcements() {
-        EngineLoop.Reset();
-        Scene_Overmap.WindowTutorial(Build.UI("Canvas").transform);
-        CapturePoint.Init_Static();
-        for (int i = 0; i < 3; i++) {
-            CapturePoint capturePoint = Build.Obj("CapturePoint").AddComponent<CapturePoint>();
-            capturePoint.enabled = false;
-            capturePoint.isEnemy = i > 0;
-        }
+        NewGame(GameState.GameMode.Campaign);
+        // The 50 soldiers the tutorial gives: 20 fight at first, then 20 and 10 arrive.
+        GameState.playerInfo.GetArmy().soldierAmount = 50;
+        SetState("WaitingForVillage");
+        OpenOvermap();
+        AttackAt(Overmap.regionList[0].nodeList[0].position);
+        Assert.True(GameState_TutorialVillage.active);
+        Assert.Equal(20, Unit.friendlyList.Count);
         string takeOver = "Canvas/Window_Tutorial/VillageNode_TakeOverNextCapturePoint";
         string reinforcements = "Canvas/Window_Tutorial/IncomingReinforcements";
-        GameState.ResetInit();
-        GameState.Init(GameState.GameMode.Campaign);
-        GameState_TutorialVillage.Begin();
-        GameState.GameScene_Loaded();
 
         // Two enemy points left: no prompt; one left: the prompt, for 10 seconds.
         Event_Speaker.Broadcast(Event_Trigger.CapturePointTaken);
         Assert.Null(Text(takeOver));
-        CapturePoint.instanceList[1].isEnemy = false;
+        CapturePoint.instanceList.First(capturePoint => capturePoint.IsEnemy()).isEnemy = false;
         Event_Speaker.Broadcast(Event_Trigger.CapturePointTaken);
         Assert.NotNull(Text(takeOver));
-        // Reinforcements are not taught in the village tutorial.
-        Event_Speaker.Broadcast(Event_Trigger.HasIncomingReinforcements);
-        Assert.Null(Text(reinforcements));
+        // Reinforcements arrive, but they are not taught in the village tutorial.
         Run("wait 301");
         Assert.Null(Text(takeOver));
-
-        // In a later battle they are, once, for 7 seconds.
-        GameState_TutorialVillage.active = false;
-        Event_Speaker.Broadcast(Event_Trigger.CapturePointTaken);
-        Assert.Null(Text(takeOver));
-        Event_Speaker.Broadcast(Event_Trigger.HasIncomingReinforcements);
-        Assert.NotNull(Text(reinforcements));
-        Run("wait 211");
-        Assert.Null(Text(reinforcements));
-        Event_Speaker.Broadcast(Event_Trigger.HasIncomingReinforcements);
+        Assert.Equal(10, GameHandler.playerReinforcementsLeft);
         Assert.Null(Text(reinforcements));
     }
 
     [Fact]
     public void TutorialChain_CastleAndKnightSteps() {
         NewGame(GameState.GameMode.Campaign);
+        GameState.playerInfo.GetArmy().soldierAmount = 50;
         SetState("WaitingToCaptureFirstCastle");
         OpenOvermap();
         Assert.Null(Message());
-        Assert.Equal("WaitingToCaptureFirstCastle", State());
 
-        TakeCastle(0);
-        OpenOvermap();
+        // The first soldiers to arrive in the castle's battle bring the reinforcements prompt, for
+        // 7 seconds and once.
+        string reinforcements = "Canvas/Window_Tutorial/IncomingReinforcements";
+        AttackAt(Overmap.regionList[0].castle.position);
+        Run("wait 291");
+        Assert.Equal(30, GameHandler.playerReinforcementsLeft);
+        Assert.Null(Text(reinforcements));
+        Run("wait 1");
+        Assert.Equal(10, GameHandler.playerReinforcementsLeft);
+        Assert.NotNull(Text(reinforcements));
+        Run("wait 210");
+        Assert.Null(Text(reinforcements));
+        Run("wait 90");
+        Assert.Equal(0, GameHandler.playerReinforcementsLeft);
+        Assert.Null(Text(reinforcements));
+        KillAll(true);
         Assert.Equal(Say(Localization.Key.ThisRegionIsNowOurs), Message());
         Assert.Equal("WaitingForFirstRecruitedKnight", State());
         Assert.False(OvermapControls.isEnabled);
+        // The roamers the castle sent out stay the enemy's.
+        Assert.True(Overmap.regionList[0].castle.roamerList[0].IsEnemy());
         Run("press Return");
         Assert.Equal(Say(Localization.Key.ThereAreSomeKnightsToJoin), Message());
         Run("press Return");
         Assert.Equal(Say(Localization.Key.OpenTheCastleInfo), Message());
         Assert.True(OvermapControls.isEnabled);
-        // The cursor starts on region 0's castle: select opens its info, next its recruit tab.
         Run("press Return");
         Assert.Same(Overmap.regionList[0].castle, Window_NodeInfo.GetOvermapNode());
         Assert.Equal(Say(Localization.Key.SwitchToRecruitKnightsTab, "E"), Message());
@@ -212,10 +250,17 @@ public class OvermapTests {
         Assert.True(Window_HeroOrders.IsVisible_Static());
         Assert.Equal(Say(Localization.Key.HereWeSeeTheListOfKnights), Message());
 
-        // Ordering the knight ends the tutorial; its last message goes after 15 real seconds.
+        // Picking the knight ends the tutorial; the cursor then sends him. The last message goes
+        // after 15 real seconds.
         Run("press Return");
         Assert.Equal("Waiting", State());
         Assert.Equal(Say(Localization.Key.NowYouCanMoveTheCursor), Message());
+        Run("hold RightArrow", "wait 10", "release RightArrow", "press Return");
+        Overmap_Hero knight = Overmap.heroList.Single(hero => !hero.IsEnemy());
+        Assert.True(Vector2.Distance(new Vector2(880, 140), knight.targetPosition) < 0.01f);
+        Assert.False(Window_NodeInfo.IsVisible_Static());
+        Run("wait 60");
+        Assert.True(Vector2.Distance(knight.targetPosition, knight.position) < 0.01f);
         Time.timeScale = 0f;
         Run("wait 451");
         Assert.Null(Message());
@@ -225,12 +270,14 @@ public class OvermapTests {
     [Fact]
     public void LargeMap_MainCastleTaken_RegionsRevertAndEnemyHeroesSpawn() {
         NewGame(GameState.GameMode.NewGamePlus);
-        TakeCastle(18);
         TakeCastle(25);
         Overmap.regionList[25].nodeList[0].OvermapBattleOver(true);
         int heroAmount = Overmap.heroList.Count;
-
         OpenOvermap();
+        Assert.Null(Message());
+
+        AttackAt(Overmap.regionList[18].castle.position);
+        KillAll(true);
         Assert.True(Overmap.regionList[25].IsEnemy());
         Assert.True(Overmap.regionList[25].nodeList[0].IsEnemy());
         Assert.Equal(300, Overmap.regionList[25].castle.GetArmy().soldierAmount);
@@ -286,13 +333,14 @@ public class OvermapTests {
         GameState.playerInfo.level = 39;
         int heroAmount = Overmap.heroList.Count;
         int roamerAmount = Overmap.roamerList.Count;
-        GameState.GameScene_Loaded();
         OpenOvermap();
-        // Every mid region is still the enemy's.
+        // A battle won, but every mid region is still the enemy's.
+        AttackAt(Overmap.regionList[0].castle.position);
+        KillAll(true);
         Assert.Null(Message());
 
-        TakeCastle(21);
-        OpenOvermap();
+        AttackAt(Overmap.regionList[21].castle.position);
+        KillAll(true);
         Assert.Equal(Say(Localization.Key.TheEnemiesHaveInfiltrated), Message());
         Assert.Equal(new Vector3(740, 300), CameraPin());
         Assert.Equal(heroAmount + 5, Overmap.heroList.Count);
@@ -358,13 +406,6 @@ public class OvermapTests {
         Assert.Equal(2, Overmap.GetFriendlyHeroAmount());
         Assert.False(GameState.PlayerHasSpaceToRecruitFriendlyKnight());
         Assert.All(Overmap.heroList.Where(hero => !hero.IsEnemy()), hero => Assert.Same(Overmap.regionList[0], hero.homeRegion));
-
-        // The knights tab orders the second one to the cursor; he walks there.
-        Run("press Escape", "hold RightArrow", "wait 10", "release RightArrow", "press Tab", "press E", "press DownArrow", "press Return");
-        Overmap_Hero knight = Overmap.heroList.Where(hero => !hero.IsEnemy()).ElementAt(1);
-        Assert.True(Vector2.Distance(new Vector2(880, 140), knight.targetPosition) < 0.01f);
-        Run("wait 60");
-        Assert.True(Vector2.Distance(knight.targetPosition, knight.position) < 0.01f);
     }
 
     [Fact]
@@ -379,16 +420,17 @@ public class OvermapTests {
         OpenOvermap();
         string[] saved = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "save.txt"));
 
-        // Another campaign is started, then the saved one continued as the main menu does.
+        // Another campaign is started, then the saved one continued from the main menu; OK in the
+        // edit creator goes on to the overmap.
         GameState.ResetInit();
         GameState.Init(GameState.GameMode.Campaign);
         Overmap.SpawnInitialHeroes(Overmap.Map.Large);
         Assert.True(Overmap.regionList[0].IsEnemy());
-        Assert.True(SaveLoad.Load());
+        Host.Start("MainMenu", 1);
+        Run("wait 2", "press DownArrow", "press DownArrow", "press Return", "wait 1");
         Assert.Equal(saved[1], GameState.Save());
         Assert.Equal(saved[2], Overmap.Save());
-        Loader.Load("Overmap");
-        Run("wait 3");
+        Run("press UpArrow", "press Return", "wait 10");
         Assert.Equal("Overmap", Loader.GetActiveScene());
         Assert.False(Overmap.regionList[0].IsEnemy());
         Assert.Same(Overmap.heroList[2], GameState.playerInfo.overmapHero);

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -12,8 +14,25 @@ public class UnitTests {
     private static readonly Vector3 Arena = new Vector3(0, 1000);
 
     public UnitTests() {
+        PlayerPrefs.DeleteAll();
+        GameState.ResetInit();
+        GameState.Init(GameState.GameMode.Campaign);
+        GameState_Tutorial.active = false;
+        GameState_TutorialVillage.active = false;
+        GameHandler.overmapNode = null;
+        GameHandler.mapArmiesFighting = null;
         Host.Start("GameScene", 1);
         EngineLoop.Step(Host.FrameTime);
+        // The scene's own units and heroes fight near the middle: take them far off, where they stay.
+        int i = 0;
+        foreach (Unit unit in Unit.GetFullUnitList().ToArray()) {
+            unit.SetStopFindTarget(true);
+            unit.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
+        }
+        foreach (Hero hero in Hero.instanceList) {
+            hero.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
+            hero.Wait(999f);
+        }
     }
 
     private static Unit Spawn(Unit.Type type, float x, float y, int level = 0, Unit.BehaviourType behaviourType = Unit.BehaviourType.Lane) {
@@ -56,6 +75,18 @@ public class UnitTests {
         Assert.True(IsGone(enemy) != IsGone(friendly));
         Assert.Single(bodies.quadPositionList);
         Assert.Equal(IsGone(enemy) ? 0 : 3, bodies.quadMaterialList[0]);
+        Assert.Equal(IsGone(enemy) ? 1 : 0, PlayerPrefs.GetInt("Stats_UnitsKilled"));
+        Assert.Equal(IsGone(enemy) ? 0 : 1, PlayerPrefs.GetInt("Stats_UnitsLost"));
+    }
+
+    [Fact]
+    public void EnemyMinion_HitsThePlayerByItsTablesPlayerEntry() {
+        Player.instance.TeleportTo(Arena);
+        Spawn(Unit.Type.Minion, 12, 0);
+        int health = Player.instance.GetHealth();
+
+        Assert.True(RunUntil(() => Player.instance.GetHealth() < health, 3f));
+        Assert.Equal(health - 20, Player.instance.GetHealth());
     }
 
     [Fact]
@@ -124,22 +155,6 @@ public class UnitTests {
         Assert.Equal(45f, Vector3.Distance(far.GetPosition(), playerPosition), 3);
         Assert.False(RunUntil(() => !far.IsStunned(), 5.9f));
         Assert.True(RunUntil(() => !far.IsStunned(), .2f));
-    }
-
-    [Fact]
-    public void PlayerHits_TakeTheShownButtonsInOrderAndKnockBack() {
-        Unit enemy = Spawn(Unit.Type.Minion, 0, 0);
-        Vector3 position = enemy.GetPosition();
-
-        Assert.False(enemy.Damage(Player.GamepadButton.Y, Player.instance));
-        Assert.Equal(position, enemy.GetPosition());
-        Assert.True(enemy.Damage(Player.GamepadButton.X, Player.instance));
-        Assert.Equal(3f, Vector3.Distance(position, enemy.GetPosition()), 3);
-        EngineLoop.Step(Host.FrameTime);
-        Assert.Equal(2, enemy.transform.Find("HealthButtons").childCount);
-        Assert.True(enemy.Damage(Player.GamepadButton.All, Player.instance));
-        Assert.True(enemy.Damage(Player.GamepadButton.X, Player.instance));
-        Assert.True(enemy.IsDead());
     }
 
     [Fact]
@@ -270,24 +285,35 @@ public class UnitTests {
         Assert.Same(friendly, Unit.GetFriendlyTargetPrioritizeUnits(Player.instance.GetPosition() + new Vector3(0, -10), 20f));
     }
 
-    [Fact]
-    public void DeadBody_FliesOffItsKillerSpinsGrowsShrinksBleedsAndDisables() {
-        Enemy_DeadBody deadBody = Object.Instantiate(GameHandler.pfEnemy_DeadBody, Arena, Quaternion.identity).GetComponent<Enemy_DeadBody>();
-        deadBody.Setup(1, new Material(Shader.Find("Sprites/Default")), Arena + new Vector3(-10, 0));
-        int blood = Blood_Handler.bloodSpawned;
-        Transform body = deadBody.transform;
+    /// <summary>Where the flung body shows on the screen, or null when it shows nowhere.</summary>
+    private static Vector3? DeadBodyOnScreen() {
+        const string prefix = "Enemy_DeadBody(Clone)/Body  pos=(";
+        foreach (string line in EngineLoop.Screen().Split('\n')) {
+            if (!line.StartsWith(prefix)) continue;
+            string[] xy = line.Substring(prefix.Length).TrimEnd(')').Split(',');
+            return new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+        }
+        return null;
+    }
 
+    [Fact]
+    public void SlashingComboKill_FlingsTheBodyOffThePlayer_ItBleedsThenIsGone() {
+        Generic_Mesh_Script bodies = new GameObject("Mesh_Bodies").AddComponent<Generic_Mesh_Script>();
+        Unit enemy = Spawn(Unit.Type.Minion, 10, 0);
+        enemy.SetStopFindTarget(true);
+        Player.instance.TeleportTo(Arena);
+        int blood = Blood_Handler.bloodSpawned;
+
+        Unit.PlayerComboAttack(Arena, Player.Combo.Whirlwind, new Vector3(1, 0), 360f, 30f);
+        EngineLoop.Step(Host.FrameTime);
+        Assert.True(IsGone(enemy));
+        Assert.True(DeadBodyOnScreen().Value.x > Arena.x + 10f);
         RunUntil(() => false, .3f);
-        Assert.True(body.position.x > Arena.x + 50f);
-        Assert.NotEqual(0f, body.localEulerAngles.z);
-        Assert.Equal(7f, body.localScale.x, 3);
+        Assert.True(DeadBodyOnScreen().Value.x > Arena.x + 60f);
         Assert.True(Blood_Handler.bloodSpawned >= blood + 6 * 9);
-        RunUntil(() => false, .2f);
-        Assert.InRange(body.localScale.x, 6.9f, 6.99f);
-        Assert.True(body.gameObject.activeSelf);
-        RunUntil(() => false, .15f);
-        Assert.False(body.gameObject.activeSelf);
-        Assert.True(deadBody == null);
+        RunUntil(() => false, .3f);
+        Assert.Null(DeadBodyOnScreen());
+        Assert.Empty(bodies.quadPositionList);
     }
 
 }

@@ -8,14 +8,11 @@ namespace Steamworks {
     public struct CSteamID {
         public ulong m_SteamID;
         public CSteamID(ulong id) { m_SteamID = id; }
-        public override string ToString() { return m_SteamID.ToString(); }
     }
 
     public enum EP2PSend {
         k_EP2PSendUnreliable = 0,
-        k_EP2PSendUnreliableNoDelay = 1,
         k_EP2PSendReliable = 2,
-        k_EP2PSendReliableWithBuffering = 3,
     }
 
     public static class SteamNetworking {

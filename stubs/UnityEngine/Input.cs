@@ -8,5 +8,6 @@ namespace UnityEngine {
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+        public static bool anyKeyDown => down.Count > 0;
     }
 }
