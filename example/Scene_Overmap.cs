@@ -34,7 +34,7 @@ public static class Scene_Overmap {
     public static GameObject WindowTutorial(Transform canvas) {
         GameObject window = global::Build.UI("Window_Tutorial", canvas);
         global::Build.Text(Window_Tutorial.State.VillageNode_TakeOverNextCapturePoint.ToString(), window.transform, "Take over the next capture point!");
-        global::Build.Text(Window_Tutorial.State.IncomingReinforcements.ToString(), window.transform, "Reinforcements are coming: go and grab them!");
+        global::Build.Text(Window_Tutorial.State.IncomingReinforcements.ToString(), window.transform, "Reinforcements are coming from our headquarters!");
         window.AddComponent<Window_Tutorial>();
         return window;
     }

@@ -201,13 +201,13 @@ public class OvermapTests {
         // 7 seconds and once.
         string reinforcements = "Canvas/Window_Tutorial/IncomingReinforcements";
         AttackAt(Overmap.regionList[0].castle.position);
-        Run("wait 291");
+        Run("wait 290");
         Assert.Equal(30, GameHandler.playerReinforcementsLeft);
         Assert.Null(Text(reinforcements));
         Run("wait 1");
         Assert.Equal(10, GameHandler.playerReinforcementsLeft);
         Assert.NotNull(Text(reinforcements));
-        Run("wait 210");
+        Run("wait 211");
         Assert.Null(Text(reinforcements));
         Run("wait 90");
         Assert.Equal(0, GameHandler.playerReinforcementsLeft);
