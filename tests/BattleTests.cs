@@ -12,13 +12,8 @@ public class BattleTests {
 
     public BattleTests() {
         EngineLoop.Reset();
-        PlayerPrefs.DeleteAll();
-        GameState.ResetInit();
+        TestScene.Reset();
         GameState.Init(GameState.GameMode.Campaign);
-        GameState_Tutorial.active = false;
-        GameState_TutorialVillage.active = false;
-        GameHandler.overmapNode = null;
-        GameHandler.mapArmiesFighting = null;
     }
 
     private static void Run(params string[] lines) {
@@ -29,21 +24,6 @@ public class BattleTests {
     private static void StartBattle() {
         Host.Start("GameScene", 1);
         Run("wait 1");
-    }
-
-    /// <summary>Takes every unit and hero but the kept ones far off the field, where they stay.</summary>
-    private static void Isolate(params object[] keep) {
-        int i = 0;
-        foreach (Unit unit in Unit.GetFullUnitList().ToArray()) {
-            if (keep.Contains(unit)) continue;
-            unit.SetStopFindTarget(true);
-            unit.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
-        }
-        foreach (Hero hero in Hero.instanceList) {
-            if (keep.Contains(hero)) continue;
-            hero.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
-            hero.Wait(999f);
-        }
     }
 
     private static Hero EnemyHero() {
@@ -118,7 +98,7 @@ public class BattleTests {
         Assert.Same(hero, GameHandler.GetITargetableWithUniqueId(hero.GetUniqueId()));
 
         Hero friendlyHero = FriendlyHero();
-        Isolate(friendlyHero, hero);
+        TestScene.Isolate(friendlyHero, hero);
         hero.Wait(999f);
         Squad playerSquad = new Squad(Player.instance);
         Assert.True(RunUntil(() => Vector3.Distance(friendlyHero.GetPosition(), playerSquad.GetHeroMoveTo(friendlyHero)) < 6f, 300));
@@ -130,7 +110,7 @@ public class BattleTests {
         foreach (CapturePoint capturePoint in CapturePoint.instanceList) capturePoint.isEnemy = false;
         Run("wait 1");
         Hero hero = EnemyHero();
-        Isolate(hero);
+        TestScene.Isolate(hero);
         Player.instance.TeleportTo(new Vector3(-3000, 0));
         CapturePoint retaken = CapturePoint.instanceList.Where(capturePoint => capturePoint.name.StartsWith("CapturePoint_Enemy"))
             .OrderBy(capturePoint => Vector3.Distance(hero.GetPosition(), capturePoint.GetPosition())).Last();
@@ -151,7 +131,7 @@ public class BattleTests {
         GameHandler.overmapNode = castle;
         StartBattle();
         Hero defender = EnemyHero();
-        Isolate(defender);
+        TestScene.Isolate(defender);
         Player.instance.TeleportTo(new Vector3(-3000, 0));
         Vector3 courtyardPassage = GameState_CastleSiege.GetHeroSidePassagePosition(GameState_CastleSiege.Location.Courtyard);
 
@@ -170,7 +150,7 @@ public class BattleTests {
         Hero hero = EnemyHero();
         hero.TeleportTo(new Vector3(0, 200));
         Unit target = Spawn(Unit.Type.FMinion, new Vector3(60, 200), false);
-        Isolate(hero, target);
+        TestScene.Isolate(hero, target);
         Player.instance.TeleportTo(new Vector3(-3000, 0));
         Transform attackAngle = hero.transform.Find("AttackAngle");
 
@@ -186,7 +166,7 @@ public class BattleTests {
         Hero hero = EnemyHero();
         Vector3 spawn = new Vector3(0, 200);
         hero.SetSpawnPosition(spawn);
-        Isolate(hero);
+        TestScene.Isolate(hero);
         hero.Wait(999f);
         List<object> died = new List<object>();
         Event_Speaker.Add_Listener((trigger, obj) => { if (trigger == Event_Trigger.Hero_Died) died.Add(obj); }, "BattleTests");
@@ -220,7 +200,7 @@ public class BattleTests {
         StartBattle();
         Hero enemy = EnemyHero();
         Hero friendly = FriendlyHero();
-        Isolate();
+        TestScene.Isolate();
         enemy.TeleportTo(new Vector3(10, 0));
         friendly.TeleportTo(new Vector3(-10, 0));
 
@@ -244,7 +224,7 @@ public class BattleTests {
         StartBattle();
         Hero hero = EnemyHero();
         hero.TeleportTo(Player.instance.GetPosition() + new Vector3(20, 0));
-        Isolate(hero);
+        TestScene.Isolate(hero);
         hero.Wait(999f);
         hero.SetInvulnerableAngle(120, 0);
         Run("wait 1");
@@ -270,7 +250,7 @@ public class BattleTests {
     public void PlayerSword_OnAUnit_TakesTheRightButton_RefusesTheWrongOne_AndKillsWithTheLast() {
         StartBattle();
         Unit enemy = Spawn(Unit.Type.Minion, Player.instance.GetPosition() + new Vector3(20, 0), false);
-        Isolate(enemy);
+        TestScene.Isolate(enemy);
         Run("wait 1");
         List<Player.GamepadButton> buttons = enemy.GetHealthButtonList();
         int count = buttons.Count;
@@ -294,7 +274,7 @@ public class BattleTests {
         StartBattle();
         Hero hero = EnemyHero();
         hero.TeleportTo(Player.instance.GetPosition() + new Vector3(20, 0));
-        Isolate(hero);
+        TestScene.Isolate(hero);
         hero.Wait(999f);
         List<Player.GamepadButton> sequence = hero.GetHealthButtonList();
 
@@ -320,7 +300,7 @@ public class BattleTests {
         Vector3 position = Player.instance.GetPosition();
         Unit idle = Spawn(Unit.Type.Minion, position + new Vector3(8, 0), false);
         Unit attacker = Spawn(Unit.Type.Minion, position + new Vector3(0, 14), true);
-        Isolate(idle, attacker);
+        TestScene.Isolate(idle, attacker);
 
         Assert.True(RunUntil(() => GameHandler.counterList.Contains(attacker), 150));
         Run("press L");
@@ -342,7 +322,7 @@ public class BattleTests {
         Unit farMinion = Spawn(Unit.Type.Minion, position + new Vector3(0, -60), false);
         Hero hero = EnemyHero();
         hero.TeleportTo(position + new Vector3(0, -20));
-        Isolate(minion, archer, farMinion, hero);
+        TestScene.Isolate(minion, archer, farMinion, hero);
         hero.Wait(999f);
         Run("wait 1");
         Assert.Equal(2, Player.instance.GetSpecialsBars());
@@ -367,7 +347,7 @@ public class BattleTests {
         StartBattle();
         Vector3 position = Player.instance.GetPosition();
         Unit minion = Spawn(Unit.Type.Minion, position + new Vector3(100, 0), false);
-        Isolate(minion);
+        TestScene.Isolate(minion);
         int health = Player.instance.GetHealth();
 
         Run("press U", "press L", "press L", "press L", "press L", "wait 10");
@@ -386,7 +366,7 @@ public class BattleTests {
     [Fact]
     public void Player_TakesDamageFromEnemyUnits_AndDies() {
         StartBattle();
-        Isolate();
+        TestScene.Isolate();
         Vector3 position = Player.instance.GetPosition();
         for (int i = 0; i < 4; i++) {
             Spawn(Unit.Type.Minion, position + MyUtils.GetVectorFromAngle(i * 90) * 25f, true);

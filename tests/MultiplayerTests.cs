@@ -13,11 +13,7 @@ using Xunit;
 public class MultiplayerTests : IDisposable {
 
     public MultiplayerTests() {
-        PlayerPrefs.DeleteAll();
-        GameState.ResetInit();
-        GameState_Tutorial.active = false;
-        GameHandler.overmapNode = null;
-        GameHandler.mapArmiesFighting = null;
+        TestScene.Reset();
         Multiplayer.isHost = true;
         Multiplayer_Both.IgnoreSendData = false;
     }
@@ -41,15 +37,7 @@ public class MultiplayerTests : IDisposable {
         Host.Start("MainMenu", 1);
         Run("call GameState.Init Multiplayer_Defense", "call Loader.Load GameScene", "wait 8");
         Assert.Equal("GameScene", Loader.GetActiveScene());
-        int i = 0;
-        foreach (Unit unit in Unit.GetFullUnitList().ToArray()) {
-            unit.SetStopFindTarget(true);
-            unit.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
-        }
-        foreach (Hero hero in Hero.instanceList) {
-            hero.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
-            hero.Wait(999f);
-        }
+        TestScene.Isolate();
         return RemotePlayer.instanceList.Single();
     }
 

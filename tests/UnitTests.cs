@@ -14,25 +14,12 @@ public class UnitTests {
     private static readonly Vector3 Arena = new Vector3(0, 1000);
 
     public UnitTests() {
-        PlayerPrefs.DeleteAll();
-        GameState.ResetInit();
+        TestScene.Reset();
         GameState.Init(GameState.GameMode.Campaign);
-        GameState_Tutorial.active = false;
-        GameState_TutorialVillage.active = false;
-        GameHandler.overmapNode = null;
-        GameHandler.mapArmiesFighting = null;
         Host.Start("GameScene", 1);
         EngineLoop.Step(Host.FrameTime);
-        // The scene's own units and heroes fight near the middle: take them far off, where they stay.
-        int i = 0;
-        foreach (Unit unit in Unit.GetFullUnitList().ToArray()) {
-            unit.SetStopFindTarget(true);
-            unit.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
-        }
-        foreach (Hero hero in Hero.instanceList) {
-            hero.TeleportTo(new Vector3(3000 + 100 * i++, 3000));
-            hero.Wait(999f);
-        }
+        // The scene's own units and heroes fight near the middle.
+        TestScene.Isolate();
     }
 
     private static Unit Spawn(Unit.Type type, float x, float y, int level = 0, Unit.BehaviourType behaviourType = Unit.BehaviourType.Lane) {
