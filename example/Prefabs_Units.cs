@@ -14,6 +14,10 @@ public static class Prefabs_Units {
         return UnitPrefab<UnitAnimation_Arrow, Enemy_Arrow>("Enemy_Arrow", Unit.Type.Arrow);
     }
 
+    public static Transform Enemy_Shielder() {
+        return UnitPrefab<UnitAnimation, Enemy_Shielder>("Enemy_Shielder", Unit.Type.Shielder);
+    }
+
     public static Transform Friendly_Minion() {
         return UnitPrefab<UnitAnimation_FMinion, Friendly_Minion>("Friendly_Minion", Unit.Type.FMinion);
     }

@@ -24,6 +24,7 @@ public static class Scene_GameScene {
         }
         GameHandler.pfEnemy_Minion = Prefabs_Units.Enemy_Minion();
         GameHandler.pfEnemy_Arrow = Prefabs_Units.Enemy_Arrow();
+        GameHandler.pfEnemy_Shielder = Prefabs_Units.Enemy_Shielder();
         GameHandler.pfFriendly_Minion = Prefabs_Units.Friendly_Minion();
         GameHandler.pfFriendly_Arrow = Prefabs_Units.Friendly_Arrow();
         GameHandler.pfFriendly_Shielder = Prefabs_Units.Friendly_Shielder();

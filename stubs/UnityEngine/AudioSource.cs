@@ -15,8 +15,6 @@ namespace UnityEngine {
 
         public float pitch { get => pitchValue; set { Advance(); pitchValue = value; } }
         public bool isPlaying { get { Advance(); return playing && !paused; } }
-        /// Play position in seconds.
-        public float time { get { Advance(); return position; } set { Advance(); position = value; } }
 
         /// Starts the clip from the beginning, or resumes it after Pause.
         public void Play() {
@@ -28,7 +26,6 @@ namespace UnityEngine {
         }
 
         public void Pause() { Advance(); if (playing) paused = true; }
-        public void UnPause() { Advance(); paused = false; }
         public void Stop() { playing = false; paused = false; position = 0f; }
 
         /// Moves the play position on by the real time passed; a clip that is not looped stops at its end.

@@ -8,11 +8,6 @@ namespace UnityEngine {
         public override string name { get { return gameObjectValue.name; } set { gameObjectValue.name = value; } }
 
         public T GetComponent<T>() => gameObjectValue.GetComponent<T>();
-        public Component GetComponent(System.Type type) => gameObjectValue.GetComponent(type);
-        public T[] GetComponents<T>() => gameObjectValue.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObjectValue.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObjectValue.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObjectValue.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component {

@@ -2,12 +2,8 @@
 namespace UnityEngine {
     public static class Debug {
         public static void Log(object message) { System.Console.WriteLine(Text(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { System.Console.WriteLine("[warning] " + Text(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { System.Console.WriteLine("[error] " + Text(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(System.Exception exception) { System.Console.WriteLine("[exception] " + exception); }
 
         private static string Text(object message) => message == null ? "Null" : message.ToString();
     }

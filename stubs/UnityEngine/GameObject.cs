@@ -69,37 +69,5 @@ namespace UnityEngine {
             foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
-
-        public T[] GetComponents<T>() {
-            var list = new List<T>();
-            foreach (Component c in components) if (c is T t && !c.destroyed) list.Add(t);
-            return list.ToArray();
-        }
-
-        /// Searches this object and its children depth first; inactive ones only when asked.
-        public T GetComponentInChildren<T>(bool includeInactive = false) {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
-            var list = new List<T>();
-            CollectInChildren(list, includeInactive);
-            return list.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> list, bool includeInactive) {
-            if (!includeInactive && !activeInHierarchy) return;
-            list.AddRange(GetComponents<T>());
-            foreach (Transform child in transform) child.gameObject.CollectInChildren(list, includeInactive);
-        }
-
-        public T GetComponentInParent<T>() {
-            for (Transform t = transform; t != null; t = t.parent) {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
     }
 }

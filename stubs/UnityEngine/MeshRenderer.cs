@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MeshRenderer: a Renderer for the mesh of the MeshFilter beside it; nothing is drawn.
+// Stand-in for UnityEngine.MeshRenderer: a Renderer for a mesh; nothing is drawn.
 namespace UnityEngine {
     public class MeshRenderer : Renderer {
     }

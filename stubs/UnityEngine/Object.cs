@@ -32,24 +32,16 @@ namespace UnityEngine {
             EngineLoop.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj) {
-            if (IsNull(obj)) return;
-            EngineLoop.DestroyNow(obj);
-        }
-
         /// Marks the root object of target to survive scene loads.
         public static void DontDestroyOnLoad(Object target) {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => Clone(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, null, false, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, parent, false, (position, rotation));
+        public static T Instantiate<T>(T original) where T : Object => Clone(original, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, (position, rotation));
 
-        private static T Clone<T>(T original, Transform parent, bool worldPositionStays, (Vector3 pos, Quaternion rot)? place) where T : Object {
+        private static T Clone<T>(T original, (Vector3 pos, Quaternion rot)? place) where T : Object {
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null) {
                 Object asset = (Object)original.MemberwiseClone();
@@ -63,7 +55,6 @@ namespace UnityEngine {
             foreach (var pair in map) {
                 if (pair.Key is Component c && !(c is Transform)) CopyFields((Component)pair.Value, c, map);
             }
-            copy.transform.SetParent(parent, worldPositionStays);
             if (place.HasValue) {
                 copy.transform.position = place.Value.pos;
                 copy.transform.rotation = place.Value.rot;

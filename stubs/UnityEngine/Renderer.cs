@@ -3,7 +3,7 @@ namespace UnityEngine {
     public class Renderer : Component {
         public bool enabled = true;
         public int sortingOrder;
-        public Material sharedMaterial;
+        private Material sharedMaterial;
 
         /// This renderer's own copy of its material, made on first use, as in Unity.
         public Material material {

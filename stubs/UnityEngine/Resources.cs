@@ -20,13 +20,11 @@ namespace UnityEngine {
             if (loaded.TryGetValue(key, out Object asset) && asset != null) return asset;
             string name = path.Substring(path.LastIndexOf('/') + 1);
             if (systemTypeInstance == typeof(AudioClip)) {
-                float seconds = path.StartsWith("Music/") ? 60f : 1f;
-                asset = AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+                asset = new AudioClip(path.StartsWith("Music/") ? 60f : 1f);
             } else if (systemTypeInstance == typeof(Sprite)) {
-                Texture2D texture = BlankTexture(name);
-                asset = Sprite.Create(texture, new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+                asset = new Sprite();
             } else if (systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture) || systemTypeInstance == typeof(Object)) {
-                asset = BlankTexture(name);
+                asset = new Texture2D(1, 1);
             } else if (systemTypeInstance == typeof(Font)) {
                 asset = new Font(name);
             } else {
@@ -35,14 +33,6 @@ namespace UnityEngine {
             asset.name = name;
             loaded[key] = asset;
             return asset;
-        }
-
-        private static Texture2D BlankTexture(string name) {
-            Texture2D texture = new Texture2D(1, 1);
-            texture.SetPixel(0, 0, Color.clear);
-            texture.Apply();
-            texture.name = name;
-            return texture;
         }
     }
 }

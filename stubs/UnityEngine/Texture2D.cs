@@ -15,7 +15,7 @@ namespace UnityEngine {
         private Color[] pixels;
 
         public TextureFormat format { get; private set; }
-        public bool isReadable { get; private set; } = true;
+        private bool isReadable = true;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
@@ -24,17 +24,6 @@ namespace UnityEngine {
             this.height = height;
             format = textureFormat;
             pixels = new Color[width * height];
-        }
-
-        /// Coordinates outside the texture repeat it (the default wrap mode).
-        public Color GetPixel(int x, int y) {
-            CheckReadable();
-            return pixels[((y % height + height) % height) * width + (x % width + width) % width];
-        }
-
-        public void SetPixel(int x, int y, Color color) {
-            CheckReadable();
-            if (x >= 0 && x < width && y >= 0 && y < height) pixels[y * width + x] = color;
         }
 
         public Color[] GetPixels() => GetPixels(0, 0, width, height);

@@ -17,10 +17,8 @@ namespace UnityEngine {
             get { return (object)parentValue == null ? localPositionValue : parentValue.position + localPositionValue; }
             set { localPositionValue = (object)parentValue == null ? value : value - parentValue.position; }
         }
-        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
         public Quaternion rotation { get { return localRotationValue; } set { localRotationValue = value; } }
         public Vector3 localEulerAngles { get { return localRotationValue.eulerAngles; } set { localRotationValue = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
         public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
 
         public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
@@ -77,8 +75,6 @@ namespace UnityEngine {
     public sealed class RectTransform : Transform {
         public Vector2 anchoredPosition { get; set; } = Vector2.zero;
         public Vector2 sizeDelta { get; set; } = Vector2.zero;
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         /// Lower-left corner relative to the lower-left anchor; setting it moves that corner only (Unity's relation).
@@ -105,7 +101,7 @@ namespace UnityEngine {
             base.CopyLocalFrom(src);
             if (src is RectTransform r) {
                 anchoredPosition = r.anchoredPosition; sizeDelta = r.sizeDelta;
-                anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot;
+                pivot = r.pivot;
             }
         }
     }

@@ -3,6 +3,5 @@ namespace UnityEngine.UI {
     public class Text : MaskableGraphic {
         public string text = "";
         public Font font;
-        public int fontSize = 14;
     }
 }
