@@ -64,12 +64,17 @@ public static class MapResults {
 
     /// <summary>
     /// The player earns the battle's experience (his own kills count full, the others' half); a few
-    /// seconds later the node goes to the winner and the overmap comes back.
+    /// seconds later the node goes to the winner and the overmap comes back. A multiplayer battle,
+    /// fought for no node, goes back to the multiplayer menu.
     /// </summary>
     private static void MapOver(bool playerWon) {
         mapOver = true;
         GameState.playerInfo.CalculatePlayerExperience(playerKills, enemyDeaths - playerKills);
         FunctionTimer.NewTimer(delegate () {
+            if (Multiplayer.IsActive()) {
+                Loader.Load("MultiplayerMenu");
+                return;
+            }
             GameHandler.overmapNode.OvermapBattleOver(playerWon);
             Loader.Load("Overmap");
         }, 3f);

@@ -314,4 +314,12 @@ public class MultiplayerTests : IDisposable {
         }));
     }
 
+    [Fact]
+    public void AWonMultiplayerBattle_GoesBackToTheMultiplayerMenu() {
+        StartBattle();
+        foreach (Unit unit in Unit.enemyList.ToArray()) unit.Suicide();
+        Run("wait 120");
+        Assert.Equal("MultiplayerMenu", Loader.GetActiveScene());
+    }
+
 }

@@ -149,7 +149,7 @@ namespace UnityEngine {
                 switch (c) {
                     case UI.Text t: parts.Add("text=\"" + t.text?.Replace("\n", "\\n") + "\""); break;
                     case TextMesh tm: parts.Add("text=\"" + tm.text?.Replace("\n", "\\n") + "\""); break;
-                    case UI.Image im: parts.Add("alpha=" + F(im.color.a)); break;
+                    case UI.Image im: parts.Add("alpha=" + F(im.color.a) + (im.sprite != null ? " sprite=" + im.sprite.name : "")); break;
                     case UI.RawImage ri: parts.Add("alpha=" + F(ri.color.a) + " texture=" + (ri.texture != null ? ri.texture.name : "none")); break;
                     case SpriteRenderer sr: parts.Add("alpha=" + F(sr.color.a) + (sr.sprite != null ? " sprite=" + sr.sprite.name : "")); break;
                     case AudioSource a: parts.Add("clip=" + (a.clip != null ? a.clip.name : "none") + (a.isPlaying ? " playing" : " stopped") + " volume=" + F(a.volume)); break;
