@@ -12,6 +12,7 @@ public static class Scene_MultiplayerMenu {
         global::Build.Obj("SpriteHolder", canvas.transform).AddComponent<SpriteHolder>();
 
         GameObject main = global::Build.UI("Main", canvas.transform);
+        Scene_MainMenu_Windows.Row("BtnPlay", main.transform, "Play");
         Scene_MainMenu_Windows.Row("BtnCharacter", main.transform, "Character");
         Scene_MainMenu_Windows.Row("BtnBack", main.transform, "Back");
 

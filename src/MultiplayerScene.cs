@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The multiplayer menu: one sub shown at a time (the main panel, whose entries open the character
-/// menu or go back to the main menu, and the character menu), and the preview camera of the
+/// The multiplayer menu: one sub shown at a time (the main panel, whose entries start a battle, open the
+/// character menu or go back to the main menu, and the character menu), and the preview camera of the
 /// multiplayer character, whose look is read back from the options.
 /// </summary>
 public class MultiplayerScene : MonoBehaviour {
@@ -34,8 +34,9 @@ public class MultiplayerScene : MonoBehaviour {
         skeletonCamera.unitAnimation.PlayAnim(UnitAnimType.Idle, new Vector3(0, -1));
 
         cursorMenu = new CursorMenu();
-        cursorMenu.AddCursorAction(0, 1, 1, -1, -1, SetBackgroundVisibility("BtnCharacter", false), SetBackgroundVisibility("BtnCharacter", true), () => SetActiveSub(Sub.Character));
-        cursorMenu.AddCursorAction(1, 0, 0, -1, -1, SetBackgroundVisibility("BtnBack", false), SetBackgroundVisibility("BtnBack", true), () => Loader.Load("MainMenu"));
+        cursorMenu.AddCursorAction(2, 1, 0, -1, -1, SetBackgroundVisibility("BtnPlay", false), SetBackgroundVisibility("BtnPlay", true), Play);
+        cursorMenu.AddCursorAction(0, 2, 1, -1, -1, SetBackgroundVisibility("BtnCharacter", false), SetBackgroundVisibility("BtnCharacter", true), () => SetActiveSub(Sub.Character));
+        cursorMenu.AddCursorAction(1, 0, 2, -1, -1, SetBackgroundVisibility("BtnBack", false), SetBackgroundVisibility("BtnBack", true), () => Loader.Load("MainMenu"));
         cursorMenu.SetupDirections();
         SetActiveSub(Sub.Main);
     }
@@ -44,6 +45,15 @@ public class MultiplayerScene : MonoBehaviour {
         if (activeSub == Sub.Main) {
             cursorMenu.Update();
         }
+    }
+
+    /// <summary>
+    /// A new multiplayer game in the defense mode, fought in the battle scene; this machine hosts it.
+    /// </summary>
+    private void Play() {
+        GameState.ResetInit();
+        GameState.Init(GameState.GameMode.Multiplayer_Defense);
+        Loader.Load("GameScene");
     }
 
     private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {

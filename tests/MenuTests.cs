@@ -232,7 +232,7 @@ public class MenuTests {
     [Fact]
     public void MultiplayerCharacter_EditsAreSaved_AndComeBackAtTheNextStart() {
         Start("MultiplayerMenu");
-        Run("press Return", "wait 1");
+        Run("press DownArrow", "press Return", "wait 1");
         string menu = "Canvas/Menu_Character/";
 
         Run("press Return");
@@ -259,7 +259,7 @@ public class MenuTests {
 
         Multiplayer.multiplayerSkeleton = null;
         Start("MultiplayerMenu");
-        Run("press Return", "wait 1");
+        Run("press DownArrow", "press Return", "wait 1");
         Assert.Equal("Ann", Text(menu + "BtnPlayerName/Text"));
         Assert.Equal(look, Multiplayer.multiplayerSkeleton.Save());
 

@@ -315,6 +315,15 @@ public class MultiplayerTests : IDisposable {
     }
 
     [Fact]
+    public void TheMultiplayerMenusPlay_StartsANewDefenseBattle() {
+        Host.Start("MultiplayerMenu", 1);
+        Run("press Return", "wait 8");
+        Assert.Equal("GameScene", Loader.GetActiveScene());
+        Assert.True(GameState.IsGameMode_Multiplayer_Defense());
+        Assert.Single(RemotePlayer.instanceList);
+    }
+
+    [Fact]
     public void AWonMultiplayerBattle_GoesBackToTheMultiplayerMenu() {
         StartBattle();
         foreach (Unit unit in Unit.enemyList.ToArray()) unit.Suicide();
