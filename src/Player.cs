@@ -71,7 +71,6 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
     private float specialsCounterPassiveTimerMax;
     private List<GamepadButton> comboButtonList;
     private bool comboActive;
-    private Combo_SuperSlash comboSuperSlash;
 
     private float stunnedTimer;
     private float stunnedImmuneTimer;
@@ -273,7 +272,7 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
             GameHandler.FootstepsSoundPause();
             transform.Find("Body").gameObject.layer = 13;
             GameHandler.EffectsCamera_Enable(2.5f, .7f);
-            comboSuperSlash = new Combo_SuperSlash(comboInfo);
+            new Combo_SuperSlash(comboInfo);
         }
         unitAnimation.PlayAnimForced(GetComboAnimType(combo), aimVector);
     }
@@ -327,9 +326,6 @@ public class Player : MonoBehaviour, ITargetable, IFollowable {
             case "COMBO_SUPERSELF":
                 Sound_Manager.PlaySound(Sound.Combo_Healing, position);
                 new Combo_SuperSelf(comboInfo);
-                break;
-            case "COMBO_SUPERSLASH_START":
-                comboSuperSlash.Strike(position);
                 break;
             case "COMBO_BOOSTMINIONS":
                 float[] inspire = (float[])comboInfo.GetEffect(Combo.Inspire);

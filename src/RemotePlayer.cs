@@ -337,13 +337,12 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
                 break;
             case UnitAnimType.ComboSuperSlashStart:
 
-                PlayAnim(UnitAnimType.Idle);
+                PlayAnim(UnitAnimType.ComboSuperSlashSlide);
 
                 break;
-            // The slide phase ends with no follow-up here; the next animation must be started
-            // elsewhere.
+            // The slide goes on to the end, as the local player's does.
             case UnitAnimType.ComboSuperSlashSlide:
-
+                PlayAnim(UnitAnimType.ComboSuperSlashEnd);
                 break;
             case UnitAnimType.ComboSuperSlashEnd:
                 PlayAnim(UnitAnimType.Idle);

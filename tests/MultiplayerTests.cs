@@ -324,6 +324,22 @@ public class MultiplayerTests : IDisposable {
     }
 
     [Fact]
+    public void ARemoteSuperSlash_KillsTheEnemiesInItsRangeOfThePlayer_ThenTheRemotePlayerCanBeHurtAgain() {
+        RemotePlayer remotePlayer = StartBattle();
+        Vector3 position = Player.instance.GetPosition();
+        SpawnFromPeer(500, Unit.Type.Minion, position + new Vector3(30, 0));
+        SpawnFromPeer(501, Unit.Type.Minion, position + new Vector3(0, -30));
+        Unit far = SpawnFromPeer(502, Unit.Type.Minion, position + new Vector3(400, 0));
+
+        Receive(new Player.Network_PlayerCombo(new Vector3(1, 0), remotePlayer.GetPosition(), Player.Combo.SuperSlash));
+        Run("wait 30");
+        Assert.Contains("text=\"2\"", ScreenLine("Canvas/Window_Info/DeadEnemies"));
+        Assert.False(far.IsDead());
+        Receive(new Player.Network_PlayerDamage(70));
+        Assert.Equal(0.3f, remotePlayer.transform.Find("HealthBar/Bar").localScale.x, 2);
+    }
+
+    [Fact]
     public void AWonMultiplayerBattle_GoesBackToTheMultiplayerMenu() {
         StartBattle();
         foreach (Unit unit in Unit.enemyList.ToArray()) unit.Suicide();
