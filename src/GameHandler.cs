@@ -4,12 +4,17 @@ using UnityEngine;
 /// <summary>
 /// The battle scene's handler. It sets up the battle's lists when the scene starts, spawns the two
 /// armies of mapArmiesFighting around their headquarters, gives the heroes their squads, sends the
-/// battle's ticks (First_Tick, then Time_Tick_10 every ten seconds), and holds the prefabs, layer
-/// masks, unique ids and footstep sound switches the battle's objects share.
+/// battle's ticks (First_Tick, then Time_Tick_10 every ten seconds) and the units' full states, and
+/// holds the prefabs, layer masks, unique ids and footstep sound switches the battle's objects share.
 /// </summary>
 public class GameHandler : MonoBehaviour {
 
     public const float TIME_TICK_10 = 10f;
+    /// <summary>
+    /// With authority, every unit's full state goes to the peer this often, unreliably: a lost one
+    /// is followed by the next.
+    /// </summary>
+    public const float UNIT_FULL_STATE_INTERVAL = 1f;
 
     public static Transform pfEnemy_Minion;
     public static Transform pfEnemy_Arrow;
@@ -69,6 +74,7 @@ public class GameHandler : MonoBehaviour {
 
     private bool firstTickDone;
     private float timeTick10Timer;
+    private float unitFullStateTimer;
     private Squad playerSquad;
 
     private void Awake() {
@@ -214,6 +220,11 @@ public class GameHandler : MonoBehaviour {
         cameraShakeTimer = Mathf.Max(0f, cameraShakeTimer - Time.unscaledDeltaTime);
         effectsCameraTimer = Mathf.Max(0f, effectsCameraTimer - Time.unscaledDeltaTime);
         if (Multiplayer.IsActive()) Multiplayer_Both.ReceivePackets();
+        unitFullStateTimer -= Time.deltaTime;
+        if (unitFullStateTimer <= 0f) {
+            unitFullStateTimer += UNIT_FULL_STATE_INTERVAL;
+            foreach (Unit unit in Unit.GetFullUnitList()) Multiplayer_Both.Send_UnitData_ServerOnly(unit.GetNetwork_UnitFullState());
+        }
     }
 
     public static Unit SpawnUnit(Unit.Type type, Vector3 position, Unit.BehaviourType behaviourType, int level) {

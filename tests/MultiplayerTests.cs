@@ -340,6 +340,17 @@ public class MultiplayerTests : IDisposable {
     }
 
     [Fact]
+    public void WithAuthority_EachUnitsFullState_GoesOutNowAndThen_Unreliably() {
+        StartBattle();
+        Unit unit = GameHandler.SpawnUnit(Unit.Type.Minion, new Vector3(0, 200), Unit.BehaviourType.DoNothing, 1);
+        unit.MoveTo(new Vector3(100, 200));
+        string id = Convert.ToHexString(MyUtils.Save_ByteUShort(unit.GetUniqueId()));
+        List<string> sent = Sent(() => Run("wait 31"));
+        // Its id, where it is (4 bytes), then where it walks to.
+        Assert.Contains(sent, line => System.Text.RegularExpressions.Regex.IsMatch(line, "^\\[send k_EP2PSendUnreliable\\] 3101" + id + "[0-9A-F]{8}" + Convert.ToHexString(MyUtils.Save_BytePos(new Vector3(100, 200)))));
+    }
+
+    [Fact]
     public void AWonMultiplayerBattle_GoesBackToTheMultiplayerMenu() {
         StartBattle();
         foreach (Unit unit in Unit.enemyList.ToArray()) unit.Suicide();
