@@ -247,6 +247,20 @@ public class BattleTests {
     // ---------------------------------------------------------------- [F] the player
 
     [Fact]
+    public void ASpawnedEnemyShielder_ChasesAndBashesThePlayer_AndDiesToHisSword() {
+        StartBattle();
+        Unit shielder = Spawn(Unit.Type.Shielder, Player.instance.GetPosition() + new Vector3(80, 0), true);
+        TestScene.Isolate(shielder);
+        int health = Player.instance.GetHealth();
+
+        Assert.True(RunUntil(() => Player.instance.GetHealth() < health, 150));
+        Unit.SetAllUnitsAnyHealthButton(false);
+        Unit.SetAllUnitsMaximumHealthButtons(3);
+        Run("press K", "press J", "press J");
+        Assert.True(shielder.IsDead());
+    }
+
+    [Fact]
     public void PlayerSword_OnAUnit_TakesTheRightButton_RefusesTheWrongOne_AndKillsWithTheLast() {
         StartBattle();
         Unit enemy = Spawn(Unit.Type.Minion, Player.instance.GetPosition() + new Vector3(20, 0), false);
