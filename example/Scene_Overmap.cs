@@ -2,11 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// "Overmap": the OvermapHandler with the overmap's controls, camera, map and cursor, then the canvas with the
-/// campaign timer and the windows the story and the controls open, and the Loader_Callback.
+/// campaign timer and the windows the story and the controls open, and the Loader_Callback. Started on its
+/// own (no game running) it opens on a new campaign.
 /// </summary>
 public static class Scene_Overmap {
 
     public static void Build() {
+        if (GameState.playerInfo == null) GameState.Init(GameState.GameMode.Campaign);
         // Built first so that the controls read a key before a closing message hands them back.
         GameObject handler = global::Build.Obj("OvermapHandler", null, false);
         global::Build.Obj("Camera", handler.transform).AddComponent<Camera>();

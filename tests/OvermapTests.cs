@@ -394,6 +394,19 @@ public class OvermapTests {
     }
 
     [Fact]
+    public void Start_TheOvermapOnItsOwn_OpensOnANewCampaign() {
+        NewGame(GameState.GameMode.Campaign);
+        GameState.ResetInit();
+        GameState.playerInfo = null;
+        Overmap.regionList = null;
+        OpenOvermap();
+        Assert.Equal(0, GameState.playerInfo.level);
+        Assert.True(Overmap.regionList[0].IsEnemy());
+        // The overmap's start ran to its end: it autosaves the new campaign.
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "save.txt")));
+    }
+
+    [Fact]
     public void RecruitKnights_OnlyWhileThePlayerHasSpace() {
         NewGame(GameState.GameMode.Campaign);
         SetState("Waiting");
