@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The info of the overmap node under the cursor: what it is, who holds it and its soldiers.
-/// Select attacks an enemy node, next (K_Menu_Next) opens a held castle's recruit tab, back closes.
+/// Select attacks an enemy node or recruits a held village's soldiers, next (K_Menu_Next) opens a held
+/// castle's recruit tab, back closes.
 /// </summary>
 public class Window_NodeInfo : MonoBehaviour {
 
@@ -32,6 +33,8 @@ public class Window_NodeInfo : MonoBehaviour {
             Window_RecruitHero.Show(overmapNode);
         } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select) && overmapNode.IsEnemy()) {
             Attack();
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select) && overmapNode.type == OvermapNode.Type.Village) {
+            Recruit();
         }
     }
 
@@ -50,6 +53,16 @@ public class Window_NodeInfo : MonoBehaviour {
         GameHandler.overmapNode = overmapNode;
         GameHandler.mapArmiesFighting = new MapArmiesFighting(myArmy, enemyArmy);
         Loader.Load("GameScene");
+    }
+
+    /// <summary>
+    /// The village's soldiers join the player's army, as many as his max army leaves room for.
+    /// </summary>
+    private void Recruit() {
+        int amount = Mathf.Min(overmapNode.GetArmy().soldierAmount, GameState.playerInfo.GetAmountOfSoldiersPlayerCanRecruit());
+        overmapNode.GetArmy().soldierAmount -= amount;
+        GameState.playerInfo.GetArmy().soldierAmount += amount;
+        Show_Instance(overmapNode);
     }
 
     private void Show_Instance(OvermapNode overmapNode) {

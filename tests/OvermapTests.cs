@@ -394,6 +394,25 @@ public class OvermapTests {
     }
 
     [Fact]
+    public void RecruitSoldiers_AtAHeldVillage_UpToTheMaxArmy_WhichTheUpgradeRaises() {
+        NewGame(GameState.GameMode.Campaign);
+        SetState("Waiting");
+        OvermapNode village = Overmap.regionList[0].nodeList[0];
+        village.OvermapBattleOver(true);
+        GameState.playerInfo.GetArmy().soldierAmount = 30;
+        OpenOvermap();
+        Run("hold LeftArrow", "wait 18", "release LeftArrow", "hold DownArrow", "wait 10", "release DownArrow");
+        Run("press Return", "press Return");
+        Assert.Equal("Village\nOurs\n20", Text("Canvas/Window_NodeInfo/Text"));
+        Assert.Equal(GameState.overmapUpgrades.GetMaxArmy(), GameState.playerInfo.GetArmySoldierAmount());
+
+        GameState.overmapUpgrades.UpgradeMaxArmy();
+        Run("press Return");
+        Assert.Equal("Village\nOurs\n0", Text("Canvas/Window_NodeInfo/Text"));
+        Assert.Equal(70, GameState.playerInfo.GetArmySoldierAmount());
+    }
+
+    [Fact]
     public void Start_TheOvermapOnItsOwn_OpensOnANewCampaign() {
         NewGame(GameState.GameMode.Campaign);
         GameState.ResetInit();
