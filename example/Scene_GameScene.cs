@@ -80,7 +80,8 @@ public static class Scene_GameScene {
 
     /// <summary>
     /// A castle battle is a siege of the defender's headquarters: from there toward the attackers
-    /// lie the throne room, the courtyard and the field outside, each with a side passage below.
+    /// lie the throne room, the courtyard and the field outside, each with a side passage below. The
+    /// defenders' gate stands between the field and the courtyard.
     /// </summary>
     private static void CastleSiege(OvermapNode node) {
         GameState_CastleSiege.active = node.type == OvermapNode.Type.Castle;
@@ -98,6 +99,11 @@ public static class Scene_GameScene {
             GameState_CastleSiege.defenderMoveToLists[locations[i]] = new List<Vector3> { center + new Vector3(0, 20), center + new Vector3(0, -20) };
             GameState_CastleSiege.sidePassagePositions[locations[i]] = center + new Vector3(0, -60);
         }
+        GameObject gate = global::Build.Obj("Building_Gate", null, false);
+        gate.transform.position = castle + toAttackers * 70;
+        gate.AddComponent<SpriteRenderer>();
+        gate.AddComponent<Building_Gate>().isEnemy = node.IsEnemy();
+        gate.SetActive(true);
     }
 
     private static void Headquarters(string name, Transform parent, Vector3 position, bool isEnemy) {

@@ -1,11 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// A castle gate: attackers line up along its width rather than around it.
+/// A castle gate across the way in (sieges run along x): attackers line up along its width rather
+/// than around it. Once broken the siege moves into the courtyard.
 /// </summary>
 public class Building_Gate : Building {
 
     public float width = 40f;
+
+    private void OnDestroy() {
+        if (IsDead()) GameState_CastleSiege.state = GameState_CastleSiege.State.Courtyard;
+    }
 
     /// <summary>
     /// With alongWidth, slots are spread along the gate on the side the unit comes from.
@@ -15,8 +20,8 @@ public class Building_Gate : Building {
         if (!unitAttackPositionDic.TryGetValue(unit, out Vector3 attackPosition)) {
             int slotAmount = Mathf.Max(1, (int)(width / 8f));
             int slot = unitAttackPositionDic.Count % slotAmount;
-            float side = unit.GetPosition().y < GetPosition().y ? -1f : 1f;
-            attackPosition = GetPosition() + new Vector3(-width / 2f + 4f + slot * 8f, side * (size + 5f));
+            float side = unit.GetPosition().x < GetPosition().x ? -1f : 1f;
+            attackPosition = GetPosition() + new Vector3(side * (size + 5f), -width / 2f + 4f + slot * 8f);
             unitAttackPositionDic[unit] = attackPosition;
         }
         return attackPosition;

@@ -26,6 +26,15 @@ public class BattleTests {
         Run("wait 1");
     }
 
+    /// <summary>Loads the siege of an enemy castle.</summary>
+    private static void StartCastleBattle() {
+        OvermapNode castle = new OvermapNode();
+        castle.type = OvermapNode.Type.Castle;
+        castle.overmapNodeArmyHolder = new Overmap_NodeArmyHolder(castle, true, 1);
+        GameHandler.overmapNode = castle;
+        StartBattle();
+    }
+
     private static Hero EnemyHero() {
         return Hero.instanceList.First(hero => hero.IsEnemy());
     }
@@ -125,11 +134,7 @@ public class BattleTests {
 
     [Fact]
     public void HeroOrders_InACastleSiege_TheDefenderComesOutThroughTheSidePassage() {
-        OvermapNode castle = new OvermapNode();
-        castle.type = OvermapNode.Type.Castle;
-        castle.overmapNodeArmyHolder = new Overmap_NodeArmyHolder(castle, true, 1);
-        GameHandler.overmapNode = castle;
-        StartBattle();
+        StartCastleBattle();
         Hero defender = EnemyHero();
         TestScene.Isolate(defender);
         Player.instance.TeleportTo(new Vector3(-3000, 0));
@@ -142,6 +147,19 @@ public class BattleTests {
         Assert.Equal(GameState_CastleSiege.GetHeroSidePassagePosition(GameState_CastleSiege.Location.Outside), defender.GetPosition());
         List<Vector3> outside = GameState_CastleSiege.GetDefenderMoveToList(GameState_CastleSiege.Location.Outside);
         Assert.True(RunUntil(() => outside.Any(position => Vector3.Distance(defender.GetPosition(), position) < 15f), 300));
+    }
+
+    [Fact]
+    public void CastleSiege_AnAttackerBreaksTheDefendersGateFromItsSlot_ThenTheFightMovesIntoTheCourtyard() {
+        StartCastleBattle();
+        Building_Gate gate = (Building_Gate)Building.instanceList.Single();
+        TestScene.Isolate();
+        Player.instance.TeleportTo(new Vector3(-3000, 0));
+        Unit attacker = Spawn(Unit.Type.FMinion, gate.GetPosition() + new Vector3(-60, 0), true);
+
+        Assert.True(RunUntil(() => gate.IsDead(), 1800));
+        Assert.True(Vector3.Distance(attacker.GetPosition(), gate.GetUnitAttackPosition(attacker, true)) <= 14f);
+        Assert.Equal(GameState_CastleSiege.State.Courtyard, GameState_CastleSiege.state);
     }
 
     [Fact]
