@@ -57,8 +57,8 @@ public class GameHandler : MonoBehaviour {
     private static ushort lastUniqueId;
 
     /// <summary>
-    /// When the battle's node takes player reinforcements, the player's side fields this many soldiers
-    /// at the start and the rest of its army arrives at its headquarters in groups of this size, one
+    /// When the battle's node takes player reinforcements, the player fields this many soldiers
+    /// at the start and the rest of his army arrives at his headquarters in groups of this size, one
     /// every ten seconds.
     /// </summary>
     public const int REINFORCEMENTS_AMOUNT = 20;
@@ -116,44 +116,33 @@ public class GameHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// An Overmap_Hero's army comes with its hero. The soldiers first fill the heroes' squads of
-    /// their side, the rest follow the player (player's side) or roam the headquarters (enemy side).
+    /// An Overmap_Hero's army comes with its hero and fills his follower squad first. The rest of
+    /// each army follows the player (player's side) or roams the headquarters (enemy side).
     /// </summary>
     private void SpawnArmy(ArmyCombined armyCombined, bool isEnemy) {
         Vector3 basePosition = GetBasePosition(isEnemy);
         foreach (Army army in armyCombined.armyList) {
+            Squad followerSquad = null;
+            int followerSquadMax = 0;
             if (army.holder is Overmap_Hero overmapHero) {
                 Hero hero = Instantiate(pfHero, basePosition, Quaternion.identity).GetComponent<Hero>();
                 hero.SetOvermapHero(overmapHero);
                 hero.SetSpawnPosition(basePosition);
+                followerSquad = new Squad(hero);
+                hero.SetFollowerSquad(followerSquad);
+                followerSquadMax = hero.GetSquadUnitMaxAmount();
             }
-        }
-        List<Squad> heroSquadList = new List<Squad>();
-        List<int> heroSquadMaxList = new List<int>();
-        foreach (Hero hero in Hero.instanceList) {
-            if (hero.IsEnemy() != isEnemy) continue;
-            Squad followerSquad = new Squad(hero);
-            hero.SetFollowerSquad(followerSquad);
-            heroSquadList.Add(followerSquad);
-            heroSquadMaxList.Add(hero.GetSquadUnitMaxAmount());
-        }
-        int soldierAmount = armyCombined.GetSoldierAmount();
-        if (!isEnemy && overmapNode.playerReinforcements) {
-            playerReinforcementsLeft = Mathf.Max(0, soldierAmount - REINFORCEMENTS_AMOUNT);
-            soldierAmount -= playerReinforcementsLeft;
-        }
-        for (int i = 0; i < soldierAmount; i++) {
-            Unit unit = SpawnSoldier(i, isEnemy, basePosition);
-            Squad squad = isEnemy ? null : playerSquad;
-            for (int j = 0; j < heroSquadList.Count; j++) {
-                if (heroSquadMaxList[j] > 0) {
-                    heroSquadMaxList[j]--;
-                    squad = heroSquadList[j];
-                    break;
-                }
+            int soldierAmount = army.soldierAmount;
+            if (army.holder.IsPlayer() && overmapNode.playerReinforcements) {
+                playerReinforcementsLeft = Mathf.Max(0, soldierAmount - REINFORCEMENTS_AMOUNT);
+                soldierAmount -= playerReinforcementsLeft;
             }
-            if (squad != null) squad.AddUnit(unit);
-            unit.TeleportToBehaviourPosition();
+            for (int i = 0; i < soldierAmount; i++) {
+                Unit unit = SpawnSoldier(i, isEnemy, basePosition);
+                Squad squad = i < followerSquadMax ? followerSquad : isEnemy ? null : playerSquad;
+                if (squad != null) squad.AddUnit(unit);
+                unit.TeleportToBehaviourPosition();
+            }
         }
     }
 
@@ -192,7 +181,7 @@ public class GameHandler : MonoBehaviour {
     /// </summary>
     private void SpawnPlayerReinforcements() {
         int amount = Mathf.Min(REINFORCEMENTS_AMOUNT, playerReinforcementsLeft);
-        int index = mapArmiesFighting.myArmy.GetSoldierAmount() - playerReinforcementsLeft;
+        int index = GameState.playerInfo.GetArmy().soldierAmount - playerReinforcementsLeft;
         playerReinforcementsLeft -= amount;
         for (int i = index; i < index + amount; i++) {
             playerSquad.AddUnit(SpawnSoldier(i, false, GetBasePosition(false)));

@@ -8,7 +8,7 @@ using UnityEngine;
 public class OvermapControls : MonoBehaviour {
 
     private const float cursorSpeed = 150f;
-    private const float selectDistance = 40f;
+    public const float selectDistance = 40f;
 
     public static bool isEnabled = true;
     public static Vector3 cursorPosition;

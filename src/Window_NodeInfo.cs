@@ -35,21 +35,30 @@ public class Window_NodeInfo : MonoBehaviour {
         }
     }
 
-    /// <summary>
-    /// Early in the story only a village may be attacked; otherwise the battle scene loads with the
-    /// player's army against the node's.
-    /// </summary>
     private void Attack() {
         Hide_Instance();
+        Attack(overmapNode);
+    }
+
+    /// <summary>
+    /// Early in the story only a village may be attacked; otherwise the battle scene loads with the
+    /// player's army against the node's, and the knights standing at the node join their side.
+    /// Gives whether the battle starts.
+    /// </summary>
+    public static bool Attack(OvermapNode overmapNode) {
         if (GameState.ShouldForceAttackVillage() && overmapNode.type != OvermapNode.Type.Village) {
             GameState.PlayerTriedToAttackNonVillage();
-            return;
+            return false;
         }
-        ArmyCombined myArmy = new ArmyCombined(new List<Army> { GameState.playerInfo.GetArmy() });
-        ArmyCombined enemyArmy = new ArmyCombined(new List<Army> { overmapNode.GetArmy() });
+        List<Army> myArmyList = new List<Army> { GameState.playerInfo.GetArmy() };
+        List<Army> enemyArmyList = new List<Army> { overmapNode.GetArmy() };
+        foreach (Overmap_Hero hero in Overmap.heroList) {
+            if (Vector3.Distance(hero.GetPosition(), overmapNode.position) < OvermapControls.selectDistance) (hero.IsEnemy() ? enemyArmyList : myArmyList).Add(hero.GetArmy());
+        }
         GameHandler.overmapNode = overmapNode;
-        GameHandler.mapArmiesFighting = new MapArmiesFighting(myArmy, enemyArmy);
+        GameHandler.mapArmiesFighting = new MapArmiesFighting(new ArmyCombined(myArmyList), new ArmyCombined(enemyArmyList));
         Loader.Load("GameScene");
+        return true;
     }
 
     private void Show_Instance(OvermapNode overmapNode) {

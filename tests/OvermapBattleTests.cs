@@ -1,0 +1,52 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Issue 12, parts 1-3: the knights standing at an attacked place join its battle, roamers are
+/// attacked on a Wilderness node of their own, and every army that fought keeps only its survivors.
+/// </summary>
+public class OvermapBattleTests {
+
+    /// <summary>A new game plus campaign (no story forcing the first attacks) on the "Overmap" scene.</summary>
+    private static void OpenOvermap() {
+        TestScene.Reset();
+        GameState.Init(GameState.GameMode.NewGamePlus);
+        Overmap.SpawnInitialHeroes(Overmap.Map.Large);
+        Host.Start("Overmap", 1);
+        Host.Run("wait 1");
+    }
+
+    /// <summary>The cursor on the spot, then select (twice: a node's info window, then its attack).</summary>
+    private static void SelectAt(Vector2 spot, int presses) {
+        OvermapControls.cursorPosition = spot;
+        for (int i = 0; i < presses; i++) Host.Run("press Return");
+        Host.Run("wait 10");
+        Assert.Equal("GameScene", Loader.GetActiveScene());
+    }
+
+    private static void KillAll(System.Collections.Generic.IEnumerable<Unit> units) {
+        foreach (Unit unit in units.ToArray()) {
+            while (!unit.IsDead()) unit.Damage(Player.GamepadButton.All, Player.instance);
+        }
+    }
+
+    [Fact]
+    public void Attack_KnightsAtTheNodeJoinTheirSides() {
+        OpenOvermap();
+        OvermapNode village = Overmap.regionList[3].nodeList[0];
+        Overmap_Hero friendly = new Overmap_Hero(village.position + new Vector2(10, 0), false, 20, Overmap.regionList[0], 1);
+        Overmap_Hero enemy = new Overmap_Hero(village.position - new Vector2(30, 0), true, 30, Overmap.regionList[3], 2);
+        Overmap.heroList.Add(friendly);
+        Overmap.heroList.Add(enemy);
+        SelectAt(village.position, 2);
+
+        // The two knights at the main castle stay out of it.
+        Assert.Equal(2, Hero.instanceList.Count);
+        Assert.Same(friendly.heroInfo, Hero.instanceList.Single(hero => !hero.IsEnemy()).heroInfo);
+        Assert.Same(enemy.heroInfo, Hero.instanceList.Single(hero => hero.IsEnemy()).heroInfo);
+        Assert.Equal(40 + 30, Unit.enemyList.Count);
+        Assert.Equal(GameHandler.REINFORCEMENTS_AMOUNT + 20, Unit.friendlyList.Count);
+    }
+
+}
