@@ -153,7 +153,8 @@ public class GameHandler : MonoBehaviour {
 
     /// <summary>
     /// The army's soldier number index, near basePosition. Every fourth soldier is an archer, on the
-    /// player's side every fourth a shielder, the others minions.
+    /// player's side every fourth a shielder, the others minions. In a Wilderness or Convoy battle
+    /// the enemy's hold the wilderness around their headquarters.
     /// </summary>
     private static Unit SpawnSoldier(int index, bool isEnemy, Vector3 basePosition) {
         Unit.Type type;
@@ -173,7 +174,8 @@ public class GameHandler : MonoBehaviour {
                 break;
         }
         Vector3 spawnPosition = basePosition + MyUtils.GetRandomDir() * Random.Range(10f, 40f);
-        return SpawnUnit(type, spawnPosition, isEnemy ? Unit.BehaviourType.Roamer : Unit.BehaviourType.Squad, level);
+        bool wilderness = overmapNode.type == OvermapNode.Type.Wilderness || overmapNode.type == OvermapNode.Type.Convoy;
+        return SpawnUnit(type, spawnPosition, isEnemy ? (wilderness ? Unit.BehaviourType.Wilderness : Unit.BehaviourType.Roamer) : Unit.BehaviourType.Squad, level);
     }
 
     /// <summary>

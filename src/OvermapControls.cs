@@ -1,8 +1,9 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The player's input on the overmap: the arrow keys move the cursor, select opens the info of the
-/// node under it (or sends the knight being ordered there) and the select button (K_SelectButton)
+/// node under it, attacks the enemy roamer or convoy under it (or sends the knight being ordered there) and the select button (K_SelectButton)
 /// opens the info window. The story turns it off while it talks.
 /// </summary>
 public class OvermapControls : MonoBehaviour {
@@ -36,10 +37,38 @@ public class OvermapControls : MonoBehaviour {
                 float distance = Vector3.Distance(cursorPosition, node.position);
                 if (distance < selectDistance && (nearest == null || distance < Vector3.Distance(cursorPosition, nearest.position))) nearest = node;
             }
-            if (nearest != null) Window_NodeInfo.Show(nearest);
+            IArmyHolder nearestArmyHolder = null;
+            float nearestDistance = nearest != null ? Vector3.Distance(cursorPosition, nearest.position) : selectDistance;
+            List<IArmyHolder> armyHolderList = new List<IArmyHolder>(Overmap.roamerList);
+            armyHolderList.AddRange(Overmap.convoyList);
+            foreach (IArmyHolder armyHolder in armyHolderList) {
+                float distance = Vector3.Distance(cursorPosition, armyHolder.GetPosition());
+                if (armyHolder.IsEnemy() && distance < nearestDistance) {
+                    nearestArmyHolder = armyHolder;
+                    nearestDistance = distance;
+                }
+            }
+            if (nearestArmyHolder != null) {
+                Attack(nearestArmyHolder);
+            } else if (nearest != null) {
+                Window_NodeInfo.Show(nearest);
+            }
         } else if (Input.GetKeyDown(Options.K_SelectButton)) {
             Window_PlayerUpgrades_2.Show();
         }
+    }
+
+    /// <summary>
+    /// A roamer's battle is fought on a Wilderness node made for it, a convoy's on a Convoy one,
+    /// kept as the overmap's temporary node while it lasts.
+    /// </summary>
+    private static void Attack(IArmyHolder armyHolder) {
+        OvermapNode node = new OvermapNode();
+        node.type = armyHolder is Overmap_Convoy ? OvermapNode.Type.Convoy : OvermapNode.Type.Wilderness;
+        node.SetupNodeMap(OvermapNode.NodeMap.Village);
+        node.position = armyHolder.GetPosition();
+        node.armyHolder = armyHolder;
+        if (Window_NodeInfo.Attack(node)) Overmap.temporaryNode = node;
     }
 
 }

@@ -29,6 +29,10 @@ public class OvermapNode {
     public NodeMap nodeMap;
     public Vector2 position;
     public Overmap_NodeArmyHolder overmapNodeArmyHolder;
+    /// <summary>
+    /// The roamer or convoy a Wilderness or Convoy node was made to fight: the node holds its army.
+    /// </summary>
+    public IArmyHolder armyHolder;
     public int armySoldierAmountMax;
     public int armySoldierAmountMaxBase;
     /// <summary>
@@ -49,11 +53,11 @@ public class OvermapNode {
     }
 
     public Army GetArmy() {
-        return overmapNodeArmyHolder.GetArmy();
+        return (armyHolder ?? overmapNodeArmyHolder).GetArmy();
     }
 
     public bool IsEnemy() {
-        return overmapNodeArmyHolder.IsEnemy();
+        return (armyHolder ?? overmapNodeArmyHolder).IsEnemy();
     }
 
     /// <summary>
@@ -69,7 +73,8 @@ public class OvermapNode {
 
     /// <summary>
     /// The node goes to the winner. Every battle ends the village tutorial; the tutorial's node
-    /// completes the tutorial and is dropped.
+    /// completes the tutorial and is dropped, and a roamer's or convoy's node is dropped with the
+    /// roamer or convoy when it was beaten.
     /// </summary>
     public void OvermapBattleOver(bool playerWon) {
         GameState_TutorialVillage.active = false;
@@ -77,6 +82,15 @@ public class OvermapNode {
             GameState_Tutorial.active = false;
             if (Overmap.temporaryNode == this) Overmap.temporaryNode = null;
             GameState.TutorialComplete();
+            return;
+        }
+        if (armyHolder != null) {
+            if (Overmap.temporaryNode == this) Overmap.temporaryNode = null;
+            if (playerWon && armyHolder is Overmap_Roamer roamer) {
+                Overmap.roamerList.Remove(roamer);
+                roamer.castle.roamerList.Remove(roamer);
+            }
+            if (playerWon && armyHolder is Overmap_Convoy convoy) Overmap.convoyList.Remove(convoy);
             return;
         }
         overmapNodeArmyHolder.isEnemy = !playerWon;

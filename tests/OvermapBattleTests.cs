@@ -49,4 +49,24 @@ public class OvermapBattleTests {
         Assert.Equal(GameHandler.REINFORCEMENTS_AMOUNT + 20, Unit.friendlyList.Count);
     }
 
+    [Fact]
+    public void SelectRoamer_WildernessBattle_BeatenRoamerLeavesTheMap() {
+        OpenOvermap();
+        Overmap_Roamer roamer = Overmap.regionList[0].castle.roamerList[0];
+        roamer.position = new Vector2(1000, 100);
+        roamer.SetRoamPosition(roamer.position);
+        SelectAt(roamer.position, 1);
+
+        Assert.Equal(OvermapNode.Type.Wilderness, GameHandler.overmapNode.type);
+        Assert.Same(GameHandler.overmapNode, Overmap.temporaryNode);
+        Assert.Equal(20, Unit.enemyList.Count);
+        Assert.All(Unit.enemyList, unit => Assert.Equal(Unit.BehaviourType.Wilderness, unit.behaviourType));
+        KillAll(Unit.enemyList);
+        Host.Run("wait 100");
+        Assert.Equal("Overmap", Loader.GetActiveScene());
+        Assert.DoesNotContain(roamer, Overmap.roamerList);
+        Assert.DoesNotContain(roamer, Overmap.regionList[0].castle.roamerList);
+        Assert.Null(Overmap.temporaryNode);
+    }
+
 }
