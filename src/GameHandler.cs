@@ -57,6 +57,11 @@ public class GameHandler : MonoBehaviour {
     private static ushort lastUniqueId;
 
     /// <summary>
+    /// The soldiers each army of the battle spawned, so that it keeps only its survivors.
+    /// </summary>
+    private static Dictionary<Army, List<Unit>> armyUnitListDictionary = new Dictionary<Army, List<Unit>>();
+
+    /// <summary>
     /// When the battle's node takes player reinforcements, the player fields this many soldiers
     /// at the start and the rest of his army arrives at his headquarters in groups of this size, one
     /// every ten seconds.
@@ -85,6 +90,7 @@ public class GameHandler : MonoBehaviour {
         footstepsSoundPaused = false;
         lastUniqueId = 0;
         playerReinforcementsLeft = 0;
+        armyUnitListDictionary.Clear();
         GameHandlerLogic_Multiplayer_Defense.playerDeaths_Two = 0;
         timeTick10Timer = TIME_TICK_10;
     }
@@ -137,12 +143,24 @@ public class GameHandler : MonoBehaviour {
                 playerReinforcementsLeft = Mathf.Max(0, soldierAmount - REINFORCEMENTS_AMOUNT);
                 soldierAmount -= playerReinforcementsLeft;
             }
+            armyUnitListDictionary[army] = new List<Unit>();
             for (int i = 0; i < soldierAmount; i++) {
                 Unit unit = SpawnSoldier(i, isEnemy, basePosition);
                 Squad squad = i < followerSquadMax ? followerSquad : isEnemy ? null : playerSquad;
                 if (squad != null) squad.AddUnit(unit);
                 unit.TeleportToBehaviourPosition();
+                armyUnitListDictionary[army].Add(unit);
             }
+        }
+    }
+
+    /// <summary>
+    /// After the battle each army that fought keeps only its soldiers still alive, the player's also
+    /// those still to arrive.
+    /// </summary>
+    public static void KeepSurvivors() {
+        foreach (KeyValuePair<Army, List<Unit>> pair in armyUnitListDictionary) {
+            pair.Key.soldierAmount = pair.Value.FindAll(unit => unit != null && !unit.IsDead()).Count + (pair.Key.holder.IsPlayer() ? playerReinforcementsLeft : 0);
         }
     }
 
@@ -186,7 +204,9 @@ public class GameHandler : MonoBehaviour {
         int index = GameState.playerInfo.GetArmy().soldierAmount - playerReinforcementsLeft;
         playerReinforcementsLeft -= amount;
         for (int i = index; i < index + amount; i++) {
-            playerSquad.AddUnit(SpawnSoldier(i, false, GetBasePosition(false)));
+            Unit unit = SpawnSoldier(i, false, GetBasePosition(false));
+            playerSquad.AddUnit(unit);
+            armyUnitListDictionary[GameState.playerInfo.GetArmy()].Add(unit);
         }
         Event_Speaker.Broadcast(Event_Trigger.HasIncomingReinforcements);
     }

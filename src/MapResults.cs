@@ -64,7 +64,7 @@ public static class MapResults {
 
     /// <summary>
     /// The player earns the battle's experience (his own kills count full, the others' half); a few
-    /// seconds later the node goes to the winner and the overmap comes back. A multiplayer battle,
+    /// seconds later each army keeps its survivors, the node goes to the winner and the overmap comes back. A multiplayer battle,
     /// fought for no node, goes back to the multiplayer menu.
     /// </summary>
     private static void MapOver(bool playerWon) {
@@ -75,6 +75,7 @@ public static class MapResults {
                 Loader.Load("MultiplayerMenu");
                 return;
             }
+            GameHandler.KeepSurvivors();
             GameHandler.overmapNode.OvermapBattleOver(playerWon);
             Loader.Load("Overmap");
         }, 3f);

@@ -69,4 +69,24 @@ public class OvermapBattleTests {
         Assert.Null(Overmap.temporaryNode);
     }
 
+    [Fact]
+    public void BattleOver_EachArmyKeepsItsSurvivors() {
+        OpenOvermap();
+        GameState.playerInfo.GetArmy().soldierAmount = 30;
+        OvermapNode village = Overmap.regionList[3].nodeList[0];
+        Overmap_Hero friendly = new Overmap_Hero(village.position, false, 20, Overmap.regionList[0], 1);
+        Overmap.heroList.Add(friendly);
+        SelectAt(village.position, 2);
+
+        // The player's first soldiers spawn first; ten more were still to arrive.
+        KillAll(Unit.friendlyList.Take(5));
+        KillAll(Unit.enemyList);
+        Host.Run("wait 100");
+        Assert.Equal("Overmap", Loader.GetActiveScene());
+        Assert.Equal(25, GameState.playerInfo.GetArmy().soldierAmount);
+        Assert.Equal(20, friendly.GetArmy().soldierAmount);
+        Assert.Equal(0, village.GetArmy().soldierAmount);
+        Assert.False(village.IsEnemy());
+    }
+
 }
