@@ -62,8 +62,13 @@ public class GameHandler : MonoBehaviour {
     private static ushort lastUniqueId;
 
     /// <summary>
-    /// When the battle's node takes player reinforcements, the player's side fields this many soldiers
-    /// at the start and the rest of its army arrives at its headquarters in groups of this size, one
+    /// The soldiers each army of the battle spawned, so that it keeps only its survivors.
+    /// </summary>
+    private static Dictionary<Army, List<Unit>> armyUnitListDictionary = new Dictionary<Army, List<Unit>>();
+
+    /// <summary>
+    /// When the battle's node takes player reinforcements, the player fields this many soldiers
+    /// at the start and the rest of his army arrives at his headquarters in groups of this size, one
     /// every ten seconds.
     /// </summary>
     public const int REINFORCEMENTS_AMOUNT = 20;
@@ -91,6 +96,7 @@ public class GameHandler : MonoBehaviour {
         footstepsSoundPaused = false;
         lastUniqueId = 0;
         playerReinforcementsLeft = 0;
+        armyUnitListDictionary.Clear();
         GameHandlerLogic_Multiplayer_Defense.playerDeaths_Two = 0;
         timeTick10Timer = TIME_TICK_10;
     }
@@ -122,44 +128,45 @@ public class GameHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// An Overmap_Hero's army comes with its hero. The soldiers first fill the heroes' squads of
-    /// their side, the rest follow the player (player's side) or roam the headquarters (enemy side).
+    /// An Overmap_Hero's army comes with its hero and fills his follower squad first. The rest of
+    /// each army follows the player (player's side) or roams the headquarters (enemy side).
     /// </summary>
     private void SpawnArmy(ArmyCombined armyCombined, bool isEnemy) {
         Vector3 basePosition = GetBasePosition(isEnemy);
         foreach (Army army in armyCombined.armyList) {
+            Squad followerSquad = null;
+            int followerSquadMax = 0;
             if (army.holder is Overmap_Hero overmapHero) {
                 Hero hero = Instantiate(pfHero, basePosition, Quaternion.identity).GetComponent<Hero>();
                 hero.SetOvermapHero(overmapHero);
                 hero.SetSpawnPosition(basePosition);
+                followerSquad = new Squad(hero);
+                hero.SetFollowerSquad(followerSquad);
+                followerSquadMax = hero.GetSquadUnitMaxAmount();
+            }
+            int soldierAmount = army.soldierAmount;
+            if (army.holder.IsPlayer() && overmapNode.playerReinforcements) {
+                playerReinforcementsLeft = Mathf.Max(0, soldierAmount - REINFORCEMENTS_AMOUNT);
+                soldierAmount -= playerReinforcementsLeft;
+            }
+            armyUnitListDictionary[army] = new List<Unit>();
+            for (int i = 0; i < soldierAmount; i++) {
+                Unit unit = SpawnSoldier(i, isEnemy, basePosition);
+                Squad squad = i < followerSquadMax ? followerSquad : isEnemy ? null : playerSquad;
+                if (squad != null) squad.AddUnit(unit);
+                unit.TeleportToBehaviourPosition();
+                armyUnitListDictionary[army].Add(unit);
             }
         }
-        List<Squad> heroSquadList = new List<Squad>();
-        List<int> heroSquadMaxList = new List<int>();
-        foreach (Hero hero in Hero.instanceList) {
-            if (hero.IsEnemy() != isEnemy) continue;
-            Squad followerSquad = new Squad(hero);
-            hero.SetFollowerSquad(followerSquad);
-            heroSquadList.Add(followerSquad);
-            heroSquadMaxList.Add(hero.GetSquadUnitMaxAmount());
-        }
-        int soldierAmount = armyCombined.GetSoldierAmount();
-        if (!isEnemy && overmapNode.playerReinforcements) {
-            playerReinforcementsLeft = Mathf.Max(0, soldierAmount - REINFORCEMENTS_AMOUNT);
-            soldierAmount -= playerReinforcementsLeft;
-        }
-        for (int i = 0; i < soldierAmount; i++) {
-            Unit unit = SpawnSoldier(i, isEnemy, basePosition);
-            Squad squad = isEnemy ? null : playerSquad;
-            for (int j = 0; j < heroSquadList.Count; j++) {
-                if (heroSquadMaxList[j] > 0) {
-                    heroSquadMaxList[j]--;
-                    squad = heroSquadList[j];
-                    break;
-                }
-            }
-            if (squad != null) squad.AddUnit(unit);
-            unit.TeleportToBehaviourPosition();
+    }
+
+    /// <summary>
+    /// After the battle each army that fought keeps only its soldiers still alive, the player's also
+    /// those still to arrive.
+    /// </summary>
+    public static void KeepSurvivors() {
+        foreach (KeyValuePair<Army, List<Unit>> pair in armyUnitListDictionary) {
+            pair.Key.soldierAmount = pair.Value.FindAll(unit => unit != null && !unit.IsDead()).Count + (pair.Key.holder.IsPlayer() ? playerReinforcementsLeft : 0);
         }
     }
 
@@ -170,7 +177,8 @@ public class GameHandler : MonoBehaviour {
 
     /// <summary>
     /// The army's soldier number index, near basePosition. Every fourth soldier is an archer, on the
-    /// player's side every fourth a shielder, the others minions.
+    /// player's side every fourth a shielder, the others minions. In a Wilderness or Convoy battle
+    /// the enemy's hold the wilderness around their headquarters.
     /// </summary>
     private static Unit SpawnSoldier(int index, bool isEnemy, Vector3 basePosition) {
         Unit.Type type;
@@ -190,7 +198,8 @@ public class GameHandler : MonoBehaviour {
                 break;
         }
         Vector3 spawnPosition = basePosition + MyUtils.GetRandomDir() * Random.Range(10f, 40f);
-        return SpawnUnit(type, spawnPosition, isEnemy ? Unit.BehaviourType.Roamer : Unit.BehaviourType.Squad, level);
+        bool wilderness = overmapNode.type == OvermapNode.Type.Wilderness || overmapNode.type == OvermapNode.Type.Convoy;
+        return SpawnUnit(type, spawnPosition, isEnemy ? (wilderness ? Unit.BehaviourType.Wilderness : Unit.BehaviourType.Roamer) : Unit.BehaviourType.Squad, level);
     }
 
     /// <summary>
@@ -198,10 +207,12 @@ public class GameHandler : MonoBehaviour {
     /// </summary>
     private void SpawnPlayerReinforcements() {
         int amount = Mathf.Min(REINFORCEMENTS_AMOUNT, playerReinforcementsLeft);
-        int index = mapArmiesFighting.myArmy.GetSoldierAmount() - playerReinforcementsLeft;
+        int index = GameState.playerInfo.GetArmy().soldierAmount - playerReinforcementsLeft;
         playerReinforcementsLeft -= amount;
         for (int i = index; i < index + amount; i++) {
-            playerSquad.AddUnit(SpawnSoldier(i, false, GetBasePosition(false)));
+            Unit unit = SpawnSoldier(i, false, GetBasePosition(false));
+            playerSquad.AddUnit(unit);
+            armyUnitListDictionary[GameState.playerInfo.GetArmy()].Add(unit);
         }
         Event_Speaker.Broadcast(Event_Trigger.HasIncomingReinforcements);
     }
