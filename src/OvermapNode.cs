@@ -72,7 +72,8 @@ public class OvermapNode {
     }
 
     /// <summary>
-    /// The node goes to the winner. Every battle ends the village tutorial; the tutorial's node
+    /// The node goes to the winner, its garrison refilled when it changes hands (a village taken
+    /// holds soldiers the player can recruit). Every battle ends the village tutorial; the tutorial's node
     /// completes the tutorial and is dropped, and a roamer's or convoy's node is dropped with the
     /// roamer or convoy when it was beaten.
     /// </summary>
@@ -93,6 +94,8 @@ public class OvermapNode {
             if (playerWon && armyHolder is Overmap_Convoy convoy) Overmap.convoyList.Remove(convoy);
             return;
         }
+        // A node that changes hands starts at full strength under its new holder.
+        if (overmapNodeArmyHolder.isEnemy == playerWon) GetArmy().soldierAmount = armySoldierAmountMax;
         overmapNodeArmyHolder.isEnemy = !playerWon;
     }
 

@@ -85,8 +85,9 @@ public class OvermapBattleTests {
         Assert.Equal("Overmap", Loader.GetActiveScene());
         Assert.Equal(25, GameState.playerInfo.GetArmy().soldierAmount);
         Assert.Equal(20, friendly.GetArmy().soldierAmount);
-        Assert.Equal(0, village.GetArmy().soldierAmount);
+        // The village's garrison fell; taken, it starts at full strength under the player.
         Assert.False(village.IsEnemy());
+        Assert.Equal(village.armySoldierAmountMax, village.GetArmy().soldierAmount);
     }
 
 }
