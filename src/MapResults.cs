@@ -46,6 +46,7 @@ public static class MapResults {
 
     private static void Event_Callback(Event_Trigger trigger, object obj) {
         if (trigger == Event_Trigger.UnitDied_ByPlayer && ((Unit)((object[])obj)[0]).IsEnemy()) playerKills++;
+        if (trigger == Event_Trigger.UnitDied_ByHero) ((Hero)((object[])obj)[1]).AddKill();
     }
 
     public static void Trigger(Type type) {

@@ -47,6 +47,11 @@ public class OvermapBattleTests {
         Assert.Same(enemy.heroInfo, Hero.instanceList.Single(hero => hero.IsEnemy()).heroInfo);
         Assert.Equal(40 + 30, Unit.enemyList.Count);
         Assert.Equal(GameHandler.REINFORCEMENTS_AMOUNT + 20, Unit.friendlyList.Count);
+        // What the knight kills counts as his.
+        Hero knight = Hero.instanceList.Single(hero => !hero.IsEnemy());
+        Unit victim = Unit.enemyList[0];
+        while (!victim.IsDead()) victim.Damage(knight, knight.GetDamageInfo());
+        Assert.Equal(1, MapResults.overmapHeroKills[friendly]);
     }
 
     [Fact]
