@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The info window's first tab: the player's level, upgrade points and gold. Next (K_Menu_Next)
+/// The info window's first tab: the player's level, upgrade points, gold, and his army against his max army. Next (K_Menu_Next)
 /// switches to the knights tab (Window_HeroOrders), back closes.
 /// </summary>
 public class Window_PlayerUpgrades_2 : MonoBehaviour {
@@ -31,7 +31,7 @@ public class Window_PlayerUpgrades_2 : MonoBehaviour {
 
     private void Show_Instance() {
         gameObject.SetActive(true);
-        infoText.text = "Level " + (GameState.playerInfo.level + 1) + "\nUpgrade points " + GameState.playerInfo.upgradePoints + "\nGold " + GameState.GetGold();
+        infoText.text = "Level " + (GameState.playerInfo.level + 1) + "\nUpgrade points " + GameState.playerInfo.upgradePoints + "\nGold " + GameState.GetGold() + "\nArmy " + GameState.playerInfo.GetArmySoldierAmount() + "/" + GameState.playerInfo.GetSoldierAmountMax();
     }
 
     private void Hide_Instance() {
