@@ -231,10 +231,12 @@ public class GameHandler : MonoBehaviour {
         cameraShakeTimer = Mathf.Max(0f, cameraShakeTimer - Time.unscaledDeltaTime);
         effectsCameraTimer = Mathf.Max(0f, effectsCameraTimer - Time.unscaledDeltaTime);
         if (Multiplayer.IsActive()) Multiplayer_Both.ReceivePackets();
-        unitFullStateTimer -= Time.deltaTime;
-        if (unitFullStateTimer <= 0f) {
-            unitFullStateTimer += UNIT_FULL_STATE_INTERVAL;
-            foreach (Unit unit in Unit.GetFullUnitList()) Multiplayer_Both.Send_UnitData_ServerOnly(unit.GetNetwork_UnitFullState());
+        if (Multiplayer.IsActive() && Multiplayer.HasAuthority()) {
+            unitFullStateTimer -= Time.deltaTime;
+            if (unitFullStateTimer <= 0f) {
+                unitFullStateTimer += UNIT_FULL_STATE_INTERVAL;
+                foreach (Unit unit in Unit.GetFullUnitList()) Multiplayer_Both.Send_UnitData(unit.GetNetwork_UnitFullState());
+            }
         }
     }
 
