@@ -1074,7 +1074,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 									closestNeedsDefendingCapturePoint2 = needsDefendingCapturePoint;
 								}
 							}
-							order.orderBehaviour = OrderBehaviour.Attack;
+							order.orderBehaviour = OrderBehaviour.Defend;
 							order.capturePoint = closestNeedsDefendingCapturePoint2;
 							order.posList = order.capturePoint.roamPositions;
 							order.pos = order.posList[UnityEngine.Random.Range(0, order.posList.Count)];
@@ -1158,7 +1158,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 									closestNeedsDefendingCapturePoint2 = needsDefendingCapturePoint;
 								}
 							}
-							order.orderBehaviour = OrderBehaviour.Attack;
+							order.orderBehaviour = OrderBehaviour.Defend;
 							order.capturePoint = closestNeedsDefendingCapturePoint2;
 							order.posList = order.capturePoint.roamPositions;
 							order.pos = order.posList[UnityEngine.Random.Range(0, order.posList.Count)];
@@ -1568,8 +1568,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
             break;
 
 			// Wilderness and Convoy patrols wander: after arrival, roamTimer counts down and a new
-			// random roam point is picked. roamTimer is never refilled here, so once it is below
-			// zero a new point is picked every frame spent at the destination.
+			// random roam point is picked, kept 5 to 10 seconds.
 			case OvermapNode.Type.Wilderness:
 			case OvermapNode.Type.Convoy:
 
@@ -1584,6 +1583,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 					if (roamTimer <= 0f)
 					{
 						activeOrder.pos = activeOrder.posList[UnityEngine.Random.Range(0, activeOrder.posList.Count)];
+						roamTimer = UnityEngine.Random.Range(5f, 10f);
 					}
 				}
 				else
@@ -1632,6 +1632,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 			if (health < healthMax)
 			{
 				health += 1;
+				UpdateHealthBar();
             }
         }
 
@@ -1761,6 +1762,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 			case State.Chasing:
 				if (IsTargetDeadOrTooFar(target))
 				{
+					target?.RemAttacker();
 					target = null;
 					state = State.LookingForTarget;
 					break;
@@ -2121,6 +2123,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 	/// </summary>
 	public void Damage(ITargetableObject attackerObject, int dmgAmount)
 	{
+		if (IsDead() || state == State.Dead) return;
 		if (attackerObject is Object_Arrow)
 		{
 			dmgAmount += 1;
@@ -2161,6 +2164,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 
 	public void Damage(ITargetable attacker, int dmgAmount)
 	{
+		if (IsDead() || state == State.Dead) return;
 		FlashHealthBarDamage(dmgAmount);
 		health -= dmgAmount;
 		UpdateHealthBar();
@@ -2190,7 +2194,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 	/// </summary>
 	public bool Damage(Player.GamepadButton gamepadButton, ITargetable attacker)
 	{
-        if (IsDead()) return false;
+        if (IsDead() || state == State.Dead) return false;
         // The cone test uses the player's position, not the attacker argument, so any hit from
         // inside the cone is blocked.
         if (IsInvulnerableAngleActive() && MyUtils.IsPosInsideFov(GetPosition(), invulnAimDir, Player.instance.GetPosition(), angleInvuln))
@@ -2564,10 +2568,9 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 		
 		if (foundTarget != null && Vector3.Distance(GetPosition(), foundTarget.GetPosition()) < Vector3.Distance(GetPosition(), target.GetPosition()))
 		{
-			// The new target is never given AddAttacker here, so its count stays one lower than
-			// the number of heroes chasing it.
 			target.RemAttacker();
 			target = foundTarget;
+			target.AddAttacker();
 		}
 	}
 

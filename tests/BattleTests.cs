@@ -214,6 +214,31 @@ public class BattleTests {
     }
 
     [Fact]
+    public void HeroDeath_ConeAndAreaHitsOnADyingOrDeadHero_CountTheDeathOnce() {
+        StartBattle();
+        Hero hero = EnemyHero();
+        Vector3 player = Player.instance.GetPosition();
+        hero.TeleportTo(player + new Vector3(20, 0));
+        TestScene.Isolate(hero);
+        hero.Wait(999f);
+        hero.SetInvulnerableAngle(120, 0);
+        List<object> died = new List<object>();
+        Event_Speaker.Add_Listener((trigger, obj) => { if (trigger == Event_Trigger.Hero_Died) died.Add(obj); }, "BattleTests");
+        hero.Damage(Player.instance, hero.heroInfo.health - 1);
+
+        // One cone hit worth two full sequences: the first kills, the second reaches a dying hero.
+        Unit.PlayerAttacked(new Vector3(1, 0), 90f, 50f, 2 * hero.GetHealthButtonList().Count, Player.instance);
+        Run("wait 2");
+        Unit.PlayerComboAttack(hero.GetPosition(), Player.Combo.Whirlwind, new Vector3(1, 0), 360f, 50f);
+        Run("wait 2");
+
+        Assert.True(hero.IsDead());
+        Assert.Equal(new object[] { hero }, died);
+        Assert.Equal(1, PlayerPrefs.GetInt("Stats_KnightKilled"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Stats_PlayerKnightsKilled"));
+    }
+
+    [Fact]
     public void HeroTeamQueries_FindTheLivingAndTheDeadOfOneSide() {
         StartBattle();
         Hero enemy = EnemyHero();
