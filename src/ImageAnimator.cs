@@ -89,8 +89,8 @@ public class ImageAnimator : MonoBehaviour {
         this.frames = frames;
         this.framesPerSecond = framesPerSecond;
         timerMax = 1f / framesPerSecond;
-        // currentFrame is left unchanged, so a shorter new array can go out of range on the next
-        // step.
+        // Restarts at frame 0, so a shorter new array cannot leave the index out of range.
+        currentFrame = 0;
         image.sprite = frames[0];
         timer = 0f;
     }

@@ -108,8 +108,8 @@ public class Loader : MonoBehaviour {
         if (loadDelegate != null) {
             loadDelegate(loadLevel);
             loadDelegate = null;
-            activeScene = null;
         }
+        activeScene = null;
     }
 
     public static void LoadAsync(string level, DelOnAsyncLevelLoadReadyToComplete onAsyncLevelLoadReadyToComplete, DelCanCompleteAsyncLevelLoad canCompleteAsyncLevelLoad, LoadDelegate _loadDelegate) {

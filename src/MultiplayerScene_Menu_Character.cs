@@ -21,6 +21,7 @@ public class MultiplayerScene_Menu_Character : MonoBehaviour
     private List<Vector3> animDirList;
 
     private SkeletonType skeletonType;
+    private MyUtils.DelVoid redraw;
 
     /// <summary>
     /// Builds the facing list in the constructor so it exists before Awake, Start or Rotate read
@@ -43,7 +44,7 @@ public class MultiplayerScene_Menu_Character : MonoBehaviour
     {
         Setup();
 
-        MyUtils.DelVoid redraw = () => 
+        redraw = () => 
         {
             this.transform.Find("Label_PlayerName").GetComponent<Text>().font = Localization.GetFont();
             this.transform.Find("BtnHelmet").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -62,12 +63,19 @@ public class MultiplayerScene_Menu_Character : MonoBehaviour
             this.transform.Find("BtnGloves").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Gloves);
             this.transform.Find("BtnRandomizeAll").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.RandomizeAll);
             this.transform.Find("BtnBack").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Ok).ToUpper();
+            // Full-knight mode relabels the part buttons.
+            UpdateLabels();
         };
 
         redraw();
         // Keeps button fonts and captions in step with a language change while the screen is
-        // alive; the handler captures this component.
+        // alive; the handler captures this component, so OnDestroy removes it.
         Localization.onChangeLanguage += redraw;
+    }
+
+    void OnDestroy()
+    {
+        Localization.onChangeLanguage -= redraw;
     }
     void Start() 
     {

@@ -46,6 +46,9 @@ public class Music_Player : MonoBehaviour {
         // Asking for the current track again does not restart it.
         if (instance.currentlyPlaying == music) return;
         instance.currentlyPlaying = music;
+        // The chosen track loops; a queued NextSong from an earlier skip would cut it off.
+        if (instance.coroutine != null) instance.StopCoroutine(instance.coroutine);
+        instance.paused = false;
         switch (music) {
             case Music.Dominion:
                 instance.clip = instance.musicList[0];
@@ -64,6 +67,8 @@ public class Music_Player : MonoBehaviour {
     private void NextSong() {
         int x = (System.Array.IndexOf(musicList, clip) + 1) % musicList.Length;
         clip = musicList[x];
+        currentlyPlaying = (Music)x;
+        paused = false;
         aSource.clip = clip;
         aSource.Play();
         coroutine = NextSong(clip.length);

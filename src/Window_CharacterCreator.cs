@@ -36,6 +36,7 @@ public class Window_CharacterCreator : MonoBehaviour {
         new Vector3(-1f, 0f),
     };
     private SkeletonType skeletonType;
+    private MyUtils.DelVoid SetLanguage;
 
 
     private void Awake() {
@@ -48,7 +49,7 @@ public class Window_CharacterCreator : MonoBehaviour {
 
         // Kept as a delegate so the same code runs now and again on every language change; fonts
         // and texts must both be set since a language may need a different font.
-        MyUtils.DelVoid SetLanguage = () => {
+        SetLanguage = () => {
             transform.Find("Label_CharacterCreator").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_Name").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Helmet").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -78,8 +79,7 @@ public class Window_CharacterCreator : MonoBehaviour {
             transform.Find("SpriteControls").Find("Label_Previous").GetComponent<Text>().text = Localization.GetString(Localization.Key.Previous).ToUpper();
         };
         SetLanguage();
-        // The handler is never removed, so it keeps a reference to this window after it is
-        // destroyed.
+        // Kept in a field so OnDestroy can remove it.
         Localization.onChangeLanguage += SetLanguage;
 
         // Each action takes its id, then neighbour ids (-1 for none), then on-deselect, on-select
@@ -133,8 +133,13 @@ public class Window_CharacterCreator : MonoBehaviour {
     }
 
     void Start() {
-        // Subscribed in Start, not Awake, and never removed.
+        // Subscribed in Start, not Awake; removed in OnDestroy.
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    void OnDestroy() {
+        Localization.onChangeLanguage -= SetLanguage;
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
 
@@ -252,6 +257,7 @@ public class Window_CharacterCreator : MonoBehaviour {
         }
 
         RefreshSkeletonCamera();
+        UpdateSelectedIndexes();
     }
 
     /// <summary>
@@ -406,7 +412,7 @@ public class Window_CharacterCreator : MonoBehaviour {
     }
 
     /// <summary>
-    /// Each show creates a new preview camera and never destroys the previous one.
+    /// Each show creates a new preview camera and destroys the previous one.
     /// </summary>
     void Show_Instance() {
         gameObject.SetActive(true);
@@ -416,11 +422,16 @@ public class Window_CharacterCreator : MonoBehaviour {
         // A new random name is picked on every show, replacing any earlier entry.
         RandomizeName();
 
+        if (skeletonCamera != null) {
+            Destroy(skeletonCamera.renderTexture);
+            Destroy(skeletonCamera.gameObject);
+        }
         // Placed far from the play area so the preview skeleton is not seen by the main camera.
         skeletonCamera = Instantiate(pfSkeleton_Camera, new Vector3(-1000, -2000), Quaternion.identity).GetComponent<Skeleton_Camera>();
         skeletonCamera.Setup(GameState.playerInfo.GetSkeletonSpriteSheet(), 1024);
         skeletonCamera.camera.orthographicSize = 10f;
         skeletonCamera.unitAnimation.PlayAnim(myNameSpace.UnitAnimType.Idle, new Vector3(0, -1));
+        animDir = 0;
         skeletonCamera.skeleton.transform.position = skeletonCamera.skeleton.transform.position;
 
         // The UI shows the preview through the camera's render texture.

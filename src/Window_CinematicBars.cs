@@ -85,12 +85,12 @@ public class Window_CinematicBars : MonoBehaviour {
         gameObject.SetActive(true);
 
         if(state == State.Hide) {
-            maxSize = -this.maxSize;
+            maxSize = -Mathf.Abs(this.maxSize);
         }
 
         this.timer = timer;
-        // In Hide state this stores the negated height, so a later Hide without a Show between
-        // reads the sign back flipped and grows the bars instead.
+        // In Hide state this stores the negated height; a later Hide without a Show between still
+        // shrinks, as the sign is taken off first.
         this.maxSize = maxSize;
         this.state = state;
 

@@ -11,11 +11,12 @@ using cakeslice;
 public class Window_Credits : MonoBehaviour, IMainMenuWindow {
     
     private CursorMenu cursorMenu;
+    private MyUtils.DelVoid onChangeLanguage;
 
     private void Awake() {
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        MyUtils.DelVoid onChangeLanguage = () => {
+        onChangeLanguage = () => {
             transform.Find("Label_Developer").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_CheckOut").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_ThankYou").GetComponent<Text>().font = Localization.GetFont();
@@ -41,6 +42,10 @@ public class Window_Credits : MonoBehaviour, IMainMenuWindow {
         // must already exist.
         cursorMenu.SetupDirections();
         cursorMenu.SelectFirstAction();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= onChangeLanguage;
     }
 
     private void Update() {

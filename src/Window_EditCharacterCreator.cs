@@ -33,6 +33,7 @@ public class Window_EditCharacterCreator : MonoBehaviour {
 
     // Starting character
     private ISkeleton skeleton;
+    private MyUtils.DelVoid onChangeLanguage;
     
     /// <summary>
     /// Directions in rotation order: down, right, up, left. The start timer is 0.7 seconds.
@@ -54,7 +55,7 @@ public class Window_EditCharacterCreator : MonoBehaviour {
         transform.GetComponent<RectTransform>().offsetMin = Vector2.zero;
         transform.GetComponent<RectTransform>().offsetMax = Vector2.zero;
 
-        MyUtils.DelVoid onChangeLanguage = () => {
+        onChangeLanguage = () => {
             transform.Find("Label_CharacterCreator").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_Name").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Helmet").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -83,7 +84,8 @@ public class Window_EditCharacterCreator : MonoBehaviour {
             transform.Find("SpriteControls").Find("Label_Previous").GetComponent<Text>().text = Localization.GetString(Localization.Key.Previous).ToUpper();
         };
         onChangeLanguage();
-        // Localization keeps the subscription, so labels update even while the window is hidden.
+        // Localization keeps the subscription until OnDestroy, so labels update even while the
+        // window is hidden.
         Localization.onChangeLanguage += onChangeLanguage;
 
         cursorMenu = new CursorMenu();
@@ -163,6 +165,11 @@ public class Window_EditCharacterCreator : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= onChangeLanguage;
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void Button_SkeletonType() {
         List<Window_MultipleChoice.Choice> list = new List<Window_MultipleChoice.Choice>();
         list.Add(new Window_MultipleChoice.Choice("Body Parts", () => {
@@ -233,6 +240,7 @@ public class Window_EditCharacterCreator : MonoBehaviour {
             (skeleton as GameState.Skeleton).ReBuildSpriteSheet();
         }
         RefreshSkeletonCamera();
+        UpdateSelectedIndexes();
     }
 
     private void UpdateSelectedIndexes() {
@@ -360,6 +368,7 @@ public class Window_EditCharacterCreator : MonoBehaviour {
     private void Show_Instance(string name, ISkeleton skeleton, OnOkEventHandler OnOk) {
         gameObject.SetActive(true);
         this.skeleton = skeleton;
+        skeletonType = skeleton is GameState.SkeletonFullKnight ? SkeletonType.FullKnight : SkeletonType.BodyParts;
 
         // Assignment replaces every earlier handler instead of adding to them.
         this.OnOk = OnOk;
@@ -373,21 +382,26 @@ public class Window_EditCharacterCreator : MonoBehaviour {
         // The index labels need this.skeleton, so this runs after it is assigned.
         UpdateSelectedIndexes();
 
-        // Character camera
+        // Character camera; the one from an earlier show is destroyed.
+        if (skeletonCamera != null) {
+            Destroy(skeletonCamera.renderTexture);
+            Destroy(skeletonCamera.gameObject);
+        }
         skeletonCamera = Instantiate(pfSkeleton_Camera, new Vector3(-1000, -2000), Quaternion.identity).GetComponent<Skeleton_Camera>();
         skeletonCamera.Setup(skeleton.GetSkeletonSpriteSheet(), 1024);
         skeletonCamera.camera.orthographicSize = 10f;
 
-        // Always starts facing down, but animDir is not reset, so the first Rotate continues from
-        // the last index.
+        // Always starts facing down, so the first Rotate turns right.
         skeletonCamera.unitAnimation.PlayAnim(UnitAnimType.Idle, new Vector3(0, -1));
+        animDir = 0;
 
         skeletonCamera.skeleton.transform.position = skeletonCamera.skeleton.transform.position;
 
         this.transform.Find("SkeletonCamera").GetComponent<RawImage>().texture = skeletonCamera.renderTexture;
 
-        // The cursor returns to the first row every time the window opens.
+        // The cursor returns to the first row every time the window opens, where the hints hide.
         cursorMenu.SelectFirstAction();
+        SetSpriteControlsVisibility(false);
 
         OnChangeInput();
     }

@@ -65,9 +65,9 @@ public class Window_FadeToBlack : MonoBehaviour {
         color.a = start;
         black.color = color;
         float d = end - start;
-        // A timer of 0 divides to infinity and finishes on the next frame, unless start equals
-        // end, which gives NaN.
-        inc = d / timer;
+        // A timer of 0 divides to infinity and finishes on the next frame; start equal to end
+        // gives no change, finished on the next frame.
+        inc = d == 0f ? 0f : d / timer;
         isActive = true;
     }
 

@@ -63,6 +63,16 @@ public class LoaderWindowsTests {
     }
 
     [Fact]
+    public void LoadAsync_WithoutCallback_ReportsTheTargetSceneOnceActive() {
+        StartMainMenu();
+        Loader.LoadAsync("MainMenu", null, () => true, null);
+        Frames(1);
+        Assert.Equal("LoadingScreen", Loader.GetActiveScene());
+        Frames(10);
+        Assert.Equal("MainMenu", Loader.GetActiveScene());
+    }
+
+    [Fact]
     public void FadeToBlack_StepsAlphaInUnscaledTime_AndFadeOutHides() {
         StartMainMenu();
         Assert.Null(Line("Canvas/Window_FadeToBlack"));
@@ -88,6 +98,10 @@ public class LoaderWindowsTests {
         Window_CinematicBars.Show(1f, Window_CinematicBars.State.Hide);
         Frames(15);
         Assert.Contains("size=(0,50", Line("Canvas/Window_CinematicBars/Top"));
+        Frames(20);
+        Assert.False(Window_CinematicBars.IsVisible_Static());
+        // Hidden again without a Show between, the bars stay closed.
+        Window_CinematicBars.Show(0.5f, Window_CinematicBars.State.Hide);
         Frames(20);
         Assert.False(Window_CinematicBars.IsVisible_Static());
     }
@@ -173,6 +187,18 @@ public class LoaderWindowsTests {
         Music_Player.ResumeStopped();
         Assert.StartsWith("Music_Player  clip=dominion playing", Line("Music_Player"));
         PlayerPrefs.SetFloat("Audio_Music", 1f);
+    }
+
+    [Fact]
+    public void MusicPlayer_PlayAfterSkip_SwitchesTrack_AndStopsTheSkippedTrackTimer() {
+        StartMainMenu();
+        Music_Player.Play(Music_Player.Music.PirateAction);
+        Music_Player.SkipSong();
+        Music_Player.Play(Music_Player.Music.PirateAction);
+        Assert.StartsWith("Music_Player  clip=pirateAction playing", Line("Music_Player"));
+        AudioClip clip = Resources.Load<AudioClip>("Music/dominion");
+        Frames((int)(clip.length * 30) + 30);
+        Assert.StartsWith("Music_Player  clip=pirateAction playing", Line("Music_Player"));
     }
 
 }

@@ -271,4 +271,49 @@ public class MenuTests {
         Assert.IsType<GameState.SkeletonFullKnight>(Options.GetMultiplayerSkeleton());
     }
 
+    /// <summary>The objects whose handlers a language or input change calls.</summary>
+    private static object[] Listeners() {
+        return new System.Delegate[] { Localization.onChangeLanguage, InputHandler.onChangeInput }
+            .Where(d => d != null).SelectMany(d => d.GetInvocationList()).Select(d => d.Target).ToArray();
+    }
+
+    [Fact]
+    public void DestroyedMenus_NoLongerListenToLanguageOrInputChanges() {
+        Start("MainMenu");
+        Run("press Return", "wait 1");
+        Transform canvas = Window_CharacterCreator.instance.transform.parent;
+        Window_Credits credits = canvas.Find("Window_Credits").GetComponent<Window_Credits>();
+        credits.Show();
+        Window_EditCharacterCreator.Show("Ann", GameState.playerInfo.skeleton, null);
+        Run("wait 1");
+        Assert.Equal(2, Listeners().Count(t => t == (object)Window_CharacterCreator.instance));
+        Assert.Equal(2, Listeners().Count(t => t == (object)Window_EditCharacterCreator.instance));
+        Assert.Contains(credits, Listeners());
+        Object.Destroy(canvas.gameObject);
+        Run("wait 1");
+        Assert.DoesNotContain(Listeners(), t => t is Component c && c == null);
+
+        Start("MultiplayerMenu");
+        Run("press DownArrow", "press Return", "wait 1");
+        MultiplayerScene_Menu_Character menu = Listeners().OfType<MultiplayerScene_Menu_Character>().Single(c => c != null);
+        Object.Destroy(menu.gameObject);
+        Run("wait 1");
+        Assert.DoesNotContain(Listeners(), t => t is Component c && c == null);
+    }
+
+    [Fact]
+    public void CharacterCreators_ShownAgain_KeepOnePreviewCameraEach() {
+        Start("MainMenu");
+        Run("press Return", "wait 1");
+        Window_CharacterCreator.Hide();
+        Window_CharacterCreator.Show();
+        Window_EditCharacterCreator.Show("Ann", GameState.playerInfo.skeleton, null);
+        Window_EditCharacterCreator.Hide();
+        Window_EditCharacterCreator.Show("Ann", GameState.playerInfo.skeleton, null);
+        Run("wait 1");
+        // One preview for each creator, and the one shown is live.
+        Assert.Equal("alpha=1 texture=" + GameState.playerInfo.skeleton.GetSkeletonSpriteSheet().name + " facing (0.00, -1.00)", Shown("Canvas/Window_EditCharacterCreator/SkeletonCamera"));
+        Assert.Equal(2, EngineLoop.Screen().Split('\n').Count(l => l.StartsWith("pfSkeleton_Camera(Clone)/Skeleton/Body ")));
+    }
+
 }
