@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Corpse flung away from the killer that spins, grows, shrinks and bleeds, then disables itself
+/// Corpse flung away from the killer that spins, grows, shrinks and bleeds, then destroys itself
 /// after 0.6 s.
 /// </summary>
 public class Enemy_DeadBody : MonoBehaviour {
@@ -112,8 +112,7 @@ public class Enemy_DeadBody : MonoBehaviour {
     }
 
     private void DestroySelf() {
-        // Only the component is destroyed; the GameObject is left inactive.
         gameObject.SetActive(false);
-        Destroy(this);
+        Destroy(gameObject);
     }
 }

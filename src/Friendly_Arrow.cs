@@ -44,9 +44,8 @@ public class Friendly_Arrow : Friendly  {
 
     protected override void ResetAttackTimer() {
         if (Multiplayer.IsActive()) {
-            // In multiplayer the delay is the midpoint of the single-player range, so every peer
-            // gets the same value without random numbers. At level 1: (0.9 - 0.2 - 0.5) / 2 + 0.5
-            // = 0.6.
+            // In multiplayer the delay is fixed, so every peer gets the same value without random
+            // numbers: the enemy archer's midpoint. At level 1: (0.9 - 0.2 - 0.5) / 2 + 0.5 = 0.6.
             attackTimer = (0.9f - level * 0.2f - 0.5f) / 2 + 0.5f;
         } else {
             // At level 1 this is a random value from 0.4 to 0.7. From level 3 the upper bound

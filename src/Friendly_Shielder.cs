@@ -204,8 +204,8 @@ public class Friendly_Shielder : Friendly  {
     }
 
 	protected override void TryDeflectArrows() {
-        // Checks the three projectile lists in turn. Once the cap is reached, the current loop
-        // exits, and each later loop exits after at most one deflection.
+        // Checks the three projectile lists in turn. Once the cap is reached, no more are
+        // deflected.
         if (arrowsDeflected < arrowsDeflectedMax) {
             foreach (Object_Arrow arrow in Object_Arrow.instanceList) {
                 // Skip projectiles fired by this unit's own side.
@@ -221,7 +221,7 @@ public class Friendly_Shielder : Friendly  {
                     arrowsDeflected++;
 
                     if (arrowsDeflected >= arrowsDeflectedMax) {
-                        break;
+                        return;
                     }
                 }
             }
@@ -238,7 +238,7 @@ public class Friendly_Shielder : Friendly  {
                     arrowsDeflected++;
 
                     if (arrowsDeflected >= arrowsDeflectedMax) {
-                        break;
+                        return;
                     }
                 }
             }

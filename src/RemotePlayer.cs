@@ -45,6 +45,8 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
     private UnitSkeleton unitSkeleton;
     private UnitAnimation unitAnimation;
     private AudioSource soundFootsteps;
+    private MyUtils.DelVoid footstepsSoundPauseFunc;
+    private MyUtils.DelVoid footstepsSoundResumeFunc;
 
     private float attackBlockMoveTimer;
 
@@ -159,14 +161,14 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
         // Captured by both delegates below so a pause records whether footsteps were playing and
         // resume restarts them only in that case.
         bool footstepsWasPlaying = false;
-        // These delegates are added to static events and never removed, so they outlive this
-        // object; the null checks guard against the sound or this component having been destroyed.
-        GameHandler.footstepsSoundPauseFunc += delegate () {
+        // These delegates are added to static events and removed in OnDestroy; the null checks
+        // guard against the sound or this component having been destroyed.
+        GameHandler.footstepsSoundPauseFunc += footstepsSoundPauseFunc = delegate () {
             if (soundFootsteps == null || this == null) return;
             footstepsWasPlaying = soundFootsteps.isPlaying;
             if (footstepsWasPlaying) soundFootsteps.Pause();
         };
-        GameHandler.footstepsSoundResumeFunc += delegate () {
+        GameHandler.footstepsSoundResumeFunc += footstepsSoundResumeFunc = delegate () {
             if (soundFootsteps == null || this == null) return;
             if (footstepsWasPlaying) {
                 footstepsWasPlaying = false;
@@ -243,8 +245,14 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
         transform.Find("Body").GetComponent<MeshRenderer>().material.SetColor("_Tint", new Color(1, 1, 1, 0));
     }
 
+    private void OnDestroy() {
+        GameHandler.footstepsSoundPauseFunc -= footstepsSoundPauseFunc;
+        GameHandler.footstepsSoundResumeFunc -= footstepsSoundResumeFunc;
+    }
+
     // Update is called once per frame
     void Update() {
+        HandleSlowedDownTimer();
 
         switch (state) {
             case State.Normal:

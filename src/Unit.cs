@@ -507,9 +507,10 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             // Switching only happens when the new target is closer but by less than 10 units. For
             // example old 30 and new 25 switches, but old 40 and new 25 does not.
             if (newDistance < oldDistance && oldDistance - newDistance < 10f) {
-                // The old target's attacker count is released, and SetTarget takes over the new
-                // one. The new target gets no AddAttacker here, unlike FindTarget.
+                // The old target's attacker count is released, and the new one is claimed as
+                // FindTarget claims it.
                 target.RemAttacker();
+                newTarget.AddAttacker();
                 SetTarget(newTarget);
             }
         }
@@ -1174,11 +1175,11 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         SetTargetForced(newTarget, 4, 3);
     }
     /// <summary>
-    /// Clearing is always allowed, but a new target is refused while stunned or dead. The change is
-    /// sent to peers only when the target really changes.
+    /// Clearing is allowed unless dead, but a new target is refused while stunned or dead. The
+    /// change is sent to peers only when the target really changes.
     /// </summary>
     public void SetTargetForced(ITargetable newTarget, int stateIfHasTarget, int stateIfNoTarget) {
-        if (newTarget == null || CanSetTarget()) {
+        if (!IsDead() && (newTarget == null || CanSetTarget())) {
             if (newTarget == null) {
                 if (target != null) {
                     Multiplayer_Both.Send_UnitData_ServerOnly(new Unit.Network_UnitTarget(
@@ -1373,7 +1374,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             if (tempTarget.IsDead()) {
                 continue;
             }
-            if (!tempTarget.CanAddAttacker()) {
+            if (!tempTarget.CanAddAttacker() || !tempTarget.CanBeTargeted()) {
                 continue;
             }
             if (Vector3.Distance(pos, tempTarget.GetPosition()) < maxTargetDistance) {
@@ -1436,7 +1437,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             if (tempTarget.IsDead()) {
                 continue;
             }
-            if (!tempTarget.CanAddAttacker()) {
+            if (!tempTarget.CanAddAttacker() || !tempTarget.CanBeTargeted()) {
                 continue;
             }
             if (Vector3.Distance(pos, tempTarget.GetPosition()) < maxTargetDistance) {
@@ -1550,7 +1551,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             if (tempTarget.IsDead()) {
                 continue;
             }
-            if (!tempTarget.CanAddAttacker()) {
+            if (!tempTarget.CanAddAttacker() || !tempTarget.CanBeTargeted()) {
                 continue;
             }
             if (Vector3.Distance(pos, tempTarget.GetPosition()) < maxTargetDistance) {
@@ -1675,7 +1676,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             if (tempTarget.IsDead()) {
                 continue;
             }
-            if (!tempTarget.CanAddAttacker()) {
+            if (!tempTarget.CanAddAttacker() || !tempTarget.CanBeTargeted()) {
                 continue;
             }
             if (Vector3.Distance(pos, tempTarget.GetPosition()) < maxTargetDistance) {
@@ -1718,8 +1719,8 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
     }
     /// <summary>
     /// Among living attackers within their counter distance, only the highest priority group is
-    /// kept, and the nearest of that group is chosen. The priority test compares against the first
-    /// kept entry only.
+    /// kept, and the nearest of that group is chosen. Every kept entry has the same priority, so
+    /// the first one stands for the group.
     /// </summary>
     public static ICounterable GetPlayerCounterTarget_FromAttackers() {
         Vector3 pos = Player.instance.GetPosition();
@@ -1736,6 +1737,8 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             } else if (Vector3.Distance(pos, tempCounterable.GetPosition()) < tempCounterable.GetMaxCounterDistance()) {
                 if (tempCounterable.GetCounterPriority() > counterableList[0].GetCounterPriority()) {
                     counterableList.Clear();
+                } else if (tempCounterable.GetCounterPriority() < counterableList[0].GetCounterPriority()) {
+                    continue;
                 }
                 counterableList.Add(tempCounterable);
             }
@@ -1769,6 +1772,8 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             } else if (Vector3.Distance(pos, tempCounterable.GetPosition()) < tempCounterable.GetMaxCounterDistance()) {
                 if (tempCounterable.GetCounterPriority() > counterableList[0].GetCounterPriority()) {
                     counterableList.Clear();
+                } else if (tempCounterable.GetCounterPriority() < counterableList[0].GetCounterPriority()) {
+                    continue;
                 }
                 counterableList.Add(tempCounterable);
             }
@@ -2035,7 +2040,8 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
     public static void SetUnitFullState(Unit.Network_UnitFullState networkUnitFullState) {
         Unit unit = GetUnitWithUniqueId(networkUnitFullState.uniqueId);
         if (unit != null) {
-            unit.SetTarget(networkUnitFullState.target);
+            // Forced, as SetUnitTarget does: a client has no authority to set targets itself.
+            if (unit.GetTarget() != networkUnitFullState.target) unit.SetTargetForced(networkUnitFullState.target);
             // A zero moveTo means the sender was not walking (see Network_UnitFullState). Position
             // is corrected only when it drifts more than 20 units, so small differences are left
             // to local movement instead of snapping every update.
@@ -2081,12 +2087,12 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             switch (networkUnitSimpleAction.type) {
                 case Unit.Network_UnitSimpleAction.Type.PlayerDamage:
                     // The PlayerDamage payload is the attacker written by Damage(GamepadButton,
-                    // ...); the local first health button is passed so the hit always matches and
-                    // removes one button, mirroring the sender.
+                    // ...); All is passed so the hit always matches and removes one button,
+                    // mirroring the sender.
                     ITargetable attacker = new Multiplayer.Network_ExtraData_ITargetable(networkUnitSimpleAction.extraData).target;
                     // Damage_Multiplayer is used instead of Damage so the hit is applied without
                     // sending another PlayerDamage message.
-                    unit.Damage_Multiplayer(unit.GetHealthButtonList()[0], attacker);
+                    unit.Damage_Multiplayer(Player.GamepadButton.All, attacker);
                     break;
                 case Unit.Network_UnitSimpleAction.Type.StunStart:
                     // Suppresses the outgoing StunStart message while replaying a received stun,

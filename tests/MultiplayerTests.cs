@@ -200,6 +200,21 @@ public class MultiplayerTests : IDisposable {
     }
 
     [Fact]
+    public void RemotePlayer_HitByADrone_WalksAtAQuarterSpeedFor3Seconds() {
+        RemotePlayer remotePlayer = StartBattle();
+        Receive(new Player.Network_PlayerFullState(new Vector3(-100, -100), Vector3.zero, 0f));
+        GameObject drone = new GameObject("Drone", typeof(Object_Guided_Drone));
+        drone.SetActive(false);
+        remotePlayer.Damage(drone.GetComponent<Object_Guided_Drone>(), null);
+
+        Run("wait 90");
+        Vector3 position = remotePlayer.GetPosition();
+        Receive(new Player.Network_PlayerFullState(position, new Vector3(1, 0), 0f));
+        Run("wait 29");
+        Assert.Equal(position.x + new GameState.PlayerInfo().GetMovementSpeed(), remotePlayer.GetPosition().x, 0);
+    }
+
+    [Fact]
     public void RemotePlayer_IsDamagedDiesRespawnsAndIsStunned_AsThePeerSays() {
         RemotePlayer remotePlayer = StartBattle();
         Receive(new Player.Network_PlayerFullState(new Vector3(-100, -200), Vector3.zero, 0f));

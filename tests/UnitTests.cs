@@ -136,12 +136,32 @@ public class UnitTests {
         near.GetStunned();
         Assert.Equal(1, near.GetCounterPriority());
         Assert.Same(far, Unit.GetPlayerCounterTarget());
+        // A nearer stunned unit found after an unstunned one is not kept either.
+        Unit nearer = Spawn(Unit.Type.Minion, 10, 0);
+        nearer.GetStunned();
+        Assert.Same(far, Unit.GetPlayerCounterTarget());
 
         far.GetCountered();
         Assert.True(far.IsStunned());
         Assert.Equal(45f, Vector3.Distance(far.GetPosition(), playerPosition), 3);
         Assert.False(RunUntil(() => !far.IsStunned(), 5.9f));
         Assert.True(RunUntil(() => !far.IsStunned(), .2f));
+    }
+
+    [Fact]
+    public void SwitchingToANearerTarget_ClaimsItAsAnAttacker() {
+        Unit attacker = Spawn(Unit.Type.Minion, 0, 0);
+        Unit first = Spawn(Unit.Type.FMinion, 60, 0, 0, Unit.BehaviourType.DoNothing);
+        first.SetStopFindTarget(true);
+        Assert.True(RunUntil(() => attacker.GetTarget() == (ITargetable)first, .5f));
+        Unit nearer = Spawn(Unit.Type.FMinion, 55, 8, 0, Unit.BehaviourType.DoNothing);
+        nearer.SetStopFindTarget(true);
+        // Four other attackers have claimed it; the switch takes the fifth and last place.
+        for (int i = 0; i < 4; i++) nearer.AddAttacker();
+
+        Assert.True(RunUntil(() => attacker.GetTarget() == (ITargetable)nearer, 1f));
+        Assert.False(nearer.CanAddAttacker());
+        Assert.True(first.CanAddAttacker());
     }
 
     [Fact]
