@@ -279,6 +279,9 @@ public class MenuTests {
 
     [Fact]
     public void DestroyedMenus_NoLongerListenToLanguageOrInputChanges() {
+        // As at the program's start, no handler is left from an earlier test's scene.
+        InputHandler.ClearChangeInputFuncs();
+        Localization.ClearChangeLanguageFuncs();
         Start("MainMenu");
         Run("press Return", "wait 1");
         Transform canvas = Window_CharacterCreator.instance.transform.parent;
