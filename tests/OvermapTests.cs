@@ -48,6 +48,7 @@ public class OvermapTests {
         GameState.ResetInit();
         GameState.Init(gameMode);
         Overmap.SpawnInitialHeroes(Overmap.Map.Large);
+        GameState_Tutorial.active = false;
         GameState_TutorialVillage.active = false;
     }
 
