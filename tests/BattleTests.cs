@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issues [E] and [F] on the host's "GameScene": the heroes' set-up, orders, fighting, death and
+/// Battles on the host's "GameScene": the heroes' set-up, orders, fighting, death and
 /// respawn, team queries and prompts; the player's sword on units and heroes, counter, combos and
 /// death, driven by typed keys.
 /// </summary>
@@ -91,7 +91,7 @@ public class BattleTests {
         return condition();
     }
 
-    // ---------------------------------------------------------------- [E] heroes
+    // ---------------------------------------------------------------- heroes
 
     [Fact]
     public void HeroSetUp_TakesItsStatsFromHeroInfo_AndTheFriendlyOneFollowsThePlayersSquad() {
@@ -287,7 +287,7 @@ public class BattleTests {
         Assert.True(prompts.GetChild(1).Find("Highlight").gameObject.activeSelf);
     }
 
-    // ---------------------------------------------------------------- [F] the player
+    // ---------------------------------------------------------------- the player
 
     [Fact]
     public void ASpawnedEnemyShielder_ChasesAndBashesThePlayer_AndDiesToHisSword() {

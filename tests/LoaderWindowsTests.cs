@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue [A]: scene switching through the loading screen, the fade, bars and debug windows, the image
+/// Scene switching through the loading screen, the fade, bars and debug windows, the image
 /// animator and the music player, run in the host's "MainMenu" scene.
 /// </summary>
 public class LoaderWindowsTests {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue [C]: the main menu, the credits, the two character creators and the multiplayer character
+/// The main menu, the credits, the two character creators and the multiplayer character
 /// menu, driven by typed keys in the host's "MainMenu" and "MultiplayerMenu" scenes.
 /// </summary>
 public class MenuTests {

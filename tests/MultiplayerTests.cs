@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue [H] in a multiplayer battle started as a person starts it (GameState.Init in a multiplayer
+/// A multiplayer battle started as a person starts it (GameState.Init in a multiplayer
 /// mode, then "GameScene"), this machine hosting: the other peer's unit and player messages typed in
 /// as packets, the remote player mirroring the other player, and the packets this machine sends.
 /// </summary>
@@ -19,7 +19,7 @@ public class MultiplayerTests : IDisposable {
     }
 
     public void Dispose() {
-        // The other issues' tests play single battles.
+        // The other tests play single battles.
         GameState.ResetInit();
         GameState.Init(GameState.GameMode.Campaign);
         Multiplayer.isHost = true;

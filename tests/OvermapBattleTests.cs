@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 12, parts 1-3: the knights standing at an attacked place join its battle, roamers are
+/// Overmap battles: the knights standing at an attacked place join its battle, roamers are
 /// attacked on a Wilderness node of their own, and every army that fought keeps only its survivors.
 /// </summary>
 public class OvermapBattleTests {

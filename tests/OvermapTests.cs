@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue [G]: the campaign's story flow on the host's "Overmap" scene, driven by typed keys: the
+/// The campaign's story flow on the host's "Overmap" scene, driven by typed keys: the
 /// tutorial chain, the Large map's events, the early village-only attacks, recruiting knights, and
 /// autosave with continue.
 /// </summary>
