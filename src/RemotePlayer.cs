@@ -396,7 +396,7 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
             case "COMBO_SHIELD":
                 // Shield spawns 30 units ahead along the aim captured when the combo was
                 // triggered, not the current aim.
-                Transform shieldTransform = (Transform)Instantiate(SpriteHolder.instance.t_pfCombo_Shield, GetPosition() + comboAimVector * 30f, Quaternion.identity);
+                Transform shieldTransform = Instantiate(SpriteHolder.instance.t_pfCombo_Shield, GetPosition() + comboAimVector * 30f, Quaternion.identity);
                 float aimAngle = Mathf.Atan2(comboAimVector.y, comboAimVector.x) * Mathf.Rad2Deg;
                 shieldTransform.localEulerAngles = new Vector3(0, 0, aimAngle);
                 // The shield's Y scale comes from the combo's effect value, so the effect value
