@@ -65,9 +65,9 @@ public class Music_Player : MonoBehaviour {
 
     //Goes to the next song in the music array 
     private void NextSong() {
-        int x = (System.Array.IndexOf(musicList, clip) + 1) % musicList.Length;
-        clip = musicList[x];
-        currentlyPlaying = (Music)x;
+        int nextIndex = (System.Array.IndexOf(musicList, clip) + 1) % musicList.Length;
+        clip = musicList[nextIndex];
+        currentlyPlaying = (Music)nextIndex;
         paused = false;
         aSource.clip = clip;
         aSource.Play();
