@@ -103,7 +103,6 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
 
 
     
-    private static Dictionary<string, int> adn;
 
 
     public static void Init_Static() {
@@ -178,9 +177,8 @@ public class RemotePlayer : MonoBehaviour, ITargetable, IFollowable, IArmyHolder
 
 
         specialsBars = playerInfo.GetStartingCombo();
-        // Integer division when GetPassiveCombo returns an int: for example 10 / 4 gives 2, not
-        // 2.5. Throws if specialsCounterMax is zero, so SetupSpecialsCounterMax must run before
-        // this line.
+        // GetPassiveCombo is a float, so for example 10 / 4 gives 2.5. SetupSpecialsCounterMax
+        // must run before this line, or specialsCounterMax is still zero and the time is infinite.
         specialsCounterPassiveTimerMax = playerInfo.GetPassiveCombo() / specialsCounterMax;
 
         transform.Find("Stunned").gameObject.SetActive(false);
