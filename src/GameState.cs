@@ -2824,9 +2824,9 @@ public static class GameState
             footIndex = 0;
             // Random.Range(0, 8) gives 0–7, so these indices fall in 8–15, the second block of
             // eight for each part. skinColorIndex 0–7 never picks the ninth skin colour.
-            helmetIndex = 8+ UnityEngine.Random.Range(0, 8);
-            bodyIndex = 8 + UnityEngine.Random.Range(0, 8);
-            weaponIndex = 8 + UnityEngine.Random.Range(0, 8);
+            helmetIndex = helmetTotalAmount+ UnityEngine.Random.Range(0, helmetTotalAmount);
+            bodyIndex = bodyTotalAmount + UnityEngine.Random.Range(0, bodyTotalAmount);
+            weaponIndex = weaponTotalAmount + UnityEngine.Random.Range(0, weaponTotalAmount);
             skinColorIndex = UnityEngine.Random.Range(0, 8);
             weaponSecondaryIndex = 0;
 			hairColorIndex = 0;
