@@ -3437,10 +3437,10 @@ public static class GameState
             if (spriteSheet != null) UnityEngine.Object.Destroy(spriteSheet);
             try
             {
-                Color[] helmetDownArray = GameSettings.GetColorArr(GameSettings.SpriteType.FullKnight, fullKnightSpriteName);
+                Color[] fullKnightArray = GameSettings.GetColorArr(GameSettings.SpriteType.FullKnight, fullKnightSpriteName);
                 spriteSheet = new Texture2D(1024, 1024, TextureFormat.ARGB32, true);
                 // The named image must cover the full 1024×1024 sheet.
-                spriteSheet.SetPixels(0, 0, 1024, 1024, helmetDownArray);
+                spriteSheet.SetPixels(0, 0, 1024, 1024, fullKnightArray);
                 spriteSheet.Apply();
                 spriteSheet.name = "Spritesheet_" + randomId;
                 if (Options.LowMemoryMode) spriteSheet.Compress(false);
