@@ -1223,8 +1223,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
                             case OrderBehaviour.Patrol:
                                 if (ratioAtPosition >= 0.8f)
                                 {
-                                    Hero.Order requestedOrder = RequestOrder();
-                                    ActivateOrder(requestedOrder);
+                                    ActivateOrder(RequestOrder());
                                 }
                                 break;
                             case OrderBehaviour.Defend:
@@ -2444,8 +2443,7 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
     /// </summary>
     public void Knockback(Vector3 from, float distance)
 	{
-		Vector3 rawDir = (transform.position - from).normalized;
-		Vector3 dir = rawDir;
+		Vector3 dir = (transform.position - from).normalized;
 		dir.z = 0;
 		RaycastHit2D mRaycast = TestRaycast(dir, distance);
 
