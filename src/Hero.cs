@@ -453,9 +453,9 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 	/// </summary>
 	void FlashHealthBarDamage(int damage)
 	{
-        int damageAfterDmg = Mathf.Max(0, health - damage);
+        int healthAfterDamage = Mathf.Max(0, health - damage);
         float healthPreviousPercent = health * 1f / healthMax;
-        float healthPercent = damageAfterDmg * 1f / healthMax;
+        float healthPercent = healthAfterDamage * 1f / healthMax;
         float beforeHealthPercent = healthPreviousPercent - healthPercent;
 
         MyUtils.CreateSpriteFadeOut(transform.Find("HPBar"), new Vector3(beforeHealthPercent, 1.2f), new Vector3(-0.5f + healthPercent + beforeHealthPercent / 2f, 0f), SpriteHolder.instance.s_White, 10160, new Color(1, 1, 1), 0.5f);
