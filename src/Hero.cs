@@ -1062,20 +1062,20 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 						// defend the closest friendly capture point
 						if (friendlyCapturePointList2.Count > 0)
 						{
-							CapturePoint closestNeedsDefendingCapturePoint2 = null;
-							foreach (CapturePoint needsDefendingCapturePoint in friendlyCapturePointList2)
+							CapturePoint closestFriendlyCapturePoint = null;
+							foreach (CapturePoint friendlyCapturePoint in friendlyCapturePointList2)
 							{
-								if (closestNeedsDefendingCapturePoint2 == null)
+								if (closestFriendlyCapturePoint == null)
 								{
-									closestNeedsDefendingCapturePoint2 = needsDefendingCapturePoint;
+									closestFriendlyCapturePoint = friendlyCapturePoint;
 								}
-								else if (Vector3.Distance(GetPosition(), needsDefendingCapturePoint.GetPosition()) < Vector3.Distance(GetPosition(), closestNeedsDefendingCapturePoint2.GetPosition()))
+								else if (Vector3.Distance(GetPosition(), friendlyCapturePoint.GetPosition()) < Vector3.Distance(GetPosition(), closestFriendlyCapturePoint.GetPosition()))
 								{
-									closestNeedsDefendingCapturePoint2 = needsDefendingCapturePoint;
+									closestFriendlyCapturePoint = friendlyCapturePoint;
 								}
 							}
 							order.orderBehaviour = OrderBehaviour.Defend;
-							order.capturePoint = closestNeedsDefendingCapturePoint2;
+							order.capturePoint = closestFriendlyCapturePoint;
 							order.posList = order.capturePoint.roamPositions;
 							order.pos = order.posList[UnityEngine.Random.Range(0, order.posList.Count)];
 						}
@@ -1146,20 +1146,20 @@ public class Hero : MonoBehaviour, ICounterable, ITargetable, IFollowable {
 						// defend the closest friendly capture point
 						if (friendlyCapturePointList3.Count > 0)
 						{
-							CapturePoint closestNeedsDefendingCapturePoint2 = null;
-							foreach (CapturePoint needsDefendingCapturePoint in friendlyCapturePointList3)
+							CapturePoint closestFriendlyCapturePoint = null;
+							foreach (CapturePoint friendlyCapturePoint in friendlyCapturePointList3)
 							{
-								if (closestNeedsDefendingCapturePoint2 == null)
+								if (closestFriendlyCapturePoint == null)
 								{
-									closestNeedsDefendingCapturePoint2 = needsDefendingCapturePoint;
+									closestFriendlyCapturePoint = friendlyCapturePoint;
 								}
-								else if (Vector3.Distance(GetPosition(), needsDefendingCapturePoint.GetPosition()) < Vector3.Distance(GetPosition(), closestNeedsDefendingCapturePoint2.GetPosition()))
+								else if (Vector3.Distance(GetPosition(), friendlyCapturePoint.GetPosition()) < Vector3.Distance(GetPosition(), closestFriendlyCapturePoint.GetPosition()))
 								{
-									closestNeedsDefendingCapturePoint2 = needsDefendingCapturePoint;
+									closestFriendlyCapturePoint = friendlyCapturePoint;
 								}
 							}
 							order.orderBehaviour = OrderBehaviour.Defend;
-							order.capturePoint = closestNeedsDefendingCapturePoint2;
+							order.capturePoint = closestFriendlyCapturePoint;
 							order.posList = order.capturePoint.roamPositions;
 							order.pos = order.posList[UnityEngine.Random.Range(0, order.posList.Count)];
 						}
