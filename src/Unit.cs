@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using myNameSpace;
 /// <summary>
-/// Base soldier unit. Numeric state values follow the BaseState constants: 0 Wait, 1 DoNothing, 2
+/// Base soldier unit. Its state holds one of the BaseState constants: 0 Wait, 1 DoNothing, 2
 /// ForcedMovement, 3 LookingForTarget, 4 Chasing, 5 RelocatingAroundTarget, 6 Attacking, 7 Stunned,
-/// 8 Dead. UpdateState switches on these raw numbers, so the constants and the cases must stay in
-/// step.
+/// 8 Dead. UpdateState switches on these names; Enemy and Friendly add names of their own on the
+/// same numbers.
 /// </summary>
 public class Unit : MonoBehaviour, ICounterable, ITargetable {
     protected int state;
@@ -104,7 +104,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         footstepSoundTimer = UnityEngine.Random.Range(0f, 3f);
         ResetAttackTimer();
         // A new unit starts in LookingForTarget.
-        state = 3;
+        state = BaseState.LookingForTarget;
         if (transform.Find("Attacking") != null) {
             transform.Find("Attacking").gameObject.SetActive(false);
         }
@@ -199,13 +199,13 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
     protected void ArrivedAtForceMoveTo(string str) {
         switch (str) {
             case "MovingAwayFromBuilding":
-                state = 3;
+                state = BaseState.LookingForTarget;
                 break;
             case "RelocateAroundHere":
                 // If the arrival spot is not a valid stop point, the unit picks another nearby
                 // spot and tries again, which can repeat until a valid one is found.
                 if (TryStopMoving()) {
-                    state = 3;
+                    state = BaseState.LookingForTarget;
                 } else {
                     RelocateAroundHere();
                 }
@@ -220,7 +220,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         unitWalker.MoveToImmediate(pos, delegate () {
             ArrivedAtForceMoveTo(str);
         }, null);
-        state = 2;
+        state = BaseState.ForcedMovement;
     }
     /// <summary>
     /// Wait holds the unit idle for waitTime seconds, then UpdateState returns it to
@@ -228,7 +228,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
     /// </summary>
     public void Wait(float waitTime) {
         this.waitTimer = waitTime;
-        state = 0;
+        state = BaseState.Wait;
         StopMoving();
     }
     /// <summary>
@@ -324,14 +324,14 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             return;
         }
         this.health = 0;
-        state = 8;
+        state = BaseState.Dead;
     }
     public void SuicideVisual() {
         if (IsDead()) {
             return;
         }
         this.health = 0;
-        state = 8;
+        state = BaseState.Dead;
         Sound_Manager.PlaySound(Sound.Minion_Dead, GetPosition());
     }
     protected virtual int GetDamageAmount(ITargetable attacker, Damage_Info damageInfo) {
@@ -353,7 +353,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - attacker.GetPosition());
         if (this.health <= 0) {
             Sound_Manager.PlaySound(Sound.Minion_Dead, GetPosition());
-            state = 8;
+            state = BaseState.Dead;
             // A hero kill broadcasts both UnitDied_ByHero and the general UnitDied_By event.
             if (attacker is Hero) {
                 Event_Speaker.Broadcast(Event_Trigger.UnitDied_ByHero, new object[] {
@@ -377,7 +377,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - attackerObject.GetPosition());
         if (this.health <= 0) {
             Sound_Manager.PlaySound(Sound.Minion_Dead, GetPosition());
-            state = 8;
+            state = BaseState.Dead;
         } else {
             BodyFlashRed();
         }
@@ -402,7 +402,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             ));
             if (healthButtons.Count <= 0) {
                 Sound_Manager.PlaySound(Sound.Sword_Kill, GetPosition());
-                state = 8;
+                state = BaseState.Dead;
                 Event_Speaker.Broadcast(Event_Trigger.UnitDied_ByPlayer, new object[] {
                     this,
                     attacker
@@ -434,7 +434,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
             healthButtons.RemoveAt(0);
             if (healthButtons.Count <= 0) {
                 Sound_Manager.PlaySound(Sound.Sword_Kill, GetPosition());
-                state = 8;
+                state = BaseState.Dead;
                 Event_Speaker.Broadcast(Event_Trigger.UnitDied_ByPlayer, new object[] {
                     this,
                     attacker
@@ -599,26 +599,26 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         switch (state) {
             default:
                 break;
-            case 1:
+            case BaseState.DoNothing:
                 TryDeflectArrows();
                 break;
-            case 0:
+            case BaseState.Wait:
                 {
                     unitAnimation.MovementDir(MyUtils.Vector3yDown, GetUnitAnimType(UnitAnimType.Idle));
                     TryDeflectArrows();
                     waitTimer -= Time.deltaTime;
                     if (waitTimer <= 0f) {
-                        state = 3;
+                        state = BaseState.LookingForTarget;
                     }
                     break;
                 }
-            case 2:
+            case BaseState.ForcedMovement:
                 {
                     unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), GetUnitAnimType(UnitAnimType.Walk));
                     TryDeflectArrows();
                     break;
                 }
-            case 7:
+            case BaseState.Stunned:
                 {
                     stunnedTimer -= Time.deltaTime;
                     if (stunnedTimer <= 0f) {
@@ -626,7 +626,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
                     }
                     break;
                 }
-            case 5:
+            case BaseState.RelocatingAroundTarget:
                 {
                     unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), GetUnitAnimType(UnitAnimType.Walk));
                     TryDeflectArrows();
@@ -634,7 +634,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
                 }
             // Death runs once: DestroySelf marks the unit dead and destroys the game object, so
             // this case does not run again.
-            case 8:
+            case BaseState.Dead:
                 // The death message is sent before the object is destroyed, while uniqueId and
                 // position are still readable.
                 Multiplayer_Both.Send_UnitData_ServerOnly(GetNetwork_UnitDeath());
@@ -647,7 +647,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
                 }
                 break;
             // Search for a target first; behaviour movement only runs when none was found.
-            case 3:
+            case BaseState.LookingForTarget:
                 {
                     if (HasNoTarget()) {
                         SetTarget(FindTarget());
@@ -656,13 +656,13 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
                         UpdateBehaviourType();
                         TryDeflectArrows();
                     } else {
-                        state = 4;
+                        state = BaseState.Chasing;
                     }
                     break;
                 }
             // Attack state. A dead or untargetable target clears the target. A target that moves
             // too far cancels the attack but keeps the target, so the unit chases again.
-            case 6:
+            case BaseState.Attacking:
                 {
                     if (IsTargetDead(target)) {
                         CancelAttack();
@@ -739,7 +739,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         }
         ResetAttackTimer();
         Multiplayer_Both.Send_UnitData_ServerOnly(new Unit.Network_UnitTargetAttack(this, target, GetPosition()));
-        state = 6;
+        state = BaseState.Attacking;
         if (IsEnemy()) {
             transform.Find("Attacking").gameObject.SetActive(true);
             GameHandler.counterList.Add(this);
@@ -773,7 +773,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         }
         Multiplayer_Both.Send_UnitData(new Unit.Network_UnitSimpleAction(this, Unit.Network_UnitSimpleAction.Type.StunStart));
         unitWalker.StopMoving();
-        state = 7;
+        state = BaseState.Stunned;
         stunnedTimer = GetMaxStunnedTimer();
         unitAnimation.PlayAnim(GetUnitAnimType(UnitAnimType.Idle));
         transform.Find("Stunned").gameObject.SetActive(true);
@@ -790,9 +790,9 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         }
         // Only leaves the stun when still stunned, so a stray StunOver message does nothing in
         // other states. After a stun the unit resumes chasing.
-        if (state == 7) {
+        if (state == BaseState.Stunned) {
             Multiplayer_Both.Send_UnitData_ServerOnly(new Unit.Network_UnitSimpleAction(this, Unit.Network_UnitSimpleAction.Type.StunOver));
-            state = 4;
+            state = BaseState.Chasing;
             transform.Find("Stunned").gameObject.SetActive(false);
         }
     }
@@ -801,14 +801,14 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         StunStart();
     }
     public bool IsStunned() {
-        return state == 7;
+        return state == BaseState.Stunned;
     }
     /// <summary>
     /// Countered units are knocked 10 units away from the local player and stunned. Their new
     /// position is then sent so every peer sees the same knockback.
     /// </summary>
     public virtual void GetCountered() {
-        if (state == 6) {
+        if (state == BaseState.Attacking) {
             CancelAttack();
         }
         Sound_Manager.PlaySound(Sound.Countered, GetPosition());
@@ -823,14 +823,14 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         if (IsDead()) {
             return;
         }
-        state = 4;
+        state = BaseState.Chasing;
         if (transform.Find("Attacking") != null) {
             transform.Find("Attacking").gameObject.SetActive(false);
         }
         GameHandler.counterList.Remove(this);
     }
     protected void CancelAttackIfAttacking() {
-        if (state == 6) {
+        if (state == BaseState.Attacking) {
             CancelAttack();
         }
     }
@@ -1157,10 +1157,10 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         return target;
     }
     public bool CanSetTarget() {
-        return state != 7 && !IsDead();
+        return state != BaseState.Stunned && !IsDead();
     }
     public void SetTarget(ITargetable newTarget) {
-        SetTarget(newTarget, 4, 3);
+        SetTarget(newTarget, BaseState.Chasing, BaseState.LookingForTarget);
     }
     /// <summary>
     /// Only the single player game or the authority changes targets; clients receive them through
@@ -1172,7 +1172,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         }
     }
     public void SetTargetForced(ITargetable newTarget) {
-        SetTargetForced(newTarget, 4, 3);
+        SetTargetForced(newTarget, BaseState.Chasing, BaseState.LookingForTarget);
     }
     /// <summary>
     /// Clearing is allowed unless dead, but a new target is refused while stunned or dead. The
@@ -1274,7 +1274,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
     /// has run.
     /// </summary>
     public bool IsDead() {
-        return state == 8 || dead;
+        return state == BaseState.Dead || dead;
     }
     public bool IsNeutral() {
         return false;
@@ -1330,7 +1330,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         behaviourType = BehaviourType.DoNothing;
         healthButtonsTrans.gameObject.SetActive(false);
         transform.Find("Attacking").gameObject.SetActive(false);
-        state = 1;
+        state = BaseState.DoNothing;
     }
     public void ChangeLayerToEffectsCamera() {
         ChangeLayerToEffectsCamera(true);
