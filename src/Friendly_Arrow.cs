@@ -81,7 +81,7 @@ public class Friendly_Arrow : Friendly  {
 
             // With no target, try to find one. If none is found, fall back to the normal
             // behaviour; otherwise restart the flee timer and start pursuing.
-            case 3:
+            case State.LookingForTarget:
                 
                 if (HasNoTarget()) {
                     SetTarget(FindTarget(null));
@@ -232,7 +232,7 @@ public class Friendly_Arrow : Friendly  {
 
     /// <summary>
     /// Total seconds spent backing away from the current close target. It resets to 0 only when
-    /// case 3 acquires a target, and 3 or more disables backing away.
+    /// LookingForTarget acquires a target, and 3 or more disables backing away.
     /// </summary>
     private float runawayTimer;
 
