@@ -1796,8 +1796,8 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
         Vector3 position = playerPosition;
         List<ITargetable> list = GetUnitsInsideFovArea(position, aimVector, fov, distance, true);
         if (combo == Player.Combo.Spike) {
-            List<ITargetable> list2 = GetUnitsInsideFovArea(position, aimVector, 120f, 20f, true);
-            foreach (ITargetable dmg in list2) {
+            List<ITargetable> spikeList = GetUnitsInsideFovArea(position, aimVector, 120f, 20f, true);
+            foreach (ITargetable dmg in spikeList) {
                 if (list.IndexOf(dmg) == -1) {
                     list.Add(dmg);
                 }
@@ -1899,19 +1899,19 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
     /// </summary>
     public static ITargetable GetClosestTarget(Vector3 aimVector) {
         Vector3 position = Player.instance.transform.position;
-        float x = 40f;
+        float range = 40f;
         if (aimVector.x == 0f && aimVector.y == 0f) {
-            x = 55f;
+            range = 55f;
         } else {
             position += aimVector * 15f;
         }
         if (Combo_SuperSelf.IsActive()) {
-            x = 80f;
+            range = 80f;
         }
         ITargetable bestTarget = null;
         for (int i = 0; i < enemyList.Count; i++) {
             ITargetable tempTarget = enemyList[i];
-            if (Vector3.Distance(position, tempTarget.GetPosition()) < x) {
+            if (Vector3.Distance(position, tempTarget.GetPosition()) < range) {
                 if (bestTarget == null) {
                     bestTarget = tempTarget;
                 } else if (Vector3.Distance(position, tempTarget.GetPosition()) < Vector3.Distance(position, bestTarget.GetPosition())) {
@@ -1919,7 +1919,7 @@ public class Unit : MonoBehaviour, ICounterable, ITargetable {
                 }
             }
         }
-        ITargetable newBestTarget = Hero.GetClosestTarget(position, x, true);
+        ITargetable newBestTarget = Hero.GetClosestTarget(position, range, true);
         if (newBestTarget != null) {
             if (bestTarget == null) {
                 bestTarget = newBestTarget;
