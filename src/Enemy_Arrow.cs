@@ -54,7 +54,7 @@ public class Enemy_Arrow : Enemy {
             // Online match, fixed delayed time
             attackTimer = ((.9f - level * .2f) - .5f) / 2f + .5f;
         } else {
-            // Range.Range with float bounds includes both ends; at level 2 the upper bound is 0.5,
+            // Random.Range with float bounds includes both ends; at level 2 the upper bound is 0.5,
             // so the timer is always 0.5.
             attackTimer = UnityEngine.Random.Range(.5f, .9f - level * .2f);   // Smaller timer = faster attack
         }
